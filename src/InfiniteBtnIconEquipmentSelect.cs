@@ -1,0 +1,33 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class InfiniteBtnIconEquipmentSelect : ListBtnIconEquipmentSelect
+{
+    private SaviorListScroll infiniteFrame;
+
+    public void Init(SaviorListScroll frame, int id)
+    {
+        infiniteFrame = frame;
+        sid = id;
+    }
+
+    //Button
+    public void OnButtonTap2()
+    {
+        if (infiniteFrame != null)
+        {
+            GameManager.playSe("se00", "1");
+            infiniteFrame.OnBtnTap(sid);
+        }
+    }
+    
+	//Button
+    public override void OnButtonTapRelease()
+    {
+        if (infiniteFrame != null)
+        {
+            EquipmentListScrollSelect EquipmentFrame = (EquipmentListScrollSelect)infiniteFrame;
+            EquipmentFrame.OnReleaseBtnTap(sid);
+        }
+    }
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class ListBtnIconGovernance : ListBtnIcon {
+
+	protected override void Awake() {
+
+	}
+
+}

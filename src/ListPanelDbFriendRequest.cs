@@ -1,0 +1,133 @@
+using UnityEngine;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine.UI;
+using System;
+
+public class ListPanelDbFriendRequest : FriendBase
+{
+    private void Start()
+    {
+    }
+
+    // Update is called once per frame
+    private void Update()
+    {
+    }
+
+    public override void Init(GameObject header, Action onret, Action<Hashtable> onclick = null, int mode = 0, MakeList onlist = null)
+    {
+        this.header = header;
+        this.onret = onret;
+        this.onclick = onclick;
+        this.mode = mode;
+        this.onlist = onlist;
+
+        tbtn = (GameObject)Resources.Load("Prefabs/ApplyingListNode", typeof(GameObject));
+
+        SetButton("" + (int)FriendBaseType.FRIEND_REQUEST);
+    }
+
+    protected override List<Hashtable> OnCreateList(string where, string order)
+    {
+        List<Hashtable> new_list = GameManager.GetSql("get_friend_request", "ref = 0");
+        foreach (Hashtable columList in new_list)
+        {
+            Hashtable other_user_structure = (Hashtable)columList["other_user_structure"];
+            Hashtable savior_structure = (Hashtable)other_user_structure["savior_structure"];
+
+            Debug.Log("<color=red>" + Json.Encode(columList) + "</color>");
+        }
+        return new_list;
+    }
+
+    protected override void OnCreateButton(int i, GameObject btn)
+    {
+        Image friendIcon = (Image)btn.transform.FindChild("FrinedIconImg").gameObject.GetComponent<Image>();
+        Text friendName = (Text)btn.transform.FindChild("FriendName").gameObject.GetComponent<Text>();
+        Text rank = (Text)btn.transform.FindChild("RankImg/RankTxt2").gameObject.GetComponent<Text>();
+        GameObject saviorBtnIcon = (GameObject)btn.transform.FindChild("SaviorListBtn").gameObject;
+        Button cancelBtn = (Button)btn.transform.FindChild("CancelBtn").GetComponent<Button>(); ;
+        cancelBtn.onClick.RemoveAllListeners();
+        cancelBtn.onClick.AddListener(() => btn.GetComponent<ListBtnIconFriendSelect>().OnButtonTap());
+        //列挙したものを登録する。（わかりやすいように列挙してある）
+        cancelBtn.onClick.AddListener(() => btn.GetComponent<ListBtnIconFriendSelect>().NgRequestBtnTap());
+
+        Hashtable other_user_structure = (Hashtable)list[i]["other_user_structure"];
+        Hashtable savior_structure = (Hashtable)other_user_structure["savior_structure"];
+        Hashtable saviorData = SaviorFunction.convertSaviorData(savior_structure);
+
+        GameManager.ShowConnecting(false, true);
+
+        int charaId = (int)saviorData["savior_id"] - 1;
+        int dressId = (int)((Hashtable)saviorData["dress_mst"])["dress_type"];
+        friendIcon.sprite = OHBehaviour.GetSprite(string.Format(OHDefines.ICON_UNIT_CHARA, charaId, (int)saviorData["class"]));
+
+        friendIcon.gameObject.SetActive(true);
+        friendName.text = other_user_structure["nickname"].ToString();
+        rank.text = other_user_structure["rank"].ToString();
+        SaviorFunction.setButtonInfo(saviorBtnIcon.GetComponent<ListBtnIconSaviorSelect>(), saviorData);
+
+        base.OnCreateButton(i, btn);
+    }
+
+    public IEnumerator ExecFriendRequest(Hashtable requestFriend)
+    {
+        GameObject connection = GameManager.ShowConnecting(true, true);
+        Hashtable req = new Hashtable();
+        Hashtable res = new Hashtable();
+
+        req["user_id"] = GameManager.userid;
+        req["request_user_id"] = ((Hashtable)requestFriend["other_user_structure"])["user_id"];
+        req["type"] = 0;
+
+        yield return StartCoroutine(connection.GetComponent<Connecting>().Ajax("request_friend", req, r => res = r));
+
+        Debug.Log(res["success"]);
+
+        if (!(bool)res["success"])
+        {
+            ErrorDialog2 dlg = GameManager.ErrorDialog(transform);
+            yield return StartCoroutine(dlg.Show((res.ContainsKey("error_data") ? Convert.ToString(((Hashtable)res["error_data"])["userMessage"]) : "通信が失敗しました"), "一覧に戻る", null, null, delegate (int num)
+            {
+                GameManager.ShowConnecting(false, true);
+            }));
+            yield break;
+        }
+
+        Debug.Log("通信成功");
+
+        bool sqliteSuccess = false;
+        try
+        {
+            GameManager.userdb.transactionStart();
+
+            string deleteSql = "delete from get_friend_request where _id = " + Convert.ToInt64(requestFriend["_id"]) + " and ref = 0;";
+            GameManager.userdb.ExecuteNonQueryEx(deleteSql);
+
+            GameManager.userdb.transactionCommit();
+            sqliteSuccess = true;
+        }
+        catch (System.Exception e)
+        {
+            GameManager.userdb.transactionRollBack();
+            Debug.Log(e.Message);
+            Debug.Log(e.StackTrace);
+            sqliteSuccess = false;
+        }
+
+        if (!sqliteSuccess)
+        {
+            ErrorDialog2 dlg = GameManager.ErrorDialog(transform);
+            yield return StartCoroutine(dlg.Show("データ更新に失敗しました", "一覧に戻る", null, null, delegate (int num)
+            {
+                GameManager.ShowConnecting(false, true);
+            }));
+            yield break;
+        }
+
+        yield return new WaitForSeconds(1.0f);
+        Init(null, null);
+        GameManager.ShowConnecting(false, true);
+    }
+}
