@@ -831,13 +831,6 @@ public partial class ChangeDataBase : OHBehaviour
 			});
 		}
 	}
-	private Sprite[] tabBtnImageOn;
-	private Sprite[] tabBtnImageOff;
-
-	private GameObject[] achievementTabBtns;
-	private Sprite[] achievementStatusImage;
-	private Sprite[] achievementTypeImage;
-
 	void setupAchievementPage()
 	{
 		string[] achievementTabName = { "TabBtn1", "TabBtn2", "TabBtn3" };
