@@ -66,7 +66,7 @@ public class ErrorDialog2 : MonoBehaviour
 		if (noticeWebView != null){
 			UnityEngine.Object.Destroy(noticeWebView);
 		}
-		Component[] buttons = transform.GetComponentsInChildren(typeof(Button), true);
+		Component[] buttons = base.transform.GetComponentsInChildren(typeof(Button), true);
 		foreach(Button button in buttons){
 			button.onClick.AddListener(() => {
 				GameManager.playSe("se00","1");

@@ -17,6 +17,8 @@ public static class Scenes
 	/// <summary>Builds the named scene's objects; false when the table has no such scene.</summary>
 	public static bool Build(string name)
 	{
+		// panels that only some scenes hold and that the code looks for and skips when absent (ErrorDialog2, ChangeDataBase.8)
+		Engine.ProbedOnly.UnionWith(new[] { "MainTxts", "WebViewObject" });
 		if (!table.TryGetValue(name, out Action build)) return false;
 		build();
 		return true;

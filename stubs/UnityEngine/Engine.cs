@@ -19,6 +19,8 @@ namespace UnityEngine
 		static readonly List<MonoBehaviour> toStart = new List<MonoBehaviour>();
 		internal static readonly List<AsyncOperation> pendingLoads = new List<AsyncOperation>();
 		internal static string CurrentScene = "";
+		/// <summary>Names that the code only probes for (Find, then a null check): the scene table lists them, and Find makes none of them.</summary>
+		public static readonly HashSet<string> ProbedOnly = new HashSet<string>();
 		static int quietFrames;
 
 		/// <summary>Forgets every object and coroutine and sets time to zero (a new run).</summary>
@@ -33,7 +35,7 @@ namespace UnityEngine
 
 		internal static void Register(GameObject g) { objects.Add(g); }
 		internal static void Unregister(GameObject g) { objects.Remove(g); }
-		public static IEnumerable<GameObject> SceneObjects() { return objects.Where(g => !g.destroyed && !g.isAsset).ToList(); }
+		public static IEnumerable<GameObject> SceneObjects() { return objects.Where(g => !g.destroyed && !g.transform.root.gameObject.isAsset).ToList(); }
 		public static IEnumerable<GameObject> Roots() { return SceneObjects().Where(g => g.transform.parent == null); }
 
 		internal static bool IsEngineComponent(Type t)
@@ -264,6 +266,7 @@ namespace UnityEngine
 			GameObject active = matches.FirstOrDefault(g => g.activeInHierarchy);
 			if (active != null || matches.Count > 0) return active;
 			// nothing of that name at all: make it under the loaded scene (the parts that exist are kept)
+			if (parts.Any(ProbedOnly.Contains)) return null;
 			GameObject first = scene.FirstOrDefault(g => g.name == parts[0] && g.activeInHierarchy) ?? (scene.Any(g => g.name == parts[0]) ? null : new GameObject(parts[0]));
 			if (first == null) return null;
 			if (parts.Length == 1) return first;
