@@ -916,7 +916,7 @@ public partial class ChangeDataBase : OHBehaviour
 		}
 	}
 
-	UnityEngine.Color setColor(int r, int g, int b, int a)
+	UnityEngine.Color setColor(int r, int g, int b, int a = 255)
 	{
 		UnityEngine.Color color = new UnityEngine.Color (r / 255.0f, g / 255.0f, b / 255.0f, a / 255.0f);
 		return color;

@@ -849,4 +849,48 @@ public partial class ChangeDataBase : OHBehaviour
             });
         });
     }
+
+    /// <summary>
+    /// 図鑑情報をサーバーから受け取り、救世主の一覧を作る
+    /// </summary>
+    IEnumerator GetSaviorDictionary()
+    {
+        GameObject connection = GameManager.ShowConnecting(true, true);
+        yield return StartCoroutine(connection.GetComponent<Connecting>().DlApi("get_savior_dictionary", null));
+        GameManager.ShowConnecting(false, true);
+
+        SaviorList_Panel.GetComponentInChildren<SaviorListDbScrollSelect>().Init(SaviorUnitSetPage);
+    }
+
+    /// <summary>
+    /// 救世主を選んだ: その救世主のユニットの一覧を出す (タップしたユニットを図鑑に表示するユニットにする)
+    /// </summary>
+    public void SaviorUnitSetPage(Hashtable savior)
+    {
+        GameManager.SetBack(SaviorPage);
+        saviorstt = savior;
+        SaviorList_Panel.SetActive(false);
+        SaviorMain_Panel.SetActive(true);
+        UnitList_Panel.SetActive(true);
+        InitUnitList((int)savior["savior_id"]);
+    }
+
+    /// <summary>
+    /// 表示するユニットを設定した後: 設定し直した図鑑情報でユニットの一覧を作り直す
+    /// </summary>
+    public void SaviorUnitSetPage2()
+    {
+        saviorstt = UnitList_Panel.GetComponentInChildren<SaviorListDbScrollUnit>().saviorstt;
+        InitUnitList((int)saviorstt["savior_id"]);
+    }
+
+    private void InitUnitList(int saviorId)
+    {
+        SaviorListDbScrollUnit unitList = UnitList_Panel.GetComponentInChildren<SaviorListDbScrollUnit>();
+        unitList.Init(unit =>
+        {
+            unitstt = unit;
+            StartCoroutine(unitList.ExecSetSaviorDictionary((int)unit["savior_id"], (int)unit["unit_id"]));
+        }, saviorId);
+    }
 }

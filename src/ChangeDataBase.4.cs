@@ -1,12 +1,13 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Live2DUnity.Renvono.photom;
 using UnityEngine;
 using UnityEngine.UI;
 
 public partial class ChangeDataBase : OHBehaviour
 {
+	private static ScreenFadeManager.OnComplete zf;
+
 	public void PossessionPage()
 	{
 		ScreenFadeManager instance = ScreenFadeManager.Instance;
@@ -47,6 +48,40 @@ public partial class ChangeDataBase : OHBehaviour
 			instance.FadeIn(1f, Color.black, delegate
 			{
 			});
+		});
+	}
+
+	public void ItemPage()
+	{
+		GameManager.SetBack(PossessionPage);
+		Possession_Panel.SetActive(value: false);
+		Item_Panel.SetActive(value: true);
+		ItemList_Panel.SetActive(value: true);
+		ItemMain_Panel.SetActive(value: false);
+		Dialog_Panel.SetActive(value: false);
+		GameManager.SelectHelp = 4;
+		InventoryListPage();
+		ItemList_Panel.GetComponentInChildren<ItemListDbScroll>().Init(delegate(Hashtable item)
+		{
+			ItemMain_Panel.SetActive(value: true);
+			GetComponent<ItemMainPanel>().Init(item);
+		});
+	}
+
+	public void EquipmentPage()
+	{
+		GameManager.SetBack(PossessionPage);
+		Possession_Panel.SetActive(value: false);
+		Equipment_Panel.SetActive(value: true);
+		EquipmentList_Panel.SetActive(value: true);
+		EquipmentMain_Panel.SetActive(value: false);
+		Dialog_Panel.SetActive(value: false);
+		GameManager.SelectHelp = 5;
+		InventoryListPage();
+		EquipmentList_Panel.GetComponentInChildren<EquipmentListDbScroll>().Init(delegate(Hashtable equipment)
+		{
+			EquipmentMain_Panel.SetActive(value: true);
+			GetComponent<EquipmentMainPanel>().Init(equipment);
 		});
 	}
 

@@ -250,6 +250,33 @@ public partial class ChangeDataBase : OHBehaviour
 	}
 
 	/// <summary>
+	/// プレゼントボックス受取結果を反映する。受け取った物を取り直し、残りのプレゼントで一覧を作り直す。
+	/// </summary>
+	private void setReceiveDialogPage(Hashtable res)
+	{
+		StartCoroutine(setReceiveDialogPageCoroutine(res));
+	}
+
+	private IEnumerator setReceiveDialogPageCoroutine(Hashtable res)
+	{
+		if (!res.ContainsKey("success") || !(bool)res["success"])
+		{
+			ErrorDialog2 dlg = GameManager.ErrorDialog(transform);
+			yield return StartCoroutine(dlg.Show("通信が失敗しました", "閉じる", null, null, null));
+			yield break;
+		}
+
+		GameManager.ShowConnecting(true, true);
+		yield return StartCoroutine(DlPresent(res));
+
+		GameManager.ShowConnecting(true, true);
+		yield return StartCoroutine(Present_Panel.GetComponent<Connecting>().DlApi("get_presentbox", null));
+		GameManager.ShowConnecting(false, true);
+		presentBox = GameManager.GetSql("get_presentbox", "expire != 0", "order by id desc", 0, 0);
+		ShowPresentPage();
+	}
+
+	/// <summary>
 	/// プレゼントボックスを受け取る。
 	/// </summary>
 	/// <param name="updateData">Update data.</param>

@@ -4,7 +4,6 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using System;
-using MiniJSON;
 
 
 public partial class ChangeQuest : MonoBehaviour

@@ -2,9 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;
-using MiniJSON;
-using Live2DModel;
-using SimpleJSON;
 using System;
 
 public partial class ChangeQuest: MonoBehaviour

@@ -7,7 +7,7 @@ using UnityEngine.UI;
 
 public partial class ChangeQuest : MonoBehaviour
 {
-	IEnumerator InitPager()
+	IEnumerator BattlePartySelectPageCoroutine()
 	{
 		print("savior BattlePartySelectPage:quest_id=" + GameManager.quest_id);
 		if ( resultBackContents == "QuestSelParty" || resultBackContents == "QuestSelectExplanation_Btn" )

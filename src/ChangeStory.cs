@@ -1,5 +1,3 @@
-using BestHTTP;
-using BestHTTP.JSON;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -6,9 +6,6 @@ using System.Text;
 using Battle;
 using UnityEngine;
 using UnityEngine.UI;
-using Candlelight.UI;
-using BestHTTP;
-using BestHTTP.JSON;
 
 public class ChangeTitle : OHBehaviour
 {

@@ -825,7 +825,7 @@ public class Connecting : MonoBehaviour
         }
     }
 
-    public IEnumerator DlApi(string api, Hashtable data, System.Action<bool> callback)
+    public IEnumerator DlApi(string api, Hashtable data, System.Action<bool> callback = null)
     {
         yield return 0;
 

@@ -13,7 +13,6 @@ using System.Linq;
 using System.Collections;
 using UnityEngine;
 using DeepCopyCSharp;
-using Ralrono.Api;
 using UnityEngine.UI;
 
 public class EquipmentSaviorPanel : OHBehaviour {

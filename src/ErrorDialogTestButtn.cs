@@ -20,7 +20,7 @@ public class ErrorDialogTestButtn : MonoBehaviour
     {
         var dialog = GameManager.ErrorDialog(this.transform);
         // Show runs as a coroutine; the final callback ignores its argument.
-        StartCoroutine(dialog.Show("テストエラーダイアログ","確認", null, (num) =>
+        StartCoroutine(dialog.Show("テストエラーダイアログ","確認", null, null, (num) =>
         {
             Debug.Log("エラーログを閉じました");
         }));

@@ -11,7 +11,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine.UI;
-using Ralrono.Api;
 
 public class EventListScrollQuestSelect : SaviorListScroll {
 	private Action onClick;

@@ -43,7 +43,7 @@ public class FriendMainPanel : OHBehaviour
 	{
 	}
 
-	public void Init(System.Collections.Hashtable friendData, int type){
+	public void Init(System.Collections.Hashtable friendData, int type = 0){
 		friendName.gameObject.SetActive (true);
         rank.gameObject.SetActive(true);
 		leaderIcon.gameObject.SetActive (true);

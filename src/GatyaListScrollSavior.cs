@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using Live2DDefines;
 
 // ガチャ infinite scroll view
 public class GatyaListScrollSavior : SaviorListScroll 

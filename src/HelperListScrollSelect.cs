@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine.UI;
-using Live2DDefines;
 
 // ヘルパー用list＆infinitescroll
 public class HelperListScrollSelect : SaviorListScroll 

@@ -1,4 +1,3 @@
-using MelrotixSupport;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -35,7 +34,7 @@ public class ListPanelDbSavior : ListPanelIcon {
 
 			if (info != null) {
 				// 所持しているとき
-				Debug.LogFormat("<color=red>{0}</color>", MiniJSON.Json.Encode(info));
+				Debug.LogFormat("<color=red>{0}</color>", Json.Encode(info));
 				info["have"] = 0;
 
 				var units = info["unit_data"] as List<object>;

@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
-using MoonSharp.Interpreter;
-using SQLite4Unity3d;
 /// <summary>
 /// 解雇処理用ListPanelDbSaviorSelect
 /// </summary>

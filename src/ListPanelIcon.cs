@@ -4,9 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 
-using Live2D.Cubism.Framework.Json;             //Json
 
-using LithFramework.Management;
 
 
 using Define = OHDefines;
@@ -262,7 +260,7 @@ public class ListPanelIcon : OHBehaviour
         btn.name = "SaviorListBtn" + (i + 1);
     }
 
-    protected virtual void SetButton(string where, string order)
+    protected virtual void SetButton(string where = null, string order = null)
     {
         DeleteButton();
 

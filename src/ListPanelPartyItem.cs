@@ -4,7 +4,6 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
-using Live2D.Cubism.Framework.Json;             //Json
 
 public class ListPanelPartyItem : ListPanelIcon
 {

@@ -3,9 +3,7 @@ using UnityEngine.UI;
 using System.Collections;
 using System.Collections.Generic;
 
-using Live2D.Cubism.Framework.Json;             //Json
 
-using LithFramework.Management;
 
 
 using Define = OHDefines;
@@ -27,7 +25,7 @@ public class ListPanelTrainingItem : ListPanelIcon
     {
         return list;
     }
-    public override void Init(GameObject header, System.Action onret, System.Action<Hashtable> onclick = null, int mode = MODE_NULL, MakeList onlist = null)
+    public override void Init(GameObject header = null, System.Action onret = null, System.Action<Hashtable> onclick = null, int mode = MODE_NULL, MakeList onlist = null)
     {
         this.header = header;
         this.onret = onret;

@@ -1,6 +1,5 @@
 using System;
 using System.Security.Cryptography;				//ハッシュキー作成に必要
-using Defines;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement; 	// シーン遷移処理で使用

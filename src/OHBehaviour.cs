@@ -44,7 +44,7 @@ public class OHBehaviour : MonoBehaviour
 #endregion
 
 #region Public
-    public void ShowDialog(string message, string okButton, string cancelButton, string otherButton, OHBehaviour.ClickedButtonAtIndex callback) {
+    public void ShowDialog(string message, string okButton, string cancelButton = "", string otherButton = "", OHBehaviour.ClickedButtonAtIndex callback = null) {
         Debug.Log("ShowDialog->" + message);
 
         buttonIndex = (int)ButtonNum.NotPressed;

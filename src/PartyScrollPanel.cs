@@ -5,8 +5,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using InfiniteScroll.UI.Extensions;
-using Live2D;
 
 [RequireComponent(typeof(InfiniteScrollParty))]
 public class PartyScrollPanel : UIBehaviour, IInfiniteScrollSetup

@@ -82,7 +82,7 @@ public class SaviorDetailPanel : OHBehaviour
 	/// </summary>
 	/// <param name="svr">所持サヴィアーデータ</param>
 	public void Init(Hashtable svr,
-					 Action<Hashtable> close,
+					 Action<Hashtable> close = null,
 					 bool mayLock = true,
 					 bool next = false)
     {

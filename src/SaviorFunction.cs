@@ -311,7 +311,7 @@ public class SaviorFunction : OHBehaviour {
 		return newSaviorData;
 	}
 
-	public static IEnumerator ExecCheckPrisoner(MonoBehaviour mono, Hashtable saviorData, bool allCheckFlg, bool isSort = false) {
+	public static IEnumerator ExecCheckPrisoner(MonoBehaviour mono, Hashtable saviorData, bool allCheckFlg = true, bool isSort = false) {
 		var connection = GameManager.ShowConnecting(true, true);
 		Hashtable req = new Hashtable();
 		Hashtable res = new Hashtable();

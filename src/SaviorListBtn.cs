@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Live2D;
 
 public class SaviorListBtn : MonoBehaviour
 {

@@ -4,7 +4,6 @@ using System.Linq;
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using Live2D;
 
 
 public class SaviorListDbScrollSelect : SaviorListScroll {

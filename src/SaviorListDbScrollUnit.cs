@@ -5,7 +5,6 @@ using System;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using Live2D;
 
 public class SaviorListDbScrollUnit : SaviorListScroll {
     private Material gray;

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
-using Live2D;
 
 public class SaviorListPanel : ListPanelIcon {
     public override void Init(GameObject header, System.Action onret, System.Action<Hashtable> onclick = null, int mode = 0, MakeList onlist = null)

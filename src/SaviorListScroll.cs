@@ -222,6 +222,10 @@ public class SaviorListScroll : UnityEngine.EventSystems.UIBehaviour, IInfiniteS
 	
 	public virtual void OnBtnRelease (int id) {}
 
+	protected static Sprite GetSprite(string name) {
+		return OHBehaviour.GetSprite(name);
+	}
+
 	public void setSortList(List<KeyItem> sort_list)
 	{
 		this.list = new List<KeyItem>(sort_list);

@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
+using UnityEngine.EventSystems;
 using System;
 using System.Linq;//.Whereを使うのに必要
 
@@ -31,7 +32,7 @@ public class SaviorPartyScrollPanel : UIBehaviour, IInfiniteScrollSetup
 
 	/// 表示処理
 	///
-	public virtual void Init(Action<Hashtable> onclick)
+	public virtual void Init(Action<Hashtable> onclick = null)
 	{
 		this.onclick = onclick;
 		isSetuped = false;

@@ -3,7 +3,6 @@ using System.Security.Cryptography;				//ハッシュキー作成に必要
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement; 	// シーン遷移処理で使用
-using Defines;
 
 public class Tutorial : MonoBehaviour
 {

@@ -9,12 +9,15 @@ using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
+using ServerStandIn;
 
 public static class Program
 {
 	public static int Main(string[] args)
 	{
 		Console.OutputEncoding = new UTF8Encoding(false);
+		// the game's server stand-in on this machine, unless GAME_SERVER_URL names one
+		if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("GAME_SERVER_URL"))) StartServer();
 		Boot(args.Length > 0 ? args[0] : Scenes.First);
 		string line;
 		while ((line = Console.ReadLine()) != null)
@@ -27,6 +30,15 @@ public static class Program
 			catch (Exception ex) { Console.WriteLine("Exception: " + ex); }
 		}
 		return 0;
+	}
+
+	/// <summary>Starts the server stand-in with the client's own key tables and points GAME_SERVER_URL at it.</summary>
+	public static GameServer StartServer()
+	{
+		GameServer server = new GameServer(GameManager.phpkey, GameManager.mstkey);
+		server.Start();
+		Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.BaseUrl);
+		return server;
 	}
 
 	/// <summary>Hands the engine the scene table and loads the first scene.</summary>

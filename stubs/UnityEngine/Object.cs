@@ -212,9 +212,9 @@ namespace UnityEngine
 			if (destroyed) return;
 			foreach (Transform child in transform.children.ToArray()) child.gameObject.DestroyNow();
 			if (activeInHierarchy) Engine.Deactivated(this);
-			foreach (Component c in components.ToArray()) c.DestroyNow();
+			foreach (Component c in components.ToArray()) if (!(c is Transform)) c.DestroyNow();
 			transform.parent?.children.Remove(transform);
-			destroyed = true;
+			destroyed = transform.destroyed = true;
 			Engine.Unregister(this);
 		}
 	}

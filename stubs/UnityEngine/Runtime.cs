@@ -231,6 +231,7 @@ namespace UnityEngine
 				{
 					if (string.Equals(h.Key, "Content-Type", StringComparison.OrdinalIgnoreCase)) req.ContentType = h.Value;
 					else if (string.Equals(h.Key, "User-Agent", StringComparison.OrdinalIgnoreCase)) req.UserAgent = h.Value;
+					else if (string.Equals(h.Key, "Host", StringComparison.OrdinalIgnoreCase)) continue; // the host comes from the (redirected) URL
 					else req.Headers[h.Key] = h.Value;
 				}
 			if (postData != null)

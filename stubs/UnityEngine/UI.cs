@@ -136,7 +136,7 @@ namespace UnityEngine.UI
 	{
 		public class ButtonClickedEvent : UnityEvent { }
 		public ButtonClickedEvent onClick = new ButtonClickedEvent();
-		public void OnPointerClick(PointerEventData eventData) { if (interactable && isActiveAndEnabled) onClick.Invoke(); }
+		public virtual void OnPointerClick(PointerEventData eventData) { if (interactable && isActiveAndEnabled) onClick.Invoke(); }
 	}
 	public class Toggle : Selectable, IPointerClickHandler
 	{
@@ -194,7 +194,22 @@ namespace UnityEngine.UI
 		public ScrollRectEvent onValueChanged = new ScrollRectEvent();
 		public Vector2 velocity;
 		public float verticalNormalizedPosition, horizontalNormalizedPosition;
+		public float decelerationRate = 0.135f;
 		public void StopMovement() { velocity = Vector2.zero; }
+		// after a flick: the content moves by velocity, slowing by decelerationRate per second (no drag, no bounds)
+		protected virtual void LateUpdate()
+		{
+			if (content == null || velocity == Vector2.zero) return;
+			float dt = Time.unscaledDeltaTime;
+			if (!horizontal) velocity.x = 0;
+			if (!vertical) velocity.y = 0;
+			if (!inertia) { velocity = Vector2.zero; return; }
+			velocity *= Mathf.Pow(decelerationRate, dt);
+			if (Mathf.Abs(velocity.x) < 1) velocity.x = 0;
+			if (Mathf.Abs(velocity.y) < 1) velocity.y = 0;
+			content.anchoredPosition += velocity * dt;
+			onValueChanged.Invoke(content.anchoredPosition);
+		}
 	}
 	public class Mask : UIBehaviour { public bool showMaskGraphic = true; }
 	public class Outline : UIBehaviour { public Color effectColor = Color.black; public Vector2 effectDistance = Vector2.one; }

@@ -1,0 +1,6 @@
+// チュートリアルで選ぶリーダー（"LeaderPanel 1" ～ "LeaderPanel 3"）
+public enum LeaderUnitId
+{
+	Star = 1,
+	Mslg = 3,
+}
