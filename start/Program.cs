@@ -45,7 +45,7 @@ public static class Program
 	public static void Boot(string firstScene)
 	{
 		Engine.Reset();
-		SceneManager.sceneBuilder = Scenes.Build;
+		Scenes.Install();
 		SceneManager.LoadScene(firstScene);
 		Engine.Frame();
 	}

@@ -1,29 +1,40 @@
 // The scene table: what the engine would load from each scene file, which is not in the repository.
-// Each entry makes the scene's objects and components and sets the inspector links that the code reads and never sets.
+// Each scene is a method of this class named as the scene ("/" written "_"); it makes the scene's objects and
+// components and sets the inspector links that the code reads and never sets. Prefabs whose components and links
+// the code needs are methods named "Prefab_" and the Resources path in the same way.
 using System;
-using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
 
-public static class Scenes
+public static partial class Scenes
 {
 	/// <summary>The scene a build starts with.</summary>
 	public const string First = "CheckOBB";
 
-	static readonly Dictionary<string, Action> table = new Dictionary<string, Action>
+	/// <summary>Hands the engine the scene and prefab tables.</summary>
+	public static void Install()
 	{
-		{ "GameScene", GameScene },
-	};
+		UnityEngine.SceneManagement.SceneManager.sceneBuilder = Build;
+		Resources.prefabBuilder = (path, template) => Find("Prefab_" + path)?.Invoke(null, new object[] { template });
+		// panels that only some scenes hold and that the code looks for and skips when absent (ErrorDialog2, ChangeDataBase.8)
+		Engine.ProbedOnly.UnionWith(new[] { "MainTxts", "WebViewObject" });
+	}
+
+	static MethodInfo Find(string name)
+	{
+		return typeof(Scenes).GetMethod(name.Replace("/", "_").Replace(" ", "_"), BindingFlags.NonPublic | BindingFlags.Static);
+	}
 
 	/// <summary>Builds the named scene's objects; false when the table has no such scene.</summary>
 	public static bool Build(string name)
 	{
-		// panels that only some scenes hold and that the code looks for and skips when absent (ErrorDialog2, ChangeDataBase.8)
-		Engine.ProbedOnly.UnionWith(new[] { "MainTxts", "WebViewObject" });
-		if (!table.TryGetValue(name, out Action build)) return false;
-		build();
+		MethodInfo build = Find(name);
+		if (build == null) return false;
+		build.Invoke(null, null);
 		return true;
 	}
 
+	/// <summary>A new object in the scene being loaded, under parent when one is given.</summary>
 	static GameObject Add(string name, Transform parent = null)
 	{
 		GameObject go = new GameObject(name);
