@@ -157,6 +157,33 @@ public class Battle : OHBehaviour
 		StepUpMin = -2,
 		SetpUpIni = 0,
 		StepUpMax = 2,
+		StepDownMax = -2,
+		StepNeutral = 0,
+		Normal = 0,
+		Nothing = 0,
+		Down2 = -2,
+		Up2 = 2,
+		// ステータスアイコン（段階 -2, -1, +1, +2）
+		BuffAtk2down30 = -2, BuffAtk1down30 = -1, BuffAtk1up30 = 1, BuffAtk2up30 = 2,
+		BuffDef2down30 = -2, BuffDef1down30 = -1, BuffDef1up30 = 1, BuffDef2up30 = 2,
+		BuffSpd2down30 = -2, BuffSpd1down30 = -1, BuffSpd1up30 = 1, BuffSpd2up30 = 2,
+	}
+
+	// buff[] の添字（BuffType と同じ並び）
+	public const int BUFF_TYPE_ATTACK = 0;
+	public const int BUFF_TYPE_DEFENSE = 1;
+	public const int BUFF_TYPE_AGILITY = 2;
+
+	/// <summary>
+	/// proc_type values of the passive skills run when a unit acts (work_terms 9).
+	/// </summary>
+	public enum EffectIndex
+	{
+		NormalStatus = 125,
+		Heal = 201,
+		SpHeal = 202,
+		FinisherGauge = 203,
+		RecoveryEffectEnhancement = 224,
 	}
 	
 	public enum Voice
@@ -211,6 +238,7 @@ public class Battle : OHBehaviour
 		StatusDown = 5,
 		FinisherGaugeFull = 6,
 		BossAppear = 23,
+		None = 0,
 	}
 	
 	public string selectedCommand;
@@ -3930,7 +3958,7 @@ public class Battle : OHBehaviour
 	/// Adds percent to a 0 to 1 gauge and clamps it: 0.8 plus 30 gives 1.0 and plays the full-gauge
 	/// sound once. A full gauge is left alone, so the sound does not repeat.
 	/// </summary>
-	public void RaiseFinisherGauge(UnitPlayer player, int percent)
+	public void RaiseFinisherGauge(UnitPlayer player, int percent = 10)
 	{
 		if (player.finisherGauge >= 1f)
 		{

@@ -40,8 +40,8 @@ namespace Battle
             public Rect area;
             public string itemNum;
 
-            public PanelData(string tIdentity, bool tDisable, string tCommandName_J, string tCommandName_E, string tSkillName, int tSkillCost, 
-                             Sprite tIcon, Rect tArea, string tItemNum = null)
+            public PanelData(string tIdentity, bool tDisable, string tCommandName_J, string tCommandName_E, string tSkillName = null, int tSkillCost = 0, 
+                             Sprite tIcon = null, Rect tArea = default(Rect), string tItemNum = null)
             {
                 identity        = tIdentity;
                 disable         = tDisable;

@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine.UI;
+using ProcType = Battle.Battle.ProcType;
 
 namespace Battle
 {

@@ -362,7 +362,12 @@ namespace UnityEngine
 				if (f.IsInitOnly && !typeof(Object).IsAssignableFrom(f.FieldType)) continue;
 				object v = f.GetValue(c);
 				if (v == null) continue;
+				Func<object, object> remap = o => o != null && map.TryGetValue(o, out object r) ? r : o;
 				if (v is Object && map.TryGetValue(v, out object m)) f.SetValue(c, m);
+				// events and trigger lists are the copy's own; runtime listeners are not copied, as in the engine
+				else if (v is Events.UnityEventBase ev) f.SetValue(c, ev.CloneFor(remap));
+				else if (v is List<EventSystems.EventTrigger.Entry> entries)
+					f.SetValue(c, entries.Select(e => new EventSystems.EventTrigger.Entry { eventID = e.eventID, callback = (EventSystems.EventTrigger.TriggerEvent)e.callback.CloneFor(remap) }).ToList());
 				else if (v is Array arr && typeof(Object).IsAssignableFrom(arr.GetType().GetElementType()))
 				{
 					Array copy = (Array)arr.Clone();

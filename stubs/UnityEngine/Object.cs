@@ -81,6 +81,9 @@ namespace UnityEngine
 		}
 	}
 
+	// an asset made of the project's own data (no engine data here)
+	public class ScriptableObject : Object { }
+
 	public sealed class GameObject : Object
 	{
 		internal readonly List<Component> components = new List<Component>();

@@ -2,6 +2,7 @@
 // Controls hold their values and fire their events when the start program's typed taps reach them; nothing is drawn.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine.Events
 {
@@ -11,7 +12,16 @@ namespace UnityEngine.Events
 
 	public abstract class UnityEventBase
 	{
-		public int GetPersistentEventCount() { return 0; }
+		// listeners set in a scene or prefab (the inspector's): a copy of the object keeps them, pointed at the copy's own objects
+		internal readonly List<Delegate> persistent = new List<Delegate>();
+		public int GetPersistentEventCount() { return persistent.Count; }
+		internal UnityEventBase CloneFor(Func<object, object> remap)
+		{
+			UnityEventBase copy = (UnityEventBase)Activator.CreateInstance(GetType());
+			foreach (Delegate d in persistent)
+				copy.persistent.Add(d.Target is Object ? Delegate.CreateDelegate(d.GetType(), remap(d.Target), d.Method) : d);
+			return copy;
+		}
 	}
 	public class UnityEvent : UnityEventBase
 	{
@@ -19,8 +29,7 @@ namespace UnityEngine.Events
 		public void AddListener(UnityAction call) { calls.Add(call); }
 		public void RemoveListener(UnityAction call) { calls.Remove(call); }
 		public void RemoveAllListeners() { calls.Clear(); }
-		public int ListenerCount { get { return calls.Count; } }
-		public void Invoke() { foreach (UnityAction c in calls.ToArray()) c(); }
+		public void Invoke() { foreach (UnityAction c in persistent.Cast<UnityAction>().Concat(calls).ToArray()) c(); }
 	}
 	public class UnityEvent<T0> : UnityEventBase
 	{
@@ -28,7 +37,7 @@ namespace UnityEngine.Events
 		public void AddListener(UnityAction<T0> call) { calls.Add(call); }
 		public void RemoveListener(UnityAction<T0> call) { calls.Remove(call); }
 		public void RemoveAllListeners() { calls.Clear(); }
-		public void Invoke(T0 arg0) { foreach (UnityAction<T0> c in calls.ToArray()) c(arg0); }
+		public void Invoke(T0 arg0) { foreach (UnityAction<T0> c in persistent.Cast<UnityAction<T0>>().Concat(calls).ToArray()) c(arg0); }
 	}
 	public class UnityEvent<T0, T1> : UnityEventBase
 	{
@@ -36,7 +45,19 @@ namespace UnityEngine.Events
 		public void AddListener(UnityAction<T0, T1> call) { calls.Add(call); }
 		public void RemoveListener(UnityAction<T0, T1> call) { calls.Remove(call); }
 		public void RemoveAllListeners() { calls.Clear(); }
-		public void Invoke(T0 arg0, T1 arg1) { foreach (UnityAction<T0, T1> c in calls.ToArray()) c(arg0, arg1); }
+		public void Invoke(T0 arg0, T1 arg1) { foreach (UnityAction<T0, T1> c in persistent.Cast<UnityAction<T0, T1>>().Concat(calls).ToArray()) c(arg0, arg1); }
+	}
+}
+
+namespace UnityEditor.Events
+{
+	using UnityEngine.Events;
+
+	/// <summary>Wires an event as the inspector does (the scene and prefab tables use it): such a listener stays on copies.</summary>
+	public static class UnityEventTools
+	{
+		public static void AddPersistentListener(UnityEvent unityEvent, UnityAction call) { unityEvent.persistent.Add(call); }
+		public static void AddPersistentListener<T0>(UnityEvent<T0> unityEvent, UnityAction<T0> call) { unityEvent.persistent.Add(call); }
 	}
 }
 
@@ -67,6 +88,7 @@ namespace UnityEngine.EventSystems
 		public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
 		public GameObject pointerDrag, pointerPress, pointerEnter;
 		public Vector2 position, delta, pressPosition;
+		public int pointerId;
 		public int clickCount = 1;
 		public enum InputButton { Left, Right, Middle }
 		public InputButton button;
@@ -161,6 +183,7 @@ namespace UnityEngine.UI
 			set { _text = value ?? ""; if (textComponent != null) textComponent.text = _text; onValueChanged.Invoke(_text); }
 		}
 	}
+	public class Dropdown : Selectable { public Text itemText; }
 	public class Slider : Selectable
 	{
 		public class SliderEvent : UnityEvent<float> { }
@@ -194,6 +217,7 @@ namespace UnityEngine.UI
 		public ScrollRectEvent onValueChanged = new ScrollRectEvent();
 		public Vector2 velocity;
 		public float verticalNormalizedPosition, horizontalNormalizedPosition;
+		public float horizontalScrollbarSpacing, verticalScrollbarSpacing;
 		public float decelerationRate = 0.135f;
 		public void StopMovement() { velocity = Vector2.zero; }
 		// after a flick: the content moves by velocity, slowing by decelerationRate per second (no drag, no bounds)
