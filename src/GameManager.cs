@@ -231,7 +231,17 @@ public static class GameManager
 	// マスターの中で子の行に分ける項目（入れ子の順）。JSON では {"1":{...},"2":{...}} の形で届く
 	public static Dictionary<string, string[]> listkey = new Dictionary<string, string[]>
 	{
+		{ "accessory_mst", new[] { "proc_data" } },
 		{ "achievement_mst", new[] { "achievement_mst" } },
+		{ "active_skill_mst", new[] { "proc_data" } },
+		{ "ai_mst", new[] { "ai_data" } },
+		{ "finisher_mst", new[] { "proc_data" } },
+		{ "item_mst", new[] { "proc_data" } },
+		{ "monster_mst", new[] { "monster_skill_data", "monster_passive_skill_data" } },
+		{ "monster_finisher_mst", new[] { "proc_data" } },
+		{ "monster_passive_skill_mst", new[] { "proc_data" } },
+		{ "monster_skill_mst", new[] { "proc_data" } },
+		{ "passive_skill_mst", new[] { "proc_data" } },
 		{ "savior_grow_mst", new[] { "level_data" } },
 	};
 
@@ -536,6 +546,11 @@ public static class GameManager
 				data.Remove("checkkey");
 			}
 			data["_id"] = row["_id"];
+			// パーティの行は、その枠の救世主（get_savior の行）を "get_savior" に持つ（PartyScrollPanel, SaviorPartyScrollPanel）
+			if (table == "get_deck")
+			{
+				data["get_savior"] = Read("get_savior", "ref = 0 and user_savior_id = ?", null, 0, 1, data["user_savior_id"]);
+			}
 			list.Add(data);
 		}
 		return list;
@@ -712,16 +727,7 @@ public static class GameManager
 	{
 		GameObject obj = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Prefabs/ErorrDialogPanel"), parent);
 		obj.SetActive(true);
-		ErrorDialog2 dialog = obj.GetComponent<ErrorDialog2>();
-		if (dialog == null)
-		{
-			// 置き換えの空のプレハブにはダイアログが無いので、付けてボタンをつなぐ
-			dialog = obj.AddComponent<ErrorDialog2>();
-			obj.transform.Find("DialogPanel/LeftBtn").GetComponent<Button>().onClick.AddListener(dialog.ClickLeftButton);
-			obj.transform.Find("DialogPanel/CenterBtn").GetComponent<Button>().onClick.AddListener(dialog.ClickCenterButton);
-			obj.transform.Find("DialogPanel/RightBtn").GetComponent<Button>().onClick.AddListener(dialog.ClickRightButton);
-		}
-		return dialog;
+		return obj.GetComponent<ErrorDialog2>();
 	}
 
 	// 待たずに出す。callback には 0:OK 1:キャンセル 2:その他
@@ -1161,7 +1167,8 @@ public static class GameManager
 	public static int stage_num;
 	public static int area_id;
 	public static int area_num;
-	public static int wave_num;
+	// バトルの開始ウェーブ（1から。チュートリアルとデバッグのバトルはこのまま始まる）
+	public static int wave_num = 1;
 	public static Hashtable quest_data;
 	public static string quest_type_api;
 	public static bool isTowerQuest;

@@ -163,7 +163,8 @@ public class SqliteDatabase
 		{
 			return reader.GetString(i);
 		}
-		object value = reader.GetValue(i);
+		// a value past Int32 in an "int" column (an expiry date) is read whole, then cut to int below
+		object value = type == typeof(int) || type == typeof(long) ? reader.GetInt64(i) : reader.GetValue(i);
 		if (value is long || value is int || value is short || value is byte || value is bool)
 		{
 			return unchecked((int)Convert.ToInt64(value));

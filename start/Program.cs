@@ -107,10 +107,15 @@ public static class Program
 	/// <summary>A tap: the Button's onClick, else the pointer handlers, EventTriggers and onClick events on the object.</summary>
 	public static string Click(GameObject go)
 	{
+		// as the engine's raycaster: a graphic that is no raycast target, or one under a CanvasGroup that blocks no raycasts, takes no tap
+		for (Transform t = go.transform; t != null; t = t.parent)
+			if (t.gameObject.GetComponents<CanvasGroup>().Any(g => !g.blocksRaycasts)) return "no tap reaches " + go.name + " now\n";
+		if (go.GetComponents<Graphic>().Any(g => !g.raycastTarget)) return "no tap reaches " + go.name + " now\n";
 		PointerEventData data = new PointerEventData(EventSystem.current) { pointerPress = go };
 		bool any = false;
 		foreach (Component c in go.GetComponents<Component>())
 		{
+			if (c is Behaviour b && !b.enabled) continue;
 			if (c is IPointerDownHandler down) { down.OnPointerDown(data); any = true; }
 			if (c is IPointerUpHandler up) { up.OnPointerUp(data); any = true; }
 			if (c is IPointerClickHandler click) { click.OnPointerClick(data); any = true; continue; }

@@ -16,8 +16,9 @@ public static partial class Scenes
 	{
 		UnityEngine.SceneManagement.SceneManager.sceneBuilder = Build;
 		Resources.prefabBuilder = (path, template) => Find("Prefab_" + path)?.Invoke(null, new object[] { template });
-		// panels that only some scenes hold and that the code looks for and skips when absent (ErrorDialog2, ChangeDataBase.8)
-		Engine.ProbedOnly.UnionWith(new[] { "MainTxts", "WebViewObject" });
+		// panels that only some scenes hold and that the code looks for and skips when absent (ErrorDialog2, ChangeDataBase.8,
+		// the connecting icon of Connecting and GameManager.ShowConnecting)
+		Engine.ProbedOnly.UnionWith(new[] { "MainTxts", "WebViewObject", "ConnectingPanel" });
 	}
 
 	static MethodInfo Find(string name)

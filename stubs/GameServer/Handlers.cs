@@ -71,6 +71,7 @@ namespace ServerStandIn
 				else if (req.ContainsKey("connect_key") && !Equals(req["connect_key"], user["connect_key"]))
 					return Error("reboot", 1003, "接続が切れました。");
 			}
+			if (battleApis.Contains(api)) return BattleApi(api, req, user);
 			Dictionary<string, object> res = new Dictionary<string, object>();
 			switch (api)
 			{
@@ -79,7 +80,8 @@ namespace ServerStandIn
 					int id = users.Keys.Max() + 1;
 					user["user_id"] = id;
 					user["user_token"] = NewToken(32);
-					user["connect_key"] = NewToken(32);
+					// the connect key comes from initialize, which the client calls when it has none
+					user["connect_key"] = "";
 					user["friend_id"] = id.ToString();
 					user["contact_id"] = NewToken(8);
 					users[id] = user;
@@ -132,7 +134,7 @@ namespace ServerStandIn
 					res["savior_data"] = Keyed(SaviorDictionary(user));
 					break;
 				case "get_scenario":
-					res["scenario_data"] = Keyed(((object[])user["scenario"]).Select(s => (object)new Dictionary<string, object> { { "scenario_id", s } }));
+					res["scenario_data"] = Keyed(((object[])user["scenario"]).Select(s => (object)new Dictionary<string, object> { { "scenario_id", s }, { "status", 1 } }));
 					break;
 				case "get_area":
 				case "get_stage":
@@ -160,7 +162,7 @@ namespace ServerStandIn
 					return Error("error", 404, api + " はこのサーバーにありません。");
 			}
 			res["success"] = true;
-			res["connect_key"] = user["connect_key"];
+			if (api != "create_id") res["connect_key"] = user["connect_key"];
 			res["mstlist_version"] = MstlistVersion;
 			return res;
 		}

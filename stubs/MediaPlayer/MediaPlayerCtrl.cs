@@ -2,6 +2,7 @@
 // or drawn: a movie plays for playTime seconds of game time from Play() (or from Start when autoPlay is on, as the
 // movie prefabs play on their own), then OnEnd is called.
 using System;
+using System.Collections;
 using UnityEngine;
 
 public class MediaPlayerCtrl : MonoBehaviour
@@ -11,24 +12,22 @@ public class MediaPlayerCtrl : MonoBehaviour
 
 	public bool autoPlay = true;
 	public float playTime = 3f;	// 動画を読まないので、一本の長さはこの秒数
-	bool playing;
-	float endTime;
 
 	void Start()
 	{
 		if (autoPlay) Play();
 	}
 
+	// a coroutine, so that the start's `run` waits for the movie as for any other wait
 	public void Play()
 	{
-		playing = true;
-		endTime = Time.time + playTime;
+		StopAllCoroutines();
+		StartCoroutine(Playing());
 	}
 
-	void Update()
+	IEnumerator Playing()
 	{
-		if (!playing || Time.time < endTime) return;
-		playing = false;
+		yield return new WaitForSeconds(playTime);
 		if (OnEnd != null) OnEnd();
 	}
 }

@@ -19,8 +19,14 @@ namespace UnityEngine
 		static readonly List<MonoBehaviour> toStart = new List<MonoBehaviour>();
 		internal static readonly List<AsyncOperation> pendingLoads = new List<AsyncOperation>();
 		internal static string CurrentScene = "";
-		/// <summary>Names that the code only probes for (Find, then a null check): the scene table lists them, and Find makes none of them.</summary>
+		/// <summary>Names that the code only probes for (Find, then a null check): the scene table lists them, and Find makes none of them.
+		/// An entry ending in "#" stands for that name followed by a number ("SaviorListBtn#": SaviorListBtn1, SaviorListBtn2 ...).</summary>
 		public static readonly HashSet<string> ProbedOnly = new HashSet<string>();
+		static bool Probed(string name)
+		{
+			string stem = name.TrimEnd("0123456789".ToCharArray());
+			return ProbedOnly.Contains(name) || stem != name && ProbedOnly.Contains(stem + "#");
+		}
 		static int quietFrames;
 
 		/// <summary>Forgets every object and coroutine and sets time to zero (a new run).</summary>
@@ -266,7 +272,7 @@ namespace UnityEngine
 			GameObject active = matches.FirstOrDefault(g => g.activeInHierarchy);
 			if (active != null || matches.Count > 0) return active;
 			// nothing of that name at all: make it under the loaded scene (the parts that exist are kept)
-			if (parts.Any(ProbedOnly.Contains)) return null;
+			if (parts.Any(Probed)) return null;
 			GameObject first = scene.FirstOrDefault(g => g.name == parts[0] && g.activeInHierarchy) ?? (scene.Any(g => g.name == parts[0]) ? null : new GameObject(parts[0]));
 			if (first == null) return null;
 			if (parts.Length == 1) return first;
@@ -283,7 +289,8 @@ namespace UnityEngine
 				Transform next = t.children.FirstOrDefault(x => !x.destroyed && x.name == part);
 				if (next == null)
 				{
-					if (!make) return null;
+					// as GameObject.Find: a name that the code only probes for is not made
+					if (!make || path.Split('/').Any(Probed)) return null;
 					GameObject g = new GameObject(part);
 					g.transform.SetParent(t, false);
 					next = g.transform;
@@ -291,6 +298,19 @@ namespace UnityEngine
 				t = next;
 			}
 			return t;
+		}
+
+		// a script's serialized lists and arrays are never null, as the engine's serializer leaves them
+		internal static void InitSerialized(Component c)
+		{
+			if (!(c is MonoBehaviour)) return;
+			foreach (FieldInfo f in Fields(c.GetType()))
+			{
+				Type t = f.FieldType;
+				if (f.IsInitOnly || f.IsNotSerialized || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false)) || f.GetValue(c) != null) continue;
+				if (t.IsArray) f.SetValue(c, Array.CreateInstance(t.GetElementType(), 0));
+				else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(c, Activator.CreateInstance(t));
+			}
 		}
 
 		// ---------- clones ----------
@@ -380,7 +400,27 @@ namespace UnityEngine
 					foreach (object e in list) copy.Add(e != null && map.TryGetValue(e, out object me) ? me : e);
 					f.SetValue(c, copy);
 				}
+				// a script's own serializable classes (and arrays of them) are values: the copy has its own, linked into the copy
+				else if (Serialized(v is Array a ? a.GetType().GetElementType() : v.GetType())) f.SetValue(c, CopyValue(v, remap, 7));
 			}
+		}
+		static bool Serialized(Type t)
+		{
+			return t.IsClass && t.IsSerializable && !typeof(Object).IsAssignableFrom(t) && !typeof(Delegate).IsAssignableFrom(t) && t.Namespace?.StartsWith("System") != true;
+		}
+		static object CopyValue(object v, Func<object, object> remap, int depth)
+		{
+			if (v is Array arr)
+			{
+				Array copy = (Array)arr.Clone();
+				for (int i = 0; i < copy.Length; i++) copy.SetValue(CopyValue(copy.GetValue(i), remap, depth), i);
+				return copy;
+			}
+			if (v == null || depth == 0 || !Serialized(v.GetType())) return remap(v);
+			object value = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(v, null);
+			foreach (FieldInfo f in v.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+				if (!f.IsInitOnly) f.SetValue(value, CopyValue(f.GetValue(value), remap, depth - 1));
+			return value;
 		}
 
 		// ---------- scenes ----------

@@ -135,6 +135,7 @@ namespace UnityEngine
 			Component c = (Component)Activator.CreateInstance(type, true);
 			c.gameObject = this;
 			if (c is Transform) return transform;
+			Engine.InitSerialized(c);
 			foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
 				foreach (Type req in new[] { rc.m_Type0, rc.m_Type1 })
 					if (req != null && GetComponent(req) == null) AddComponent(req);
@@ -169,15 +170,20 @@ namespace UnityEngine
 		public Component GetComponentInChildren(Type type) { return GetComponentInChildren(type, false); }
 		public Component GetComponentInChildren(Type type, bool includeInactive)
 		{
-			foreach (GameObject g in SelfAndDescendants(includeInactive))
+			foreach (GameObject g in Searched(includeInactive))
 				foreach (Component c in g.components) if (!c.destroyed && type.IsInstanceOfType(c)) return c;
 			return null;
+		}
+		// the object itself is always searched, its children when active or includeInactive, as in the engine
+		IEnumerable<GameObject> Searched(bool includeInactive)
+		{
+			return new[] { this }.Concat(transform.children.ToArray().SelectMany(c => c.gameObject.SelfAndDescendants(includeInactive)));
 		}
 		public T GetComponentInChildren<T>() { return (T)(object)GetComponentInChildren(typeof(T), false); }
 		public T GetComponentInChildren<T>(bool includeInactive) { return (T)(object)GetComponentInChildren(typeof(T), includeInactive); }
 		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
 		{
-			return SelfAndDescendants(includeInactive).SelectMany(g => g.components).Where(c => !c.destroyed && type.IsInstanceOfType(c)).ToArray();
+			return Searched(includeInactive).SelectMany(g => g.components).Where(c => !c.destroyed && type.IsInstanceOfType(c)).ToArray();
 		}
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return GetComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray(); }
 		public Component GetComponentInParent(Type type)
