@@ -13,6 +13,9 @@ using ServerStandIn;
 
 public static class Program
 {
+	/// <summary>The server stand-in that StartServer started, if any (the "server" command's hooks).</summary>
+	static GameServer server;
+
 	public static int Main(string[] args)
 	{
 		Console.OutputEncoding = new UTF8Encoding(false);
@@ -32,10 +35,13 @@ public static class Program
 		return 0;
 	}
 
-	/// <summary>Starts the server stand-in with the client's own key tables and points GAME_SERVER_URL at it.</summary>
+	/// <summary>
+	/// Starts the server stand-in with the client's own key tables and points GAME_SERVER_URL at it; the server keeps
+	/// its users in the data folder, so a second start finds the user that the first one made.
+	/// </summary>
 	public static GameServer StartServer()
 	{
-		GameServer server = new GameServer(GameManager.phpkey, GameManager.mstkey);
+		server = new GameServer(GameManager.phpkey, GameManager.mstkey, System.IO.Path.Combine(Application.persistentDataPath, "server-state.json"));
 		server.Start();
 		Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.BaseUrl);
 		return server;
@@ -85,8 +91,17 @@ public static class Program
 				StringBuilder b = new StringBuilder();
 				foreach (GameObject g in rest == "" ? Engine.Roots() : new[] { Lookup(rest) }) Show(g.transform, 0, b);
 				return b.ToString();
+			case "server":
+				if (server == null) return "no server stand-in was started here\n";
+				string[] a = rest.Split(' ');
+				int count = a.Length > 2 ? int.Parse(a[2]) : 1;
+				if (a[0] == "fail") server.FailNext(a[1], count);
+				else if (a[0] == "status") server.FailNextStatus(int.Parse(a[1]), count);
+				else if (a[0] == "raise") server.RaiseMasterVersion(a[1]);
+				else return "server fail TYPE [COUNT] | server status CODE [COUNT] | server raise MASTER\n";
+				return "";
 			default:
-				return "commands: scene NAME | frames N | run | click PATH | send PATH METHOD [ARG] | type PATH TEXT | show [PATH] | quit\n";
+				return "commands: scene NAME | frames N | run | click PATH | send PATH METHOD [ARG] | type PATH TEXT | show [PATH] | server ... | quit\n";
 		}
 	}
 

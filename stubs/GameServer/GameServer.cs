@@ -4,7 +4,8 @@
 // mstkey[name]. GET /resource/filelist.json and /resource/{path}: the file list and the files under data/files/.
 // Every encrypted answer carries a fresh 32-character IV in the "SVR_IV" header; errors also carry
 // STATUS/ERROR_TYPE/ERROR_CODE. The key tables are the client's own (GameManager.phpkey, GameManager.mstkey),
-// handed in by whoever starts the server. State lives in memory, seeded from data/ (see Handlers.cs).
+// handed in by whoever starts the server. State lives in memory, seeded from data/ (see Handlers.cs), and in the
+// state file when the starter names one.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -29,21 +30,25 @@ namespace ServerStandIn
 		readonly Random random = new Random();
 		HttpListener listener;
 		Thread thread;
+		readonly string statePath;
 		string failType;
-		int failStatus;
+		int failStatus, failTypeCount, failStatusCount;
 
 		/// <summary>"http://127.0.0.1:{port}/" once Start has run.</summary>
 		public string BaseUrl { get; private set; }
 
-		public GameServer(IDictionary<string, string> phpkey, IDictionary<string, string> mstkey)
+		/// <param name="statePath">where the users and master versions are kept between runs; null: in memory only</param>
+		public GameServer(IDictionary<string, string> phpkey, IDictionary<string, string> mstkey, string statePath = null)
 		{
 			this.phpkey = phpkey;
 			this.mstkey = mstkey;
+			this.statePath = statePath;
 			LoadData();
 		}
 
 		public void Start()
 		{
+			if (statePath != null && File.Exists(statePath)) LoadState();
 			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
 			probe.Start();
 			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
@@ -70,19 +75,20 @@ namespace ServerStandIn
 			{
 				Dictionary<string, object> mst = masters[name];
 				mst["version"] = Convert.ToInt32(mst["version"]) + 1;
+				SaveState();
 			}
 		}
 
-		/// <summary>Makes the next API answer an error of that type ("reboot", "versionup", "retry", "maintenance").</summary>
-		public void FailNext(string type)
+		/// <summary>Makes the next count API answers an error of that type ("reboot", "versionup", "retry", "maintenance").</summary>
+		public void FailNext(string type, int count = 1)
 		{
-			lock (this) failType = type;
+			lock (this) { failType = type; failTypeCount = count; }
 		}
 
-		/// <summary>Makes the next answer (API or file) an HTTP error with that status, e.g. 500.</summary>
-		public void FailNextStatus(int status)
+		/// <summary>Makes the next count answers (API or file) an HTTP error with that status, e.g. 500.</summary>
+		public void FailNextStatus(int status, int count = 1)
 		{
-			lock (this) failStatus = status;
+			lock (this) { failStatus = status; failStatusCount = count; }
 		}
 
 		void Serve()
@@ -118,13 +124,15 @@ namespace ServerStandIn
 				Dictionary<string, object> req = body.Length == 0 ? new Dictionary<string, object>()
 					: (Dictionary<string, object>)Json.DeserializeObject(Decrypt(body, key, ctx.Request.Headers["svr_iv"]));
 				Dictionary<string, object> res = failType == null ? Api(api, req) : Error(failType, 9000, "サーバーからエラーが返されました。");
-				failType = null;
+				if (failType != null && --failTypeCount <= 0) failType = null;
 				if (res.ContainsKey("error_data"))
 				{
 					Dictionary<string, object> err = (Dictionary<string, object>)res["error_data"];
 					ctx.Response.Headers["ERROR_TYPE"] = (string)err["type"];
 					ctx.Response.Headers["ERROR_CODE"] = err["code"].ToString();
 				}
+				// before the answer: the client may end the process as soon as it has it
+				SaveState();
 				SendEncrypted(ctx, 200, "OK", res, key);
 			}
 			else if (path.StartsWith("/resource/mst/"))
@@ -153,7 +161,7 @@ namespace ServerStandIn
 		{
 			if (failStatus == 0) return false;
 			int status = failStatus;
-			failStatus = 0;
+			if (--failStatusCount <= 0) failStatus = 0;
 			string desc = status == 500 ? "Internal Server Error" : "Error";
 			ctx.Response.Headers["STATUS"] = "HTTP/1.1 " + status + " " + desc;
 			ctx.Response.Headers["ERROR_TYPE"] = "retry";

@@ -1,4 +1,5 @@
-// Stand-in for the game's server: the API handlers and each user's state, kept in memory and seeded from data/
+// Stand-in for the game's server: the API handlers and each user's state, kept in memory (and in the state file, if
+// any) and seeded from data/
 // (server.json: the users, a new user's start, the banners; masters/*.json: one master table each; files/: the
 // static files). Every answer is computed from the request, the user's state and the masters.
 using System;
@@ -15,6 +16,7 @@ namespace ServerStandIn
 		readonly Dictionary<string, byte[]> files = new Dictionary<string, byte[]>();
 		readonly Dictionary<int, Dictionary<string, object>> users = new Dictionary<int, Dictionary<string, object>>();
 		Dictionary<string, object> world;
+		string savedState;
 
 		void LoadData()
 		{
@@ -37,6 +39,27 @@ namespace ServerStandIn
 					s.CopyTo(ms);
 					files[n.Substring(Data.Length + 6)] = ms.ToArray();
 				}
+		}
+
+		/// <summary>Takes back the users and master versions that SaveState wrote in an earlier run.</summary>
+		void LoadState()
+		{
+			savedState = File.ReadAllText(statePath);
+			Dictionary<string, object> state = (Dictionary<string, object>)Json.DeserializeObject(savedState);
+			users.Clear();
+			foreach (Dictionary<string, object> user in (object[])state["users"]) users[Int(user["user_id"])] = user;
+			foreach (KeyValuePair<string, object> kv in (Dictionary<string, object>)state["versions"]) masters[kv.Key]["version"] = kv.Value;
+		}
+
+		/// <summary>Writes the users and master versions to the state file when they changed; without a file, nothing.</summary>
+		void SaveState()
+		{
+			if (statePath == null) return;
+			string text = Json.Serialize(new Dictionary<string, object> { { "users", users.Values.ToArray() },
+				{ "versions", masters.ToDictionary(kv => kv.Key, kv => kv.Value["version"]) } });
+			if (text == savedState) return;
+			File.WriteAllText(statePath, text);
+			savedState = text;
 		}
 
 		/// <summary>The master list's version moves with every master's version.</summary>
