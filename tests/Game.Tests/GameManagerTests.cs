@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.IO;
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -82,6 +83,54 @@ namespace Game.Tests
 			Run.Frames(1);
 			Assert.False(bgm);
 			GameManager.playBgm();
+		}
+	}
+}
+
+namespace Game.Tests
+{
+	public class SceneFlowTests : IDisposable
+	{
+		public void Dispose() { Run.Server?.Stop(); Run.Server = null; }
+
+		static string Scene { get { return UnityEngine.SceneManagement.SceneManager.GetActiveScene().name; } }
+
+		[Fact]
+		public void BackReturnsToTheRegisteredPageElseMainOrTheSceneEntry()
+		{
+			Run.Start("Communication");
+			Run.Frames(60);
+			bool returned = false;
+			GameManager.backstack.Clear();
+			GameManager.SetBack(() => returned = true);
+			Run.Tap("MainFooterPanel/BackBtn");
+			Assert.True(Run.Until(() => returned, 300));
+			Assert.Equal("Communication", Scene);
+
+			GameManager.backstack.Clear();
+			GameManager.SetBack(null, "Quest");
+			Run.Tap("MainFooterPanel/BackBtn");
+			Assert.True(Run.Until(() => Scene == "Quest", 300));
+
+			Run.Frames(60);
+			GameManager.backstack.Clear();
+			Run.Tap("MainFooterPanel/BackBtn");
+			Assert.True(Run.Until(() => Scene == "Main", 300));
+		}
+
+		[Fact]
+		public void ErrorDialogShowsTheMessageUntilItsButtonIsTapped()
+		{
+			Run.Scene("GameScene");
+			GameScene host = UnityEngine.Object.FindObjectOfType<GameScene>();
+			host.StartCoroutine(GameManager.ErrorDialog(host.transform).Show("通信に失敗しました。", "リトライ"));
+			Run.Frames(30);
+			Assert.Equal("通信に失敗しました。", Run.Text("DialogPanel/Panel/ErrorText"));
+			Assert.Equal("リトライ", Run.Text("DialogPanel/CenterBtn/Text"));
+			Run.Frames(300);
+			Assert.NotNull(Program.Lookup("DialogPanel/CenterBtn"));
+			Run.Tap("DialogPanel/CenterBtn");
+			Assert.True(Run.Until(() => !Engine.SceneObjects().Any(g => g.name == "DialogPanel"), 120));
 		}
 	}
 }
