@@ -242,6 +242,7 @@ public static class GameManager
 		{ "monster_passive_skill_mst", new[] { "proc_data" } },
 		{ "monster_skill_mst", new[] { "proc_data" } },
 		{ "passive_skill_mst", new[] { "proc_data" } },
+		{ "quest_mst", new[] { "mission_data" } },
 		{ "savior_grow_mst", new[] { "level_data" } },
 	};
 
@@ -1180,7 +1181,8 @@ public static class GameManager
 	public static List<Hashtable> savior_data;
 	public static int prisoner_id;
 	public static int user_savior_id;
-	public static List<int> scenario;
+	// BattleStory が順に読むシナリオ（読む物が無ければ空）
+	public static List<int> scenario = new List<int>();
 	// ストーリーやムービーの後に戻るシーン（OHDefines.ret_scene_name の番号）
 	public static int ret_story;
 	public static string movie;

@@ -95,6 +95,7 @@ namespace ServerStandIn
 					return Error("reboot", 1003, "接続が切れました。");
 			}
 			if (battleApis.Contains(api)) return BattleApi(api, req, user);
+			if (questApis.Contains(api)) return QuestApi(api, req, user);
 			Dictionary<string, object> res = new Dictionary<string, object>();
 			switch (api)
 			{
