@@ -37,6 +37,7 @@ namespace UnityEngine
 			SceneManager.loaded.Clear();
 			CurrentScene = "";
 			Time.Reset();
+			Random.InitState(1);
 		}
 
 		internal static void Register(GameObject g) { objects.Add(g); }

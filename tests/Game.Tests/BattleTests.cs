@@ -1,0 +1,90 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>Fights reached from Main by the typed commands a tester would use, against the server stand-in.</summary>
+	public class BattleTests : IDisposable
+	{
+		public void Dispose() { Run.Server?.Stop(); Run.Server = null; }
+
+		static string Scene { get { return SceneManager.GetActiveScene().name; } }
+
+		/// <summary>Logs in as a seeded finished user and opens the quest list, then runs the lines; returns what the game printed.</summary>
+		static string Play(string userId, string token, params string[] lines)
+		{
+			Run.Start();
+			UserInfo.SetUserID(userId, token);
+			PlayerPrefs.SetInt(OHDefines.LEGAL_VER, 1);
+			TextWriter console = Console.Out;
+			StringWriter log = new StringWriter();
+			Console.SetOut(log);
+			try
+			{
+				foreach (string line in new[] { "run", "click StartBtn", "frames 300", "click MainFooterPanel/BackBtn", "run", "run",
+					"send Canvas OnTapQuest", "run", "send Canvas OnSkip", "run", "send Canvas OnTapQuest", "run" }.Concat(lines))
+					Console.Write(Program.Run(line));
+			}
+			finally { Console.SetOut(console); }
+			return log.ToString();
+		}
+
+		static readonly string[] Boss = { "click QuestListContent/SaviorListBtn1", "run", "send Canvas OnTapQuestStart", "frames 600" };
+		static readonly string[] Attack = { "click UIWindowCommand/Panel1", "frames 400" };
+
+		[Fact]
+		public void FightToAWinCallsFinishQuest()
+		{
+			string log = Play("100001", "existingUserToken000000000000001",
+				"send Canvas OnSelStage 1", "run", "click QuestListContent/SaviorListBtn1", "run", "send Canvas OnTapQuestStart", "frames 600",
+				"click UIWindowCommand/Panel1", "frames 400",
+				"click UIWindowCommand/Panel3", "frames 60", "click UIWindowCommand/Panel1", "frames 30", "click UIButtonActionOK", "frames 400",
+				"click UIWindowCommand/Panel2", "frames 400",
+				"click UIButtonAuto", "frames 1500", "click Canvas/Screen", "frames 300");
+			Assert.Contains("スライムに", log);
+			Assert.Matches("(アリア|シオン|ベル)に[０-９]+のダメージ！", log);
+			Assert.Contains("API = finish_quest", log);
+			Assert.Equal("Rizarudo", Scene);
+			Assert.DoesNotContain("Exception:", log.Substring(0, log.IndexOf("API = finish_quest")));
+		}
+
+		/// <summary>Attacks the boss of quest 10201 until the party falls and the lose dialog asks to continue; then taps continue.</summary>
+		static string LoseThenContinue(string userId, string token)
+		{
+			string log = Play(userId, token, Boss);
+			TextWriter console = Console.Out;
+			StringWriter more = new StringWriter();
+			Console.SetOut(more);
+			try
+			{
+				for (int i = 0; i < 12 && !Engine.SceneObjects().Any(g => g.activeInHierarchy && g.name == "RightBtn"); i++)
+					foreach (string line in Attack) Console.Write(Program.Run(line));
+				Console.Write(Program.Run("frames 60"));
+				Console.Write(Program.Run("click DialogPanel/RightBtn"));
+				Console.Write(Program.Run("frames 400"));
+			}
+			finally { Console.SetOut(console); }
+			return log + more;
+		}
+
+		[Fact]
+		public void LossOffersContinueForDiamondsElseTheShop()
+		{
+			string log = LoseThenContinue("100001", "existingUserToken000000000000001");
+			Assert.Contains("リーダーが倒れた……", log);
+			Assert.Contains("/1.0/continue_quest.php", log);
+			Assert.Equal(117, GameManager.diamond);
+			Assert.Equal("Battle/Scenes/Battle", Scene);
+			Assert.True(Engine.SceneObjects().Any(g => g.activeInHierarchy && g.name == "UIWindowCommand"));
+
+			log = LoseThenContinue("100003", "existingUserToken000000000000003");
+			Assert.Contains("リーダーが倒れた……", log);
+			Assert.DoesNotContain("/1.0/continue_quest.php", log);
+			Assert.Equal("Shop", Scene);
+		}
+	}
+}
