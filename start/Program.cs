@@ -81,6 +81,12 @@ public static class Program
 				string[] p = rest.Split(new[] { ' ' }, 3);
 				Lookup(p[0]).SendMessage(p[1], p.Length > 2 ? p[2] : null);
 				return "";
+			case "scroll":
+				// a drag: moves the scrolled content at PATH by X Y
+				string[] d = rest.Split(' ');
+				RectTransform content = (RectTransform)Lookup(d[0]).transform;
+				content.anchoredPosition = content.anchoredPosition + new Vector2(float.Parse(d[1]), float.Parse(d[2]));
+				return "";
 			case "type":
 				string[] t = rest.Split(new[] { ' ' }, 2);
 				InputField field = Lookup(t[0]).GetComponent<InputField>();
@@ -101,7 +107,7 @@ public static class Program
 				else return "server fail TYPE [COUNT] | server status CODE [COUNT] | server raise MASTER\n";
 				return "";
 			default:
-				return "commands: scene NAME | frames N | run | click PATH | send PATH METHOD [ARG] | type PATH TEXT | show [PATH] | server ... | quit\n";
+				return "commands: scene NAME | frames N | run | click PATH | send PATH METHOD [ARG] | scroll PATH X Y | type PATH TEXT | show [PATH] | server ... | quit\n";
 		}
 	}
 

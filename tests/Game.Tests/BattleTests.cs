@@ -86,5 +86,29 @@ namespace Game.Tests
 			Assert.DoesNotContain("/1.0/continue_quest.php", log);
 			Assert.Equal("Shop", Scene);
 		}
+
+		[Fact]
+		public void PauseStopsTheTurnAndSettingsAreSentWithUpdateSetting()
+		{
+			string log = Play("100001", "existingUserToken000000000000001",
+				"send Canvas OnSelStage 1", "run", "click QuestListContent/SaviorListBtn1", "run", "send Canvas OnTapQuestStart", "frames 600",
+				"click UIButtonPause", "frames 400");
+			Assert.Equal(0f, Time.timeScale);
+			Assert.DoesNotContain("GetBattleMessage:", log);
+			TextWriter console = Console.Out;
+			StringWriter more = new StringWriter();
+			Console.SetOut(more);
+			try
+			{
+				foreach (string line in new[] { "click PausePanel(Clone)/OptionBtn", "send SettingPanel(Clone)/BGMSlider set_value 40",
+					"send SettingPanel(Clone)/VoiceSlider set_value 20", "click BattleEffectPanel/PushOffBtn", "click SettingPanel(Clone)/BackBtn",
+					"frames 30", "click PausePanel(Clone)/ExitBtn", "click UIWindowCommand/Panel1", "frames 400" })
+					Console.Write(Program.Run(line));
+			}
+			finally { Console.SetOut(console); }
+			Assert.Matches("update_setting.php:param=\\{[^\n]*\"bgm\":40", more.ToString());
+			Assert.Contains("\"voice\":20", more.ToString());
+			Assert.Contains("GetBattleMessage:スライムに", more.ToString());
+		}
 	}
 }

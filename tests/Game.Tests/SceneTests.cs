@@ -57,5 +57,27 @@ namespace Game.Tests
 			Assert.NotNull(GameObject.Find("Billing").GetComponent<Billing>());
 			Assert.Equal("receipt-1", PlayerPrefs.GetString(Billing.RECEIPT_KEY));
 		}
+
+		[Fact]
+		public void SaviorListShowsLaterRowsWithTheirOwnDataAfterScrolling()
+		{
+			Run.Start();
+			UserInfo.SetUserID("100004", "existingUserToken000000000000004");
+			PlayerPrefs.SetInt(OHDefines.LEGAL_VER, 1);
+			foreach (string line in new[] { "run", "click StartBtn", "frames 300", "scene Savior", "run", "send Canvas SelectListPageSaviorList", "run" })
+				Program.Run(line);
+			// 30 saviors at levels 30 to 1, ordered by level: the first rows, then the later ones as the content moves, and back
+			Assert.Equal("30", Run.Text("SaviorListBtn1/LayerLv2"));
+			Assert.Equal("21", Run.Text("SaviorListBtn10/LayerLv2"));
+			Assert.Throws<ArgumentException>(() => Program.Lookup("SaviorListBtn30"));
+			Program.Run("scroll SaviorListContent 0 700");
+			Run.Frames(5);
+			Assert.Equal("10", Run.Text("SaviorListBtn21/LayerLv2"));
+			Assert.Equal("1", Run.Text("SaviorListBtn30/LayerLv2"));
+			Assert.Throws<ArgumentException>(() => Program.Lookup("SaviorListBtn1"));
+			Program.Run("scroll SaviorListContent 0 -700");
+			Run.Frames(5);
+			Assert.Equal("30", Run.Text("SaviorListBtn1/LayerLv2"));
+		}
 	}
 }
