@@ -44,12 +44,12 @@ namespace Game.Tests
 				"click UIWindowCommand/Panel1", "frames 400",
 				"click UIWindowCommand/Panel3", "frames 60", "click UIWindowCommand/Panel1", "frames 30", "click UIButtonActionOK", "frames 400",
 				"click UIWindowCommand/Panel2", "frames 400",
-				"click UIButtonAuto", "frames 1500", "click Canvas/Screen", "frames 300");
+				"click UIButtonAuto", "frames 1500", "click Canvas/Screen", "frames 300", "frames 60");
 			Assert.Contains("スライムに", log);
 			Assert.Matches("(アリア|シオン|ベル)に[０-９]+のダメージ！", log);
 			Assert.Contains("API = finish_quest", log);
 			Assert.Equal("Rizarudo", Scene);
-			Assert.DoesNotContain("Exception:", log.Substring(0, log.IndexOf("API = finish_quest")));
+			Assert.DoesNotContain("Exception:", log);
 		}
 
 		/// <summary>Attacks the boss of quest 10201 until the party falls and the lose dialog asks to continue; then taps continue.</summary>

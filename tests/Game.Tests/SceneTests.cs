@@ -32,12 +32,13 @@ namespace Game.Tests
 			Console.SetOut(log);
 			try
 			{
-				foreach (string scene in new[] { "Quest", "DataBase", "Gatya", "Savior", "Communication", "Shop", "MyRoom", "Main", "MovieViewer" })
+				foreach (string scene in new[] { "Quest", "BattleStory", "DataBase", "Gatya", "Savior", "Communication", "Shop", "MyRoom", "Main", "MovieViewer" })
 				{
 					Console.WriteLine("> scene " + scene);
 					SceneManager.LoadScene(scene);
 					Run.Frames(61);
-					Assert.Equal(scene, SceneManager.GetActiveScene().name);
+					// BattleStory with no story queued goes back to Main, as the game does
+					Assert.Equal(scene == "BattleStory" ? "Main" : scene, SceneManager.GetActiveScene().name);
 				}
 			}
 			finally { Console.SetOut(console); }
