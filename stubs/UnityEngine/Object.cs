@@ -118,7 +118,6 @@ namespace UnityEngine
 				return p == null || p.gameObject.activeInHierarchy;
 			}
 		}
-		public bool active { get { return activeSelf_; } set { SetActive(value); } }
 
 		public void SetActive(bool value)
 		{
@@ -202,19 +201,9 @@ namespace UnityEngine
 				if (c is MonoBehaviour mb && !c.destroyed) found |= Engine.CallByName(mb, methodName, value);
 			if (!found) Debug.LogError("SendMessage " + methodName + " has no receiver on " + name);
 		}
-		public void BroadcastMessage(string methodName, object value = null)
-		{
-			foreach (GameObject g in SelfAndDescendants(false))
-				foreach (Component c in g.components.ToArray())
-					if (c is MonoBehaviour mb) Engine.CallByName(mb, methodName, value);
-		}
-
 		// GameObject.Find: the active object of that name or path; one that does not exist at all is made
 		// under the loaded scene, so that the scene's panels and labels appear on first use.
 		public static GameObject Find(string name) { return Engine.Find(name); }
-		public static GameObject FindWithTag(string tag) { return Engine.SceneObjects().FirstOrDefault(g => g.tag == tag && g.activeInHierarchy); }
-		public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
-		public static GameObject[] FindGameObjectsWithTag(string tag) { return Engine.SceneObjects().Where(g => g.tag == tag && g.activeInHierarchy).ToArray(); }
 
 		internal override void DestroyNow()
 		{
@@ -249,8 +238,6 @@ namespace UnityEngine
 		public T GetComponentInParent<T>() { return gameObject_.GetComponentInParent<T>(); }
 		public Component GetComponentInParent(Type type) { return gameObject_.GetComponentInParent(type); }
 		public void SendMessage(string methodName, object value = null) { gameObject_.SendMessage(methodName, value); }
-		public void BroadcastMessage(string methodName, object value = null) { gameObject_.BroadcastMessage(methodName, value); }
-		public bool CompareTag(string t) { return tag == t; }
 
 		internal override void DestroyNow()
 		{
@@ -282,7 +269,6 @@ namespace UnityEngine
 			parent_.children.Insert(Math.Max(0, Math.Min(index, parent_.children.Count)), this);
 		}
 		public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-		public void SetAsFirstSibling() { SetSiblingIndex(0); }
 		public IEnumerator GetEnumerator() { return children.ToList().GetEnumerator(); }
 
 		public Vector3 position
@@ -297,7 +283,6 @@ namespace UnityEngine
 		public Quaternion rotation { get { return localRotation; } set { localRotation = value; } }
 		public void Rotate(Vector3 eulers) { localEulerAngles = localEulerAngles + eulers; }
 		public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
-		public void Translate(Vector3 v) { localPosition = localPosition + v; }
 
 		public void SetParent(Transform p) { SetParent(p, true); }
 		public void SetParent(Transform p, bool worldPositionStays)
@@ -322,8 +307,6 @@ namespace UnityEngine
 		// Find finds inactive children too, as in the engine; a child that does not exist at all is made (see GameObject.Find).
 		public Transform Find(string name) { return Engine.FindPath(this, name, true); }
 		public Transform FindChild(string name) { return Find(name); }
-		public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t.parent_) if (t == p) return true; return false; }
-		public void DetachChildren() { foreach (Transform c in children.ToArray()) c.SetParent(null); }
 	}
 
 	public class Behaviour : Component
@@ -383,7 +366,4 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
 	[AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
 	[AttributeUsage(AttributeTargets.Field)] public sealed class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
-	[AttributeUsage(AttributeTargets.Field)] public sealed class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
-	[AttributeUsage(AttributeTargets.Field)] public sealed class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
-	[AttributeUsage(AttributeTargets.Field)] public sealed class SpaceAttribute : Attribute { public SpaceAttribute(float height) { } }
 }

@@ -83,12 +83,9 @@ namespace UnityEngine
 		public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
 		public static void LogWarning(object message) { Log("Warning: " + message); }
 		public static void LogWarning(object message, Object context) { LogWarning(message); }
-		public static void LogWarningFormat(string format, params object[] args) { LogWarning(string.Format(format, args)); }
 		public static void LogError(object message) { Log("Error: " + message); }
 		public static void LogError(object message, Object context) { LogError(message); }
-		public static void LogErrorFormat(string format, params object[] args) { LogError(string.Format(format, args)); }
 		public static void LogException(Exception exception) { Console.WriteLine("Exception: " + exception); }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
 	}
 	public class ILogger { public bool logEnabled = true; }
 
@@ -96,10 +93,7 @@ namespace UnityEngine
 	{
 		public static bool isPlaying { get { return true; } }
 		public static string version = "1.0";
-		public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
 		public static SystemLanguage systemLanguage { get { return SystemLanguage.Japanese; } }
-		public static int targetFrameRate = 30;
-		public static bool runInBackground;
 		public static readonly List<string> openedURLs = new List<string>();
 		public static string persistentDataPath
 		{
@@ -118,9 +112,7 @@ namespace UnityEngine
 		public static void LoadLevel(string name) { SceneManagement.SceneManager.LoadScene(name); }
 		public static AsyncOperation LoadLevelAsync(string name) { return SceneManagement.SceneManager.LoadSceneAsync(name); }
 		public static void OpenURL(string url) { openedURLs.Add(url); Debug.Log("OpenURL " + url); }
-		public static void Quit() { Debug.Log("Application.Quit"); }
 	}
-	public enum RuntimePlatform { LinuxPlayer = 13, Android = 11, IPhonePlayer = 8 }
 	public enum SystemLanguage { English = 10, Japanese = 22, Unknown = 42 }
 
 	public static class SystemInfo
@@ -128,7 +120,6 @@ namespace UnityEngine
 		public static string operatingSystem { get { return Environment.OSVersion.ToString(); } }
 		public static string deviceModel { get { return "headless"; } }
 		public static string deviceName { get { return Environment.MachineName; } }
-		public static string deviceUniqueIdentifier { get { return "headless-" + Environment.MachineName; } }
 	}
 
 	public static class PlayerPrefs
@@ -196,7 +187,6 @@ namespace UnityEngine
 
 		public WWW(string url) : this(url, null, null) { }
 		public WWW(string url, byte[] postData) : this(url, postData, null) { }
-		public WWW(string url, WWWForm form) : this(url, form.data, form.headers) { }
 		public WWW(string url, byte[] postData, Dictionary<string, string> headers)
 		{
 			this.url = url;
@@ -261,16 +251,7 @@ namespace UnityEngine
 		public Texture2D textureNonReadable { get { return texture; } }
 		public AudioClip GetAudioClip(bool threeD, bool stream, AudioType audioType) { return new AudioClip { name = url }; }
 		public static string EscapeURL(string s) { return Uri.EscapeDataString(s ?? ""); }
-		public static string UnEscapeURL(string s) { return Uri.UnescapeDataString(s ?? ""); }
 		public void Dispose() { }
-	}
-	public sealed class WWWForm
-	{
-		readonly List<string> fields = new List<string>();
-		public Dictionary<string, string> headers { get { return new Dictionary<string, string> { { "Content-Type", "application/x-www-form-urlencoded" } }; } }
-		public byte[] data { get { return Encoding.UTF8.GetBytes(string.Join("&", fields)); } }
-		public void AddField(string name, string value) { fields.Add(WWW.EscapeURL(name) + "=" + WWW.EscapeURL(value)); }
-		public void AddField(string name, int value) { AddField(name, value.ToString(CultureInfo.InvariantCulture)); }
 	}
 	public enum AudioType { UNKNOWN = 0, ACC = 1, MPEG = 13, OGGVORBIS = 14, WAV = 20 }
 }
@@ -282,7 +263,6 @@ namespace UnityEngine.SceneManagement
 	{
 		public string name { get; internal set; }
 		public bool isLoaded { get { return name != null && SceneManager.loaded.Contains(name); } }
-		public bool IsValid() { return name != null; }
 	}
 	public static class SceneManager
 	{
@@ -290,7 +270,6 @@ namespace UnityEngine.SceneManagement
 		public static Func<string, bool> sceneBuilder;
 		internal static readonly List<string> loaded = new List<string>();
 		internal static string activeScene = "";
-		public static int sceneCount { get { return loaded.Count; } }
 
 		// LoadScene takes effect at the end of the frame, as in the engine.
 		public static void LoadScene(string sceneName) { LoadSceneAsync(sceneName, LoadSceneMode.Single); }
@@ -304,7 +283,6 @@ namespace UnityEngine.SceneManagement
 			return op;
 		}
 		public static bool UnloadScene(string sceneName) { Engine.UnloadScene(sceneName); return true; }
-		public static AsyncOperation UnloadSceneAsync(string sceneName) { Engine.UnloadScene(sceneName); return new AsyncOperation { isDone = true }; }
 		public static Scene GetSceneByName(string name) { return new Scene { name = name }; }
 		public static Scene GetActiveScene() { return new Scene { name = activeScene }; }
 	}

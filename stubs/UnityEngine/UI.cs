@@ -124,7 +124,6 @@ namespace UnityEngine.UI
 		public Material material;
 		public bool raycastTarget = true;
 		public RectTransform rectTransform { get { return (RectTransform)transform; } }
-		public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) { color = new Color(color.r, color.g, color.b, alpha); }
 	}
 	public abstract class MaskableGraphic : Graphic { }
 	public class Text : MaskableGraphic
@@ -144,9 +143,7 @@ namespace UnityEngine.UI
 		public float fillAmount = 1f;
 		public Type type;
 		public bool preserveAspect;
-		public void SetNativeSize() { if (sprite != null) rectTransform.sizeDelta = sprite.rect.size; }
 	}
-	public class RawImage : MaskableGraphic { public Texture texture; }
 
 	public class Selectable : UIBehaviour
 	{
@@ -228,7 +225,7 @@ namespace UnityEngine.UI
 			if (!horizontal) velocity.x = 0;
 			if (!vertical) velocity.y = 0;
 			if (!inertia) { velocity = Vector2.zero; return; }
-			velocity *= Mathf.Pow(decelerationRate, dt);
+			velocity *= (float)Math.Pow(decelerationRate, dt);
 			if (Mathf.Abs(velocity.x) < 1) velocity.x = 0;
 			if (Mathf.Abs(velocity.y) < 1) velocity.y = 0;
 			content.anchoredPosition += velocity * dt;
