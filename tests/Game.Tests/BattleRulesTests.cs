@@ -16,24 +16,11 @@ namespace Game.Tests
 
 		static Battle.Battle B { get { return UnityEngine.Object.FindObjectOfType<Battle.Battle>(); } }
 
-		static string Lines(params string[] lines)
-		{
-			TextWriter console = Console.Out;
-			StringWriter log = new StringWriter();
-			Console.SetOut(log);
-			try { foreach (string line in lines) Console.Write(Program.Run(line)); }
-			finally { Console.SetOut(console); }
-			return log.ToString();
-		}
-
 		/// <summary>Logs in as the seeded user 100001 and starts the first quest of the stage (no stage line: the newest stage, the boss).</summary>
 		static string Fight(params string[] stage)
 		{
-			Run.Start();
-			UserInfo.SetUserID("100001", "existingUserToken000000000000001");
-			PlayerPrefs.SetInt(OHDefines.LEGAL_VER, 1);
-			return Lines(new[] { "run", "click StartBtn", "frames 300", "click MainFooterPanel/BackBtn", "run", "run", "send Canvas OnTapQuest", "run",
-				"send Canvas OnSkip", "run", "send Canvas OnTapQuest", "run" }.Concat(stage)
+			Run.Login();
+			return Run.Lines(Run.ToQuestList.Concat(stage)
 				.Concat(new[] { "click QuestListContent/SaviorListBtn1", "run", "send Canvas OnTapQuestStart", "frames 600" }).ToArray());
 		}
 
@@ -41,7 +28,7 @@ namespace Game.Tests
 		static string Act(out UnitBase actor, params string[] lines)
 		{
 			actor = B.unit[B.turn];
-			return Lines(lines.Concat(new[] { "frames 400" }).ToArray());
+			return Run.Lines(lines.Concat(new[] { "frames 400" }).ToArray());
 		}
 
 		/// <summary>The damage messages (101, 106) of a log: critical?, target name, damage.</summary>
@@ -119,7 +106,7 @@ namespace Game.Tests
 			Fight("send Canvas OnSelStage 1", "run");
 			UnitBase bell, actor;
 			// ベル's added skill 3 (proc 125 "1@0@0@10000", 2 turns) on herself: attack buff +1 step, x1.2
-			Lines("click UIWindowCommand/Panel3", "frames 60");
+			Run.Lines("click UIWindowCommand/Panel3", "frames 60");
 			Assert.Equal("ブレイブ", Run.Text("UIWindowCommand/Panel1/SkillName"));
 			string log = Act(out bell, "click UIWindowCommand/Panel1", "frames 30", "click UIButtonActionOK");
 			Assert.Equal("ベル", bell.name);

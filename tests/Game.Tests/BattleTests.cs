@@ -17,20 +17,8 @@ namespace Game.Tests
 		/// <summary>Logs in as a seeded finished user and opens the quest list, then runs the lines; returns what the game printed.</summary>
 		static string Play(string userId, string token, params string[] lines)
 		{
-			Run.Start();
-			UserInfo.SetUserID(userId, token);
-			PlayerPrefs.SetInt(OHDefines.LEGAL_VER, 1);
-			TextWriter console = Console.Out;
-			StringWriter log = new StringWriter();
-			Console.SetOut(log);
-			try
-			{
-				foreach (string line in new[] { "run", "click StartBtn", "frames 300", "click MainFooterPanel/BackBtn", "run", "run",
-					"send Canvas OnTapQuest", "run", "send Canvas OnSkip", "run", "send Canvas OnTapQuest", "run" }.Concat(lines))
-					Console.Write(Program.Run(line));
-			}
-			finally { Console.SetOut(console); }
-			return log.ToString();
+			Run.Login(userId, token);
+			return Run.Lines(Run.ToQuestList.Concat(lines).ToArray());
 		}
 
 		static readonly string[] Boss = { "click QuestListContent/SaviorListBtn1", "run", "send Canvas OnTapQuestStart", "frames 600" };
@@ -56,19 +44,9 @@ namespace Game.Tests
 		static string LoseThenContinue(string userId, string token)
 		{
 			string log = Play(userId, token, Boss);
-			TextWriter console = Console.Out;
-			StringWriter more = new StringWriter();
-			Console.SetOut(more);
-			try
-			{
-				for (int i = 0; i < 12 && !Engine.SceneObjects().Any(g => g.activeInHierarchy && g.name == "RightBtn"); i++)
-					foreach (string line in Attack) Console.Write(Program.Run(line));
-				Console.Write(Program.Run("frames 60"));
-				Console.Write(Program.Run("click DialogPanel/RightBtn"));
-				Console.Write(Program.Run("frames 400"));
-			}
-			finally { Console.SetOut(console); }
-			return log + more;
+			for (int i = 0; i < 12 && !Engine.SceneObjects().Any(g => g.activeInHierarchy && g.name == "RightBtn"); i++)
+				log += Run.Lines(Attack);
+			return log + Run.Lines("frames 60", "click DialogPanel/RightBtn", "frames 400");
 		}
 
 		[Fact]
@@ -95,20 +73,12 @@ namespace Game.Tests
 				"click UIButtonPause", "frames 400");
 			Assert.Equal(0f, Time.timeScale);
 			Assert.DoesNotContain("GetBattleMessage:", log);
-			TextWriter console = Console.Out;
-			StringWriter more = new StringWriter();
-			Console.SetOut(more);
-			try
-			{
-				foreach (string line in new[] { "click PausePanel(Clone)/OptionBtn", "send SettingPanel(Clone)/BGMSlider set_value 40",
-					"send SettingPanel(Clone)/VoiceSlider set_value 20", "click BattleEffectPanel/PushOffBtn", "click SettingPanel(Clone)/BackBtn",
-					"frames 30", "click PausePanel(Clone)/ExitBtn", "click UIWindowCommand/Panel1", "frames 400" })
-					Console.Write(Program.Run(line));
-			}
-			finally { Console.SetOut(console); }
-			Assert.Matches("update_setting.php:param=\\{[^\n]*\"bgm\":40", more.ToString());
-			Assert.Contains("\"voice\":20", more.ToString());
-			Assert.Contains("GetBattleMessage:スライムに", more.ToString());
+			string more = Run.Lines("click PausePanel(Clone)/OptionBtn", "send SettingPanel(Clone)/BGMSlider set_value 40",
+				"send SettingPanel(Clone)/VoiceSlider set_value 20", "click BattleEffectPanel/PushOffBtn", "click SettingPanel(Clone)/BackBtn",
+				"frames 30", "click PausePanel(Clone)/ExitBtn", "click UIWindowCommand/Panel1", "frames 400");
+			Assert.Matches("update_setting.php:param=\\{[^\n]*\"bgm\":40", more);
+			Assert.Contains("\"voice\":20", more);
+			Assert.Contains("GetBattleMessage:スライムに", more);
 		}
 	}
 }

@@ -68,9 +68,7 @@ namespace Game.Tests
 		[Fact]
 		public void ReturningPlayerLogsInToMainWithTheHeader()
 		{
-			Run.Start();
-			UserInfo.SetUserID("100001", "existingUserToken000000000000001");
-			PlayerPrefs.SetInt(OHDefines.LEGAL_VER, 1);
+			Run.Login();
 			Assert.True(Run.UntilScene("Title"));
 			Run.Tap("StartBtn");
 			Assert.True(Run.Until(() => Scene == "Main" && Program.Lookup("MainHeaderPanel1/RankText") != null && Run.Text("MainHeaderPanel1/RankText") != ""));

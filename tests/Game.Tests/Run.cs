@@ -71,6 +71,29 @@ namespace Game.Tests
 
 		public static bool UntilScene(string name) { return Until(() => SceneManager.GetActiveScene().name == name && Engine.Settled); }
 
+		/// <summary>A seeded finished user of the server stand-in (its PlayerPrefs as a returning player has them), booted to Title.</summary>
+		public static void Login(string userId = "100001", string token = "existingUserToken000000000000001")
+		{
+			Start();
+			UserInfo.SetUserID(userId, token);
+			PlayerPrefs.SetInt(OHDefines.LEGAL_VER, 1);
+		}
+
+		/// <summary>The typed lines from a returning player's boot to the quest list (Main opens the news first, and the open stage's story once).</summary>
+		public static readonly string[] ToQuestList = { "run", "click StartBtn", "frames 300", "click MainFooterPanel/BackBtn", "run", "run",
+			"send Canvas OnTapQuest", "run", "send Canvas OnSkip", "run", "send Canvas OnTapQuest", "run" };
+
+		/// <summary>Runs typed lines as the start program does and returns what the game printed meanwhile.</summary>
+		public static string Lines(params string[] lines)
+		{
+			TextWriter console = Console.Out;
+			StringWriter log = new StringWriter();
+			Console.SetOut(log);
+			try { foreach (string line in lines) Console.Write(Program.Run(line)); }
+			finally { Console.SetOut(console); }
+			return log.ToString();
+		}
+
 		public static string Text(string path) { return Program.Lookup(path).GetComponent<Text>().text; }
 
 		public static void Tap(string path) { Assert.Equal("", Program.Click(Program.Lookup(path))); }

@@ -14,9 +14,7 @@ namespace Game.Tests
 
 		static void LoginToMain()
 		{
-			Run.Start();
-			UserInfo.SetUserID("100001", "existingUserToken000000000000001");
-			PlayerPrefs.SetInt(OHDefines.LEGAL_VER, 1);
+			Run.Login();
 			Assert.True(Run.UntilScene("Title"));
 			Run.Tap("StartBtn");
 			Assert.True(Run.Until(() => SceneManager.GetActiveScene().name == "Main"));
@@ -27,22 +25,13 @@ namespace Game.Tests
 		public void EachMenuSceneRuns60FramesWithoutAnException()
 		{
 			LoginToMain();
-			TextWriter console = Console.Out;
-			StringWriter log = new StringWriter();
-			Console.SetOut(log);
-			try
+			foreach (string scene in new[] { "Quest", "BattleStory", "DataBase", "Gatya", "Savior", "Communication", "Shop", "MyRoom", "Main", "MovieViewer" })
 			{
-				foreach (string scene in new[] { "Quest", "BattleStory", "DataBase", "Gatya", "Savior", "Communication", "Shop", "MyRoom", "Main", "MovieViewer" })
-				{
-					Console.WriteLine("> scene " + scene);
-					SceneManager.LoadScene(scene);
-					Run.Frames(61);
-					// BattleStory with no story queued goes back to Main, as the game does
-					Assert.Equal(scene == "BattleStory" ? "Main" : scene, SceneManager.GetActiveScene().name);
-				}
+				string log = Run.Lines("scene " + scene, "frames 60");
+				Assert.DoesNotContain("Exception:", log);
+				// BattleStory with no story queued goes back to Main, as the game does
+				Assert.Equal(scene == "BattleStory" ? "Main" : scene, SceneManager.GetActiveScene().name);
 			}
-			finally { Console.SetOut(console); }
-			Assert.DoesNotContain("Exception:", log.ToString());
 		}
 
 		[Fact]
@@ -62,21 +51,18 @@ namespace Game.Tests
 		[Fact]
 		public void SaviorListShowsLaterRowsWithTheirOwnDataAfterScrolling()
 		{
-			Run.Start();
-			UserInfo.SetUserID("100004", "existingUserToken000000000000004");
-			PlayerPrefs.SetInt(OHDefines.LEGAL_VER, 1);
-			foreach (string line in new[] { "run", "click StartBtn", "frames 300", "scene Savior", "run", "send Canvas SelectListPageSaviorList", "run" })
-				Program.Run(line);
+			Run.Login("100004", "existingUserToken000000000000004");
+			Run.Lines("run", "click StartBtn", "frames 300", "scene Savior", "run", "send Canvas SelectListPageSaviorList", "run");
 			// 30 saviors at levels 30 to 1, ordered by level: the first rows, then the later ones as the content moves, and back
 			Assert.Equal("30", Run.Text("SaviorListBtn1/LayerLv2"));
 			Assert.Equal("21", Run.Text("SaviorListBtn10/LayerLv2"));
 			Assert.Throws<ArgumentException>(() => Program.Lookup("SaviorListBtn30"));
-			Program.Run("scroll SaviorListContent 0 700");
+			Run.Lines("scroll SaviorListContent 0 700");
 			Run.Frames(5);
 			Assert.Equal("10", Run.Text("SaviorListBtn21/LayerLv2"));
 			Assert.Equal("1", Run.Text("SaviorListBtn30/LayerLv2"));
 			Assert.Throws<ArgumentException>(() => Program.Lookup("SaviorListBtn1"));
-			Program.Run("scroll SaviorListContent 0 -700");
+			Run.Lines("scroll SaviorListContent 0 -700");
 			Run.Frames(5);
 			Assert.Equal("30", Run.Text("SaviorListBtn1/LayerLv2"));
 		}
