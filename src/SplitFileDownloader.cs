@@ -1,7 +1,8 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.IO;
-using System.Net;
+using UnityEngine;
 
 // 大きなファイルを分割（Range 指定）でダウンロードして localPath に保存する。
 // 手で MoveNext して使う：Current が float の間は進捗（0～1）、float 以外はエラー（メッセージ）でそこで終わる。
@@ -55,22 +56,25 @@ public static class SplitFileDownloader
 	// from から CHUNK_SIZE バイトを受け取って file に書く。サーバーが Range を無視したら全体が届く。
 	static void ReadChunk(string url, long from, Stream file, ref long total)
 	{
-		HttpWebRequest request = (HttpWebRequest)WebRequest.Create(UnityEngine.WWW.Redirect(url));
-		request.AddRange(from, from + CHUNK_SIZE - 1);
-		using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
-		using (Stream body = response.GetResponseStream())
+		Dictionary<string, string> headers = new Dictionary<string, string>();
+		headers["Range"] = "bytes=" + from + "-" + (from + CHUNK_SIZE - 1);
+		using (WWW www = new WWW(url, null, headers))
 		{
-			if (response.StatusCode == HttpStatusCode.PartialContent)
+			if (!string.IsNullOrEmpty(www.error))
 			{
-				string range = response.Headers["Content-Range"];
+				throw new Exception(www.error);
+			}
+			string range;
+			if (www.responseHeaders.TryGetValue("CONTENT-RANGE", out range))
+			{
 				total = long.Parse(range.Substring(range.LastIndexOf('/') + 1));
 			}
 			else
 			{
 				file.SetLength(0);
 			}
-			body.CopyTo(file);
-			if (response.StatusCode != HttpStatusCode.PartialContent)
+			file.Write(www.bytes, 0, www.bytes.Length);
+			if (range == null)
 			{
 				total = file.Length;
 			}

@@ -195,11 +195,13 @@ namespace UnityEngine
 			catch (Exception ex) { error = ex.Message; bytes = bytes ?? new byte[0]; }
 		}
 
-		/// <summary>Replaces the scheme, host and port of an http(s) URL with GAME_SERVER_URL's.</summary>
+		/// <summary>Replaces the scheme, host and port of an http(s) URL with GAME_SERVER_URL's; without it there is no server.</summary>
 		public static string Redirect(string url)
 		{
 			string server = Environment.GetEnvironmentVariable("GAME_SERVER_URL");
-			if (string.IsNullOrEmpty(server) || !Uri.TryCreate(url, UriKind.Absolute, out Uri u) || (u.Scheme != "http" && u.Scheme != "https")) return url;
+			if (!Uri.TryCreate(url, UriKind.Absolute, out Uri u) || (u.Scheme != "http" && u.Scheme != "https")) return url;
+			// no run calls an address that the code names
+			if (string.IsNullOrEmpty(server)) throw new WebException("GAME_SERVER_URL is not set: no server for " + url);
 			Uri s = new Uri(server);
 			return new UriBuilder(u) { Scheme = s.Scheme, Host = s.Host, Port = s.Port }.Uri.AbsoluteUri;
 		}
@@ -221,6 +223,11 @@ namespace UnityEngine
 				{
 					if (string.Equals(h.Key, "Content-Type", StringComparison.OrdinalIgnoreCase)) req.ContentType = h.Value;
 					else if (string.Equals(h.Key, "User-Agent", StringComparison.OrdinalIgnoreCase)) req.UserAgent = h.Value;
+					else if (string.Equals(h.Key, "Range", StringComparison.OrdinalIgnoreCase))
+					{
+						string[] r = h.Value.Substring(h.Value.IndexOf('=') + 1).Split('-');
+						req.AddRange(long.Parse(r[0]), long.Parse(r[1]));
+					}
 					else if (string.Equals(h.Key, "Host", StringComparison.OrdinalIgnoreCase)) continue; // the host comes from the (redirected) URL
 					else req.Headers[h.Key] = h.Value;
 				}
