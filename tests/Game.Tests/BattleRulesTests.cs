@@ -10,10 +10,8 @@ using Xunit;
 namespace Game.Tests
 {
 	/// <summary>The damage, guard and buff rules of the battle code, checked in running fights against the units' stats and the masters.</summary>
-	public class BattleRulesTests : IDisposable
+	public class BattleRulesTests : ServerRun
 	{
-		public void Dispose() { Run.Server?.Stop(); Run.Server = null; }
-
 		static Battle.Battle B { get { return UnityEngine.Object.FindObjectOfType<Battle.Battle>(); } }
 
 		/// <summary>Logs in as the seeded user 100001 and starts the first quest of the stage (no stage line: the newest stage, the boss).</summary>

@@ -8,12 +8,8 @@ using Xunit;
 namespace Game.Tests
 {
 	/// <summary>Fights reached from Main by the typed commands a tester would use, against the server stand-in.</summary>
-	public class BattleTests : IDisposable
+	public class BattleTests : ServerRun
 	{
-		public void Dispose() { Run.Server?.Stop(); Run.Server = null; }
-
-		static string Scene { get { return SceneManager.GetActiveScene().name; } }
-
 		/// <summary>Logs in as a seeded finished user and opens the quest list, then runs the lines; returns what the game printed.</summary>
 		static string Play(string userId, string token, params string[] lines)
 		{

@@ -8,12 +8,8 @@ using Xunit;
 namespace Game.Tests
 {
 	/// <summary>The boot path from the start program's first scene, against the server stand-in.</summary>
-	public class BootTests : IDisposable
+	public class BootTests : ServerRun
 	{
-		public void Dispose() { Run.Server?.Stop(); Run.Server = null; }
-
-		static string Scene { get { return SceneManager.GetActiveScene().name; } }
-
 		static void FirstStart()
 		{
 			Run.Start();

@@ -89,12 +89,8 @@ namespace Game.Tests
 
 namespace Game.Tests
 {
-	public class SceneFlowTests : IDisposable
+	public class SceneFlowTests : ServerRun
 	{
-		public void Dispose() { Run.Server?.Stop(); Run.Server = null; }
-
-		static string Scene { get { return UnityEngine.SceneManagement.SceneManager.GetActiveScene().name; } }
-
 		[Fact]
 		public void BackReturnsToTheRegisteredPageElseMainOrTheSceneEntry()
 		{

@@ -98,4 +98,12 @@ namespace Game.Tests
 
 		public static void Tap(string path) { Assert.Equal("", Program.Click(Program.Lookup(path))); }
 	}
+
+	/// <summary>A test class whose runs start the server stand-in: it stops the server after each test.</summary>
+	public abstract class ServerRun : IDisposable
+	{
+		public void Dispose() { Run.Server?.Stop(); Run.Server = null; }
+
+		protected static string Scene { get { return SceneManager.GetActiveScene().name; } }
+	}
 }

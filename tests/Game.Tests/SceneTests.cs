@@ -8,10 +8,8 @@ using Xunit;
 namespace Game.Tests
 {
 	/// <summary>The menu scenes from the scene table, with a returning player's data, and the purchase check on Title.</summary>
-	public class SceneTests : IDisposable
+	public class SceneTests : ServerRun
 	{
-		public void Dispose() { Run.Server?.Stop(); Run.Server = null; }
-
 		static void LoginToMain()
 		{
 			Run.Login();
