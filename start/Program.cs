@@ -77,6 +77,10 @@ public static class Program
 				return "ran " + frames + " frames\n";
 			case "click":
 				return Click(Lookup(rest));
+			case "touch":
+				// a tap on the screen where no button is (what BattleStory reads through Input)
+				Engine.Touch();
+				return "";
 			case "send":
 				string[] p = rest.Split(new[] { ' ' }, 3);
 				Lookup(p[0]).SendMessage(p[1], p.Length > 2 ? p[2] : null);
@@ -107,7 +111,7 @@ public static class Program
 				else return "server fail TYPE [COUNT] | server status CODE [COUNT] | server raise MASTER\n";
 				return "";
 			default:
-				return "commands: scene NAME | frames N | run | click PATH | send PATH METHOD [ARG] | scroll PATH X Y | type PATH TEXT | show [PATH] | server ... | quit\n";
+				return "commands: scene NAME | frames N | run | click PATH | touch | send PATH METHOD [ARG] | scroll PATH X Y | type PATH TEXT | show [PATH] | server ... | quit\n";
 		}
 	}
 
@@ -128,6 +132,8 @@ public static class Program
 	/// <summary>A tap: the Button's onClick, else the pointer handlers, EventTriggers and onClick events on the object.</summary>
 	public static string Click(GameObject go)
 	{
+		// a tap is also a touch of the screen
+		Engine.Touch();
 		// as the engine's raycaster: a graphic that is no raycast target, or one under a CanvasGroup that blocks no raycasts, takes no tap
 		for (Transform t = go.transform; t != null; t = t.parent)
 			if (t.gameObject.GetComponents<CanvasGroup>().Any(g => !g.blocksRaycasts)) return "no tap reaches " + go.name + " now\n";

@@ -134,13 +134,21 @@ public static partial class Scenes
 		Tap("OkBtn", template.transform, dialog.setname);
 	}
 
-	// the leader's pages, which TutoralLeader finds by name (the tester sends it Leader2Page, ConfirmationDialogPage ...)
+	// the leader's pages, which TutoralLeader finds by name: a tab for each page, each page's decision button opens the
+	// confirmation, whose YesBtn the tutorial listens to and whose NoBtn closes it
 	static void Prefab_Prefabs_TutorialLeaderCanvas(GameObject template)
 	{
-		GameObject leader = Add("TutoralLeader", template.transform);
-		leader.AddComponent<TutoralLeader>();
-		for (int i = 1; i <= 3; i++) Add("LeaderPanel " + i, leader.transform);
-		Add("YesBtn", Add("ConfirmationDialog", Add("DialogPanel", leader.transform).transform).transform).AddComponent<Button>();
+		GameObject go = Add("TutoralLeader", template.transform);
+		TutoralLeader leader = go.AddComponent<TutoralLeader>();
+		UnityAction[] pages = { leader.Leader1Page, leader.Leader2Page, leader.Leader3Page };
+		for (int i = 1; i <= 3; i++)
+		{
+			Tap("LeaderBtn " + i, go.transform, pages[i - 1]);
+			Tap("DecisionBtn", Add("LeaderPanel " + i, go.transform).transform, leader.ConfirmationDialogPage);
+		}
+		Transform confirm = Add("ConfirmationDialog", Add("DialogPanel", go.transform).transform).transform;
+		Add("YesBtn", confirm).AddComponent<Button>();
+		Tap("NoBtn", confirm, leader.ConfirmationDialogEndPage);
 	}
 
 	static void Prefab_Prefabs_SystemTutorialAdvCanvas2(GameObject template)

@@ -96,6 +96,8 @@ namespace ServerStandIn
 			}
 			if (battleApis.Contains(api)) return BattleApi(api, req, user);
 			if (questApis.Contains(api)) return QuestApi(api, req, user);
+			if (userApis.Contains(api)) return UserApi(api, req, user);
+			if (summonApis.Contains(api)) return SummonApi(api, req, user);
 			Dictionary<string, object> res = new Dictionary<string, object>();
 			switch (api)
 			{

@@ -28,6 +28,10 @@ namespace UnityEngine
 			return ProbedOnly.Contains(name) || stem != name && ProbedOnly.Contains(stem + "#");
 		}
 		static int quietFrames;
+		internal static bool touched;
+
+		/// <summary>A tap on the screen: Input has one touch, ended, in the next frame.</summary>
+		public static void Touch() { touched = true; }
 
 		/// <summary>Forgets every object and coroutine and sets time to zero (a new run).</summary>
 		public static void Reset()
@@ -97,8 +101,18 @@ namespace UnityEngine
 		}
 		static object Invoke(MonoBehaviour mb, MethodInfo m, object[] args)
 		{
+			MonoBehaviour was = running;
+			running = mb;
 			try { return m.Invoke(mb, args); }
 			catch (TargetInvocationException ex) { Debug.LogException(ex.InnerException); return null; }
+			finally { running = was; }
+		}
+		// the script whose message or coroutine is running: an object that Find makes belongs to its scene
+		static MonoBehaviour running;
+		static string HomeScene()
+		{
+			string s = running?.gameObject?.transform.root.gameObject.scene;
+			return s == null || s == DontDestroyScene ? CurrentScene : s;
 		}
 
 		// ---------- life cycle ----------
@@ -149,6 +163,7 @@ namespace UnityEngine
 			Time.Advance();
 			RunStarts();
 			foreach (MonoBehaviour mb in Live()) if (!mb.destroyed && mb.enabled_ && mb.gameObject.activeInHierarchy) CallMessage(mb, "Update");
+			foreach (Animator a in objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components).OfType<Animator>().Where(a => a.enabled_).ToList()) a.Tick();
 			int before = coroutines.Count;
 			bool timed = StepCoroutines(false);
 			foreach (MonoBehaviour mb in Live()) if (!mb.destroyed && mb.enabled_ && mb.gameObject.activeInHierarchy) CallMessage(mb, "LateUpdate");
@@ -158,6 +173,7 @@ namespace UnityEngine
 			bool loading = pendingLoads.Count > 0;
 			foreach (AsyncOperation op in pendingLoads.ToList()) { pendingLoads.Remove(op); op.Complete(); }
 			quietFrames = timed || loading || before != coroutines.Count ? 0 : quietFrames + 1;
+			touched = false;
 		}
 		static void RunStarts()
 		{
@@ -240,8 +256,11 @@ namespace UnityEngine
 				if (c.stack.Count == 0) { Finish(c); return; }
 				IEnumerator top = c.stack.Peek();
 				bool moved;
+				MonoBehaviour was = running;
+				running = c.owner;
 				try { moved = top.MoveNext(); }
 				catch (Exception ex) { Debug.LogException(ex); Finish(c); return; }
+				finally { running = was; }
 				if (c.done) return;
 				if (!moved) { c.stack.Pop(); continue; }
 				object y = top.Current;
@@ -271,10 +290,13 @@ namespace UnityEngine
 				if (t != null) matches.Add(t.gameObject);
 			}
 			GameObject active = matches.FirstOrDefault(g => g.activeInHierarchy);
-			if (active != null || matches.Count > 0) return active;
-			// nothing of that name at all: make it under the loaded scene (the parts that exist are kept)
+			// the scene of the script that looks (an added scene holds its own objects)
+			string home = HomeScene();
+			Func<GameObject, bool> own = g => g.transform.root.gameObject.scene == home;
+			if (active != null || matches.Any(own)) return active;
+			// nothing of that name in that scene: make it there (the parts that exist are kept)
 			if (parts.Any(Probed)) return null;
-			GameObject first = scene.FirstOrDefault(g => g.name == parts[0] && g.activeInHierarchy) ?? (scene.Any(g => g.name == parts[0]) ? null : new GameObject(parts[0]));
+			GameObject first = scene.FirstOrDefault(g => g.name == parts[0] && g.activeInHierarchy) ?? (scene.Any(g => g.name == parts[0] && own(g)) ? null : new GameObject(parts[0]) { scene = home });
 			if (first == null) return null;
 			if (parts.Length == 1) return first;
 			Transform found = FindPath(first.transform, string.Join("/", parts.Skip(1)), true);

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: vectors, colours, rectangles, Mathf, Random, Screen and Input (no device: no keys, no touches).
+// Stand-in for the Unity engine: vectors, colours, rectangles, Mathf, Random, Screen and Input (no device: no keys; a typed tap is a touch).
 using System;
 
 namespace UnityEngine
@@ -153,11 +153,11 @@ namespace UnityEngine
 	public enum ScreenOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation }
 	public static class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }
 
-	// No keyboard or touch screen here: taps come through the start's typed commands.
+	// No keyboard or touch screen here: taps come through the start's typed commands (a tap is one touch that ends in the next frame).
 	public static class Input
 	{
-		public static int touchCount { get { return 0; } }
-		public static Touch GetTouch(int index) { return new Touch(); }
+		public static int touchCount { get { return Engine.touched ? 1 : 0; } }
+		public static Touch GetTouch(int index) { return new Touch { phase = TouchPhase.Ended }; }
 		public static bool GetKeyDown(KeyCode key) { return false; }
 		public static bool GetKey(KeyCode key) { return false; }
 	}
