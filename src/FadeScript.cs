@@ -10,6 +10,12 @@ public class FadeScript : MonoBehaviour
 		FadeManager.Instance.LoadLevel(scene, time);
 	}
 
+	// メニューのボタンから（シーン名を引数に）
+	public void FadeOutIn(string scene)
+	{
+		FadeOutIn(scene, FADE_TIME);
+	}
+
 	public void FadeBattle()
 	{
 		FadeOutIn("Battle/Scenes/Battle", FADE_TIME);

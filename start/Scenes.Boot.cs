@@ -89,10 +89,12 @@ public static partial class Scenes
 	static void Main()
 	{
 		GameObject canvas = BootCanvas();
-		canvas.AddComponent<ChangeMain>().SelectPage = canvas;
-		canvas.AddComponent<HomeBanner>().SelectPage = canvas;
+		ChangeMain main = canvas.AddComponent<ChangeMain>();
+		main.SelectPage = canvas;
+		HomeBanner banner = canvas.AddComponent<HomeBanner>();
+		banner.SelectPage = canvas;
 		canvas.AddComponent<MyPagePopups>();
-		canvas.AddComponent<ClickDecision>();
+		ClickDecision click = canvas.AddComponent<ClickDecision>();
 		HeaderPanel header = Add("MainHeaderPanel1", canvas.transform).AddComponent<HeaderPanel>();
 		header.RankText = Add("RankText", header.transform).AddComponent<Text>();
 		header.MoneyText = Add("MoneyText", header.transform).AddComponent<Text>();
@@ -100,7 +102,32 @@ public static partial class Scenes
 		header.DiaText = Add("DiaText", header.transform).AddComponent<Text>();
 		header.TimeText = Add("TimeText", header.transform).AddComponent<Text>();
 		Add("MainTxt", canvas.transform).AddComponent<WebView>();
+		// the header's EN: its gauge and label (ENDisplayController), a tap recovers it
+		ENDisplayController en = Tap("ENBtn", header.transform, header.OnEnRecovery).gameObject.AddComponent<ENDisplayController>();
+		en.gauge = Add("ENGauge", en.transform).AddComponent<Image>();
+		en.label = Add("ENText", en.transform).AddComponent<Text>();
+		// the banners: a tap on the banner, the previous and next ones, the dots
+		banner.frame = Add("BannerFrame", canvas.transform);
+		banner.banner = Tap("BannerImg", banner.frame.transform, banner.OnTapBanner).gameObject.AddComponent<Image>();
+		banner.prev = Tap("PrevBtn", banner.frame.transform, banner.OnTapPrev).gameObject;
+		banner.next = Tap("NextBtn", banner.frame.transform, banner.OnTapNext).gameObject;
+		banner.dots = Add("DotsPanel", banner.frame.transform);
+		banner.curdot = Add("CurDotImg", banner.dots.transform).transform;
+		// the footer: the quest map (ChangeMain), the other menus (their page as ClickDecision sets it, then FadeScript), help
+		Transform footer = Add("MenuFooterPanel2", canvas.transform).transform;
+		FadeScript fade = canvas.AddComponent<FadeScript>();
+		Tap("EpicBtn", footer, main.OnTapQuest);
+		foreach (string scene in new[] { "Gatya", "Savior", "DataBase" })
+			Tap(scene + "Btn", footer, () => { click.OnClick((int)ClickDecision.BACK.NULL); fade.FadeOutIn(scene); });
+		Help(footer, canvas.transform);
 		canvas.SetActive(true);
+	}
+
+	/// <summary>The help button on footer (ChangeMainFooter) and the help page's panel and web view under canvas.</summary>
+	static void Help(Transform footer, Transform canvas)
+	{
+		Tap("HelpBtn", footer, footer.gameObject.AddComponent<ChangeMainFooter>().HelpPage);
+		Add("HelpMainTxt", Add("HelpPanel", canvas).transform).AddComponent<WebView>();
 	}
 
 	// ---------- prefabs ----------

@@ -208,13 +208,13 @@ namespace ServerStandIn
 			return null;
 		}
 
-		/// <summary>EN comes back one point per define_mst id 1 seconds, up to max_act.</summary>
+		/// <summary>EN comes back one point per define_mst id 1 seconds, up to max_act (a date still to come: from now).</summary>
 		void RecoverAct(Dictionary<string, object> user)
 		{
 			long now = Now();
 			int act = Int(user["now_act"]), max = Int(user["max_act"]);
 			int span = Int(Master("define", "id", 1)["value"]);
-			long from = Convert.ToInt64(user["act_recover_date"]);
+			long from = Math.Min(Convert.ToInt64(user["act_recover_date"]), now);
 			int gain = act >= max ? 0 : (int)Math.Min(max - act, (now - from) / span);
 			user["now_act"] = act + gain;
 			user["act_recover_date"] = act + gain >= max ? now : from + gain * span;
