@@ -113,13 +113,12 @@ public static partial class Scenes
 		banner.next = Tap("NextBtn", banner.frame.transform, banner.OnTapNext).gameObject;
 		banner.dots = Add("DotsPanel", banner.frame.transform);
 		banner.curdot = Add("CurDotImg", banner.dots.transform).transform;
-		// the footer: the quest map (ChangeMain), the other menus (their page as ClickDecision sets it, then FadeScript), help
+		// the footer: the quest map (ChangeMain), the other menus (their page as ClickDecision sets it, then FadeScript)
 		Transform footer = Add("MenuFooterPanel2", canvas.transform).transform;
 		FadeScript fade = canvas.AddComponent<FadeScript>();
 		Tap("EpicBtn", footer, main.OnTapQuest);
 		foreach (string scene in new[] { "Gatya", "Savior", "DataBase" })
 			Tap(scene + "Btn", footer, () => { click.OnClick((int)ClickDecision.BACK.NULL); fade.FadeOutIn(scene); });
-		Help(footer, canvas.transform);
 		canvas.SetActive(true);
 	}
 

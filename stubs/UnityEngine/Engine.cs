@@ -289,10 +289,10 @@ namespace UnityEngine
 				for (int i = 1; i < parts.Length && t != null; i++) t = t.children.FirstOrDefault(x => !x.destroyed && x.name == parts[i]);
 				if (t != null) matches.Add(t.gameObject);
 			}
-			GameObject active = matches.FirstOrDefault(g => g.activeInHierarchy);
-			// the scene of the script that looks (an added scene holds its own objects)
+			// the scene of the script that looks (an added scene holds its own objects): its own object first
 			string home = HomeScene();
 			Func<GameObject, bool> own = g => g.transform.root.gameObject.scene == home;
+			GameObject active = matches.Where(g => g.activeInHierarchy).OrderBy(g => own(g) ? 0 : 1).FirstOrDefault();
 			if (active != null || matches.Any(own)) return active;
 			// nothing of that name in that scene: make it there (the parts that exist are kept)
 			if (parts.Any(Probed)) return null;
