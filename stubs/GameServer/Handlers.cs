@@ -96,6 +96,7 @@ namespace ServerStandIn
 			}
 			if (battleApis.Contains(api)) return BattleApi(api, req, user);
 			if (questApis.Contains(api)) return QuestApi(api, req, user);
+			if (databaseApis.Contains(api)) return DataBaseApi(api, req, user);
 			Dictionary<string, object> res = new Dictionary<string, object>();
 			switch (api)
 			{
@@ -294,10 +295,9 @@ namespace ServerStandIn
 
 		object Friend(Dictionary<string, object> f)
 		{
-			Dictionary<string, object> other = users[Int(f["user_id"])];
-			return new Dictionary<string, object> { { "status", (string)f["kind"] == "friend" ? 1 : 0 }, { "other_user_structure", new Dictionary<string, object> {
-				{ "user_id", other["user_id"] }, { "nickname", other["nickname"] }, { "rank", other["rank"] }, { "comment", other["comment"] },
-				{ "establishment_date", f["date"] } } } };
+			Dictionary<string, object> other = OtherUser(users[Int(f["user_id"])]);
+			other["establishment_date"] = f["date"];
+			return new Dictionary<string, object> { { "status", (string)f["kind"] == "friend" ? 1 : 0 }, { "other_user_structure", other } };
 		}
 
 		IEnumerable<Dictionary<string, object>> MasterRows(string name)
