@@ -23,7 +23,7 @@ namespace ServerStandIn
 					// status: 0 none, 1 friend, 2 requested by the user, 3 waiting for the user's answer
 					string kind = FriendKind(user, Int(found["user_id"]));
 					res["status"] = kind == "friend" ? 1 : kind == "request" ? 2 : kind == "wait" ? 3 : 0;
-					res["other_user_structure"] = OtherUser(found);
+					res["other_user_structure"] = Plain(OtherUser(found));
 					break;
 				case "request_friend":
 					// type 1 sends a request, 0 takes the user's request back
