@@ -663,7 +663,7 @@ public partial class ChangeDataBase : OHBehaviour
 		{
 			if(((bool)sellData["is_awake"]) == false)
 			{
-				itemData = GameManager.GetSql("get_item", "item_id = " + saleNum);
+				itemData = GameManager.GetSql("get_item", "item_id = " + sellData["item_id"]);
 				itemMst = (Hashtable)itemData[0]["item_mst"];
 				Item_Txt_text.text = itemMst["item_name"].ToString();
 				salePrice = int.Parse(itemMst["price"].ToString());
@@ -673,7 +673,7 @@ public partial class ChangeDataBase : OHBehaviour
 			}
 			else
 			{
-				itemData = GameManager.GetSql("get_awake_material", "awake_material_id = " + saleNum);
+				itemData = GameManager.GetSql("get_awake_material", "awake_material_id = " + sellData["awake_material_id"]);
 				itemMst = (Hashtable)itemData[0]["awake_material_mst"];
 				Item_Txt_text.text = itemMst["awake_material_name"].ToString();
 				salePrice = int.Parse(itemMst["price"].ToString());

@@ -552,6 +552,12 @@ public static class GameManager
 			{
 				data["get_savior"] = Read("get_savior", "ref = 0 and user_savior_id = ?", null, 0, 1, data["user_savior_id"]);
 			}
+			// 救世主マスターの行は、その服と武器のマスター行を "dress_mst", "weapon_mst" に持つ（SaviorListDbScrollUnit, ListPanelDbSaviorUnit）
+			if (table == "savior_mst")
+			{
+				data["dress_mst"] = Read("dress_mst", "ref = 0 and dress_id = ?", null, 0, 1, data["dress_id"]);
+				data["weapon_mst"] = Read("weapon_mst", "ref = 0 and weapon_id = ?", null, 0, 1, data["weapon_id"]);
+			}
 			list.Add(data);
 		}
 		return list;

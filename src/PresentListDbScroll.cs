@@ -6,7 +6,7 @@ using System.Collections.Generic;
 
 /// <summary>
 /// プレゼント一覧 (表示中のページの分)
-/// 行は get_presentbox の1件 (data_type, data_id, data_num, expire)。受け取りは一括なので行のタップでは何もしない
+/// 行は get_presentbox の1件 (data_type, data_id, data_num, expire)。行のタップでその1件だけを受け取る (一括は ChangeDataBase.ReceiveDialogPage3)
 /// </summary>
 public class PresentListDbScroll : SaviorListScroll
 {
@@ -35,11 +35,18 @@ public class PresentListDbScroll : SaviorListScroll
 			obj.transform.FindChild("LimitTxt").GetComponent<Text>().text = GameManager.UnixTime.FromUnixTime(Convert.ToInt64(present["expire"])).ToString("yyyy/MM/dd HH:mm");
 
 			list [itemCount] ["GameObject"] = obj;
+			obj.GetComponent<InfiniteBtnIconSavior>().Init(this, itemCount);
 			obj.name = "PresentListNode" + (itemCount + 1);
 		}
 	}
 
 	public override void OnBtnTap(int id){
+		Hashtable prm = new Hashtable();
+		Hashtable present = new Hashtable();
+		present["present_id"] = list[id]["id"];
+		prm["present_data"] = new List<Hashtable> { present };
+		ChangeDataBase changeDataBase = GameObject.Find("Canvas").GetComponent<ChangeDataBase>();
+		changeDataBase.StartCoroutine(changeDataBase.receivePresentbox(prm));
 	}
 
 	public override void OnBtnLong(int id){

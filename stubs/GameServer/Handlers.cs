@@ -246,14 +246,16 @@ namespace ServerStandIn
 			return Rows(user, "presentbox").Where(p => Convert.ToInt64(p["expire"]) >= now).Cast<object>().ToList();
 		}
 
-		/// <summary>One entry per savior of the master: have is 1 when the user holds one of its units.</summary>
+		/// <summary>One entry per savior of the master: have is 1 when the user holds one of its units; select_unit_id is the unit chosen with set_savior_dictionary, else the first held.</summary>
 		IEnumerable<object> SaviorDictionary(Dictionary<string, object> user)
 		{
 			HashSet<int> held = new HashSet<int>(Rows(user, "savior").Select(s => Int(s["unit_id"])));
 			foreach (IGrouping<int, Dictionary<string, object>> g in MasterRows("savior").GroupBy(m => Int(m["savior_id"])).OrderBy(g => g.Key))
 			{
 				List<object> units = g.Select(m => (object)new Dictionary<string, object> { { "unit_id", m["unit_id"] }, { "have", held.Contains(Int(m["unit_id"])) ? 1 : 0 } }).ToList();
-				int select = g.Select(m => Int(m["unit_id"])).Where(held.Contains).DefaultIfEmpty(Int(g.First()["unit_id"])).First();
+				Dictionary<string, object> chosen = user.ContainsKey("dictionary") ? (Dictionary<string, object>)user["dictionary"] : null;
+				int select = chosen != null && chosen.ContainsKey(g.Key.ToString()) ? Int(chosen[g.Key.ToString()])
+					: g.Select(m => Int(m["unit_id"])).Where(held.Contains).DefaultIfEmpty(Int(g.First()["unit_id"])).First();
 				yield return new Dictionary<string, object> { { "savior_id", g.Key }, { "have", g.Any(m => held.Contains(Int(m["unit_id"]))) ? 1 : 0 },
 					{ "select_unit_id", select }, { "unit_data", units } };
 			}
