@@ -34,7 +34,8 @@ public class SellPanel : MonoBehaviour
 	/// </summary>
 	public void Confirmation()
 	{
-		InputField inputField = GameObject.Find("SellPanel").FindDeep("SaleInputField").GetComponent<InputField>();
+		// 入力欄のある SellMainPanel は確認画面に移ったところで閉じているので、非アクティブも探す
+		InputField inputField = GameObject.Find("SellPanel").FindDeep("SaleInputField", true).GetComponent<InputField>();
 		sellNum = int.Parse(inputField.text);
 	}
 
@@ -77,7 +78,8 @@ public class SellPanel : MonoBehaviour
 		if (!res.ContainsKey("success") || !(bool)res["success"])
 		{
 			ErrorDialog2 dlg = GameManager.ErrorDialog(transform);
-			yield return StartCoroutine(dlg.Show("通信が失敗しました", "一覧に戻る", null, null, (int num) => { GameManager.ShowConnecting(false, true); }));
+			yield return StartCoroutine(dlg.Show(res.ContainsKey("error_data") ? Convert.ToString(((Hashtable)res["error_data"])["userMessage"]) : "通信が失敗しました", "一覧に戻る", null, null,
+				(int num) => { GameManager.ShowConnecting(false, true); }));
 			yield break;
 		}
 
