@@ -2,7 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
-// ユーザーデータの読み込み。get_user の結果を GameManager に入れ、ユーザーテーブルを DlApi で取り直す。
+// ユーザーデータの読み込み。get_user の結果（ゲーム設定を含む）を GameManager に入れ、ユーザーテーブルを DlApi で取り直す。
 // DlApi がマスターの更新を知らせたら、マスターを読み直してからもう一度取得する。
 public static class UserDataLoader
 {
@@ -32,6 +32,17 @@ public static class UserDataLoader
 			GameManager.friend_id = (string)user["friend_id"];
 			GameManager.deck_id = (int)user["deck_id"];
 			PlayerPrefs.SetString(OHDefines.FRIEND_ID, GameManager.friend_id);
+			// ゲーム設定（update_setting で保存した値）
+			GameManager.volume_bgm = (int)user["bgm"];
+			GameManager.volume_se = (int)user["se"];
+			GameManager.volume_voice = (int)user["voice"];
+			GameManager.text_speed = (int)user["text_speed"];
+			GameManager.quality_3d = (int)user["quality_3d"];
+			GameManager.quality_animation = (int)user["quality_animation"];
+			GameManager.push_notification = (int)user["push_notification"];
+			GameManager.play_movie = (int)user["play_movie"];
+			GameManager.auto_battle = (int)user["auto_battle"];
+			GameManager.battle_effect = (int)user["battle_effect"];
 		}
 		yield return ExecutionAPIs(progress, connect, downloadDatas, new List<string>(USER_APIS));
 	}

@@ -158,6 +158,8 @@ public static class Program
 		if (text != null && text.text != "") b.Append(" \"").Append(text.text.Replace("\n", "\\n")).Append('"');
 		InputField input = t.gameObject.GetComponents<InputField>().FirstOrDefault();
 		if (input != null) b.Append(" [").Append(input.text).Append(']');
+		Slider slider = t.gameObject.GetComponents<Slider>().FirstOrDefault();
+		if (slider != null) b.Append(" =").Append(slider.value);
 		if (t.localPosition != Vector3.zero) b.Append(" @").Append(t.localPosition);
 		b.Append('\n');
 		for (int i = 0; i < t.childCount; i++) Show(t.GetChild(i), depth + 1, b);
