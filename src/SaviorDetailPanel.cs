@@ -105,6 +105,7 @@ public class SaviorDetailPanel : OHBehaviour
         // OnBack passes this record to the close callback, and ExecFavorite reads and updates its
         // favorite and user_savior_id.
         saviorData = svr;
+        usaviorid = (int)svr["user_savior_id"];
         this.close = close;
 		//サヴィアーキャライメージ設定
 		Image CharaImage = FindImage("CharaImage");

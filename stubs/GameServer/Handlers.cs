@@ -96,6 +96,7 @@ namespace ServerStandIn
 			}
 			if (battleApis.Contains(api)) return BattleApi(api, req, user);
 			if (questApis.Contains(api)) return QuestApi(api, req, user);
+			if (saviorApis.Contains(api)) return SaviorApi(api, req, user);
 			Dictionary<string, object> res = new Dictionary<string, object>();
 			switch (api)
 			{

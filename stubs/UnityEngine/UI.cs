@@ -37,7 +37,7 @@ namespace UnityEngine.Events
 		public void AddListener(UnityAction<T0> call) { calls.Add(call); }
 		public void RemoveListener(UnityAction<T0> call) { calls.Remove(call); }
 		public void RemoveAllListeners() { calls.Clear(); }
-		public void Invoke(T0 arg0) { foreach (UnityAction<T0> c in persistent.Cast<UnityAction<T0>>().Concat(calls).ToArray()) c(arg0); }
+		public void Invoke(T0 arg0) { foreach (Delegate c in persistent.Concat(calls).ToArray()) if (c is UnityAction v) v(); else ((UnityAction<T0>)c)(arg0); }
 	}
 	public class UnityEvent<T0, T1> : UnityEventBase
 	{
@@ -58,6 +58,8 @@ namespace UnityEditor.Events
 	{
 		public static void AddPersistentListener(UnityEvent unityEvent, UnityAction call) { unityEvent.persistent.Add(call); }
 		public static void AddPersistentListener<T0>(UnityEvent<T0> unityEvent, UnityAction<T0> call) { unityEvent.persistent.Add(call); }
+		// a listener that takes none of the event's arguments
+		public static void AddVoidPersistentListener(UnityEventBase unityEvent, UnityAction call) { unityEvent.persistent.Add(call); }
 	}
 }
 
