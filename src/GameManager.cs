@@ -243,6 +243,7 @@ public static class GameManager
 		{ "monster_skill_mst", new[] { "proc_data" } },
 		{ "passive_skill_mst", new[] { "proc_data" } },
 		{ "quest_mst", new[] { "mission_data" } },
+		{ "savior_awake_mst", new[] { "item_data" } },
 		{ "savior_grow_mst", new[] { "level_data" } },
 	};
 

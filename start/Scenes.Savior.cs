@@ -146,11 +146,12 @@ public static partial class Scenes
 		Tap("ReturnBtn", template.transform, panel.BackButton);
 	}
 
-	// the effects after a fusion and a limit break: a tap on MainPanel closes them (AnimEffect.Close)
+	// the effects after a fusion and a limit break: MainPanel's AnimEffect plays the voice; a tap on the panel closes it
+	// (the AnimEffect of the whole panel, whose end the page waits for)
 	static void Effect(GameObject template)
 	{
-		AnimEffect effect = Add("MainPanel", template.transform).AddComponent<AnimEffect>();
-		UnityEventTools.AddPersistentListener(effect.gameObject.AddComponent<Button>().onClick, effect.Close);
+		Add("MainPanel", template.transform).AddComponent<AnimEffect>();
+		UnityEventTools.AddPersistentListener(template.AddComponent<Button>().onClick, template.AddComponent<AnimEffect>().Close);
 	}
 	static void Prefab_Prefabs_SynthesisEffectPanel(GameObject template) { Effect(template); }
 	static void Prefab_Prefabs_ArousalEffectPanel(GameObject template) { Effect(template); }
