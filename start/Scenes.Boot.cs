@@ -69,6 +69,8 @@ public static partial class Scenes
 		GameObject player = Add("MoviePlayer");
 		player.SetActive(false);
 		Prefab_MoviePlayer(player);
+		// the player's skip button (its "Canvas")
+		Tap("SkipBtn", Add("Canvas", player.transform).transform, player.transform.Find("VideoManager").GetComponent<MovieViewer>().OnSkip);
 		player.SetActive(true);
 	}
 

@@ -1,5 +1,5 @@
-// The scene table's Title: ChangeTitle with the account takeover (DoModelChange) on the Canvas. Its panels are found by
-// name on first use.
+// The scene table's Title: ChangeTitle with the account takeover (DoModelChange) on the Canvas, the title's buttons
+// (start, takeover, opening movie, re-download) and the takeover's inputs. Its other panels are found by name on first use.
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -11,7 +11,8 @@ public static partial class Scenes
 		canvas.AddComponent<ClickDecision>();
 		ChangeTitle title = canvas.AddComponent<ChangeTitle>();
 		DoModelChange takeover = canvas.AddComponent<DoModelChange>();
-		Transform input = Add("TakeoverInputDialogPanel", Add("TakeoverPanel", canvas.transform).transform).transform;
+		Transform takeoverPanel = Add("TakeoverPanel", canvas.transform).transform;
+		Transform input = Add("TakeoverInputDialogPanel", takeoverPanel).transform;
 		takeover.changeIdInput = Add("ChangeIdInput", input).AddComponent<InputField>();
 		takeover.passInput = Add("PassInput", input).AddComponent<InputField>();
 		takeover.changeIdInput.onEndEdit.AddListener(s => takeover.EndEdit());
@@ -19,7 +20,13 @@ public static partial class Scenes
 		takeover.okButton = Tap("OkBtn", input, takeover.TapExecDoModelChange);
 		takeover.userName = Add("UserName", input).AddComponent<Text>();
 		takeover.userLevel = Add("UserLevel", input).AddComponent<Text>();
-		Tap("StartBtn", Add("TitlePanel", canvas.transform).transform, title.AgreementPage);
+		// the takeover's success dialog goes on to the download of that user's data
+		Tap("OkBtn", Add("SuccessDialog", takeoverPanel).transform, takeover.LoadMovie);
+		Transform titlePanel = Add("TitlePanel", canvas.transform).transform;
+		Tap("StartBtn", titlePanel, title.AgreementPage);
+		Tap("TransferBtn", titlePanel, title.TakeoverPage);
+		Tap("MovieBtn", titlePanel, title.PlayMovie);
+		Tap("ReDownLoadBtn", titlePanel, title.ReDownLoad);
 		Add("MainTxt", canvas.transform).AddComponent<WebView>();
 		canvas.SetActive(true);
 	}

@@ -96,6 +96,7 @@ namespace ServerStandIn
 			}
 			if (battleApis.Contains(api)) return BattleApi(api, req, user);
 			if (questApis.Contains(api)) return QuestApi(api, req, user);
+			if (modelChangeApis.Contains(api)) return ModelChangeApi(api, req, user);
 			Dictionary<string, object> res = new Dictionary<string, object>();
 			switch (api)
 			{
