@@ -153,6 +153,8 @@ namespace ServerStandIn
 				else if (!files.TryGetValue(file, out bytes)) { Send(ctx, 404, "Not Found", new byte[0], null); return; }
 				Send(ctx, 200, "OK", bytes, null);
 			}
+			// a file asked for by its name alone, as from a developer's machine (Experiment's download)
+			else if (files.Keys.FirstOrDefault(f => Path.GetFileName(f) == path.Substring(1)) is string named) Send(ctx, 200, "OK", files[named], null);
 			else Send(ctx, 404, "Not Found", new byte[0], null);
 		}
 
