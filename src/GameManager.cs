@@ -893,6 +893,10 @@ public static class GameManager
 	{
 		if (!string.IsNullOrEmpty(name) && name == bgmName && bgm != null && !bgm.isDone())
 		{
+			if (preview)
+			{
+				mpBgm = bgm;
+			}
 			return;
 		}
 		if (bgm != null)

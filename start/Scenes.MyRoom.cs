@@ -16,7 +16,7 @@ public static partial class Scenes
 
 	static void ChangeBattle()
 	{
-		GameObject canvas = Canvas("MainHeaderPanel", false);
+		GameObject canvas = Canvas(null, false);
 		canvas.AddComponent<ChangeBattle>().SelectScripts = canvas;
 		Add("Player").AddComponent<Player>().CScript = canvas;
 		canvas.SetActive(true);
