@@ -37,6 +37,21 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheSecondPartyChosenOnTheQuestPageIsSentAndEditedThere()
+		{
+			Run.Login("100014", "existingUserToken000000000000014");
+			string log = Run.Lines(Run.ToQuestList.Concat(new[] { "send Canvas OnSelStage 1", "run", "click QuestListContent/SaviorListBtn1", "run",
+				"scroll PartyMemberContent -1000 0", "frames 60", "click PartyMemberNode2/SaviorListBtn1", "frames 200",
+				"click PartyMemberPanel1/MainImg/SaviorListBtn5", "frames 90", "click SaviorListContent/SaviorListBtn1", "frames 90",
+				"click MainFooterPanel/BackBtn", "frames 400" }).ToArray());
+			Assert.Contains("\"select_deck_id\":2", log);
+			Assert.Contains("{\"member_type\":1,\"user_savior_id\":7,\"deck_id\":2,\"disp_order\":1}", log);
+			Assert.Equal("Quest", Scene);
+			Assert.Equal(2, GameManager.deck_id);
+			Assert.Equal("50", Run.Text("PartyMemberNode2/SaviorListBtn1/LayerLv2"));
+		}
+
+		[Fact]
 		public void AnAccessoryEquippedShowsInTheStatsAndComesOff()
 		{
 			string log = Play(Training("SelectListPageEquip").Concat(new[] { "click SaviorListContent/SaviorListBtn1", "run",
