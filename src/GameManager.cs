@@ -96,6 +96,9 @@ public static class GameManager
 		{ "awake_savior", "bI7FncoJYi4VEDTjKPSLytYn5s35epq3" },
 		{ "sell_savior", "kklBXPm9DSMsxFiJ9x57lmIEk3wf78cL" },
 		{ "sell_mix_material", "kW5EVYEaz004XkRGzbJGu3eMKMOafUPC" },
+		{ "sell_item", "IqCUbGtwaGQN7AkXKYO9cW5lV6vNTL8J" },
+		{ "sell_accessory", "PHa7l5ODAnQ1VU5gMjrZTdvjQ9kmAuMw" },
+		{ "sell_awake_material", "yoQaH5R8WdHe4Dd6uKJtHVmrxxZcCSRw" },
 		{ "equip_accessory", "Q6DAw9O6EjXeEOQ9teKNfyOaTsPvkMdy" },
 		{ "favorite_savior", "O7pwvB2MXX1isiaknN8Uqb3ZoQRSQXIY" },
 		{ "check_prisoner", "t9VQFo9hguX1G8pczTwvTxAc8lGhFOPv" },
@@ -243,6 +246,7 @@ public static class GameManager
 		{ "monster_skill_mst", new[] { "proc_data" } },
 		{ "passive_skill_mst", new[] { "proc_data" } },
 		{ "quest_mst", new[] { "mission_data" } },
+		{ "savior_awake_mst", new[] { "item_data" } },
 		{ "savior_grow_mst", new[] { "level_data" } },
 	};
 
@@ -551,6 +555,12 @@ public static class GameManager
 			if (table == "get_deck")
 			{
 				data["get_savior"] = Read("get_savior", "ref = 0 and user_savior_id = ?", null, 0, 1, data["user_savior_id"]);
+			}
+			// 救世主マスターの行は、その服と武器のマスター行を "dress_mst", "weapon_mst" に持つ（SaviorListDbScrollUnit, ListPanelDbSaviorUnit）
+			if (table == "savior_mst")
+			{
+				data["dress_mst"] = Read("dress_mst", "ref = 0 and dress_id = ?", null, 0, 1, data["dress_id"]);
+				data["weapon_mst"] = Read("weapon_mst", "ref = 0 and weapon_id = ?", null, 0, 1, data["weapon_id"]);
 			}
 			list.Add(data);
 		}
@@ -893,6 +903,10 @@ public static class GameManager
 	{
 		if (!string.IsNullOrEmpty(name) && name == bgmName && bgm != null && !bgm.isDone())
 		{
+			if (preview)
+			{
+				mpBgm = bgm;
+			}
 			return;
 		}
 		if (bgm != null)

@@ -41,7 +41,7 @@ namespace Game.Tests
 		[Fact]
 		public void PresentsOverTheLimitLeadToThePresentPage()
 		{
-			Run.Login("100007", "existingUserToken000000000000007");
+			Run.Login("100093", "existingUserToken000000000000093");
 			Run.Lines("run", "click StartBtn", "frames 300");
 			Assert.Equal("プレゼントが100件たまっています。\nプレゼントを受け取って下さい", Run.Text("ErrorText"));
 			Run.Lines("click ErorrDialogPanel(Clone)/DialogPanel/CenterBtn", "frames 200");
@@ -52,7 +52,7 @@ namespace Game.Tests
 		[Fact]
 		public void EnRecoveryTakesDiamondsAndFillsEn()
 		{
-			Home("100005");
+			Home("100091");
 			Assert.StartsWith("3/22", Run.Text("ENBtn/ENText"));
 			string log = Run.Lines("click MainHeaderPanel1/ENBtn", "frames 30", "click ErorrDialogPanel(Clone)/DialogPanel/RightBtn", "frames 100");
 			Assert.Contains("API = recover_act", log);
@@ -63,7 +63,7 @@ namespace Game.Tests
 		[Fact]
 		public void EnRecoveryWithoutDiamondsGoesToTheShop()
 		{
-			Home("100006");
+			Home("100092");
 			Run.Lines("click MainHeaderPanel1/ENBtn", "frames 30");
 			Assert.Equal("ダイヤを購入", Run.Text("DialogPanel/RightBtn/Text"));
 			string log = Run.Lines("click ErorrDialogPanel(Clone)/DialogPanel/RightBtn", "frames 100");
@@ -74,7 +74,7 @@ namespace Game.Tests
 		[Fact]
 		public void FooterButtonsReachTheirScenesAndHelpShowsTheirPages()
 		{
-			Home("100005");
+			Home("100091");
 			string[][] menus = { new[] { "GatyaBtn", "Gatya", "sublist.php?id=4" }, new[] { "SaviorBtn", "Savior", "sublist.php?id=2" },
 				new[] { "DataBaseBtn", "DataBase", "sublist.php?id=99" }, new[] { "EpicBtn", "Quest", "detail.php?id=101" } };
 			foreach (string[] menu in menus)

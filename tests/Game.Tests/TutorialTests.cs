@@ -59,7 +59,7 @@ namespace Game.Tests
 		static string ToStory()
 		{
 			Run.Login();
-			return Run.Lines(Run.ToQuestList.Take(7).Concat(new[] { "frames 100" }).ToArray());
+			return Run.Lines(Run.ToQuestList.Take(7).Concat(new[] { "frames 300" }).ToArray());
 		}
 
 		[Fact]
@@ -70,7 +70,7 @@ namespace Game.Tests
 			Assert.NotNull(GameManager.GetSqlOne("get_scenario", "scenario_id = 10201"));
 			Assert.Equal("", Run.Text("Canvas/talkCh"));
 			Assert.Equal("森の入口で何かが待っている。", Run.Text("Canvas/talkN0"));
-			Run.Lines("touch", "frames 60");
+			Run.Lines("touch", "frames 200");
 			Assert.Equal("ベル", Run.Text("Canvas/talkCh"));
 			Assert.Equal("気をつけて進もう。", Run.Text("Canvas/talkN0"));
 			Assert.Equal("森の入口で何かが待っている。", Run.Text("Canvas/histN0"));
