@@ -1,6 +1,7 @@
-// Stand-in for the game's server: summons. do_summon draws saviours from the summon master's lineup by its weights
-// with the server's random (seeded at its start, so that a run plays again alike); here only the tutorial's one free
-// summon (tutorial step 5, which it moves on to 6) is served. do_scout turns summon materials and gold into a saviour,
+// Stand-in for the game's server: summons. do_summon draws saviours (summon_type 2) or accessories (3) from the summon
+// master's lineup by its weights with the server's random (seeded at its start, so that a run plays again alike): the
+// tutorial's one free summon (tutorial step 5, which it moves on to 6), and after the tutorial one draw for the row's
+// diamonds or eleven for ten times them. do_scout turns summon materials and gold into a saviour,
 // drawn among the units of the highest class that the number of materials reaches (one class a 10); in the tutorial
 // (step 6, moved on to 7) the materials are the tutorial's own and cost nothing.
 using System;
@@ -24,10 +25,16 @@ namespace ServerStandIn
 					long now = Now();
 					if (summon == null || Convert.ToInt64(summon["start_date"]) > now || Convert.ToInt64(summon["end_date"]) < now)
 						return Error("error", 6001, "この召喚は開催されていません。");
-					int count = Int(req["count"]);
-					if (Int(user["tutorial_id"]) != 5 || count != 1) return Error("error", 6002, "この召喚はできません。");
-					user["tutorial_id"] = 6;
-					res["savior_data"] = Keyed(Enumerable.Range(0, count).Select(i => NewSavior(user, Draw(summon))));
+					int count = Int(req["count"]), type = Int(summon["summon_type"]);
+					// チュートリアル(5)の無料召喚は1回、それ以外はチュートリアル後に1回か11連(10回分のダイヤ)
+					bool free = Int(user["tutorial_id"]) == 5 && count == 1 && type == 2;
+					if (!free && (Int(user["tutorial_id"]) < 9 || (count != 1 && count != 11) || type == 1)) return Error("error", 6002, "この召喚はできません。");
+					int price = Int(summon["diamond"]) * (count == 1 ? 1 : 10);
+					if (free) user["tutorial_id"] = 6;
+					else if (Int(user["diamond"]) < price) return Error("error", 6006, "ダイヤが不足しています。");
+					else user["diamond"] = Int(user["diamond"]) - price;
+					if (type == 3) res["accessory_data"] = Keyed(Enumerable.Range(0, count).Select(i => NewAccessory(user, Draw(summon, 6))));
+					else res["savior_data"] = Keyed(Enumerable.Range(0, count).Select(i => NewSavior(user, Draw(summon, 1))));
 					res["diamond"] = user["diamond"];
 					break;
 				case "do_scout":
@@ -61,10 +68,10 @@ namespace ServerStandIn
 			return res;
 		}
 
-		/// <summary>A saviour unit of the lineup, drawn by the weights.</summary>
-		int Draw(Dictionary<string, object> summon)
+		/// <summary>An id of the lineup's rows of that data type (1 a saviour unit, 6 an accessory), drawn by the weights.</summary>
+		int Draw(Dictionary<string, object> summon, int dataType)
 		{
-			List<Dictionary<string, object>> lineup = ((object[])summon["lineup_data"]).Cast<Dictionary<string, object>>().Where(l => Int(l["data_type"]) == 1).ToList();
+			List<Dictionary<string, object>> lineup = ((object[])summon["lineup_data"]).Cast<Dictionary<string, object>>().Where(l => Int(l["data_type"]) == dataType).ToList();
 			int r = draws.Next(lineup.Sum(l => Int(l["weight"])));
 			foreach (Dictionary<string, object> l in lineup)
 				if ((r -= Int(l["weight"])) < 0) return Int(l["data_id"]);
@@ -80,6 +87,13 @@ namespace ServerStandIn
 			Dictionary<string, object> structure = Savior(Rows(user, "savior").Last());
 			structure["new_flag"] = first;
 			return new Dictionary<string, object> { { "savior_structure", structure }, { "new_flag", first } };
+		}
+
+		/// <summary>Gives the user an accessory: accessory_structure is its new row.</summary>
+		object NewAccessory(Dictionary<string, object> user, int accessoryId)
+		{
+			Give(user, 6, accessoryId, 1);
+			return new Dictionary<string, object> { { "accessory_structure", Rows(user, "accessory").Last() } };
 		}
 	}
 }
