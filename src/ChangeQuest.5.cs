@@ -269,6 +269,21 @@ public partial class ChangeQuest : MonoBehaviour
 
 	public void GovernanceDetailPage( )
 	{
+		GameManager.SetBack( QuestPage );
+		Quest_Panel.SetActive( false );
+		Event_Panel.SetActive( false );
+		Event_Quest_Panel.SetActive( false );
+		Item_Panel.SetActive( false );
+		Confirmation_Panel.SetActive( false );
+		Dialog_Panel.SetActive( false );
+		GovernanceDetail_Panel.SetActive( true );
+		GovernanceSaviorList_Panel.SetActive( false );
+		Savior_DetailPanel.SetActive( false );
+		TowerEvent_Panel.SetActive( false );
+		Confirmation_Panel2.SetActive( false );
+		Prisoner_panel.SetActive( false );
+
+		GetComponent<ListPanelDbGovernanceArea>( ).Init( null, null );
 	}
 
 	public void GovernancePage( Hashtable areaData )

@@ -244,6 +244,8 @@ public static class GameManager
 		{ "passive_skill_mst", new[] { "proc_data" } },
 		{ "quest_mst", new[] { "mission_data" } },
 		{ "savior_grow_mst", new[] { "level_data" } },
+		{ "schedule_mst", new[] { "schedule_data" } },
+		{ "tower_quest_mst", new[] { "first_reward_data", "wave_scenario_data" } },
 	};
 
 	// 応答にテーブル名のキーが無いとき、行を持つキー。マスターの応答は行をテーブル名の下に置くので空

@@ -29,6 +29,7 @@ public class ListPanelDbGovernance : ListPanelDbSaviorSelect
 				Hashtable smst = GameManager.GetSql("savior_mst", "savior_id = " + Convert.ToInt64(s["savior_id"]), null, 0, 1)[0];
 				if (!deck.Where((Hashtable data) => Convert.ToInt64(data["user_savior_id"]) == Convert.ToInt64(s["user_savior_id"])).Any<Hashtable>() && (int)s["prisoner"] != 1)
 				{
+					s["is_material"] = false;
 					results.Add(s);
 				}
 			}

@@ -7,7 +7,7 @@ using System.Linq;
 
 /// <summary>
 /// 選んだステージ(GameManager.stage_id)のクエスト一覧
-/// 行は quest_mst に番号(num)と get_quest のクリア状態(status)を付けたもの。タップしたクエストをクエストの種類どおりに始める
+/// 行は quest_mst に番号(num)と get_quest のクリア状態(status)を付けたもの。タップしたクエストは OnSelQuest で始める
 /// </summary>
 public class QuestListScrollSelect : SaviorListScroll
 {
@@ -42,8 +42,8 @@ public class QuestListScrollSelect : SaviorListScroll
 		obj.transform.FindChild("EnergyImg/EnergyTxt").GetComponent<Text>().text = list[itemCount]["dec_act"].ToString();
 		obj.transform.FindChild("DifficultyImg/DifficultyTxt").GetComponent<Text>().text = changeQuest.setDifficulty((int)list[itemCount]["difficulty"]);
 		obj.transform.FindChild("NumberLabel/SceneTxt").GetComponent<Text>().text = "no." + list[itemCount]["num"].ToString();
-		// クリア済み (get_quest の status 1)
-		obj.transform.FindChild("ClearImg").gameObject.SetActive(Convert.ToInt32(list[itemCount]["status"]) == 1);
+		// クリア済み (get_quest の status 2)
+		obj.transform.FindChild("ClearImg").gameObject.SetActive(Convert.ToInt32(list[itemCount]["status"]) == 2);
 
 		GameObject.Find("Canvas").GetComponent<ClickDecision>().SetAddListener(obj);
 		list[itemCount]["GameObject"] = obj;
@@ -53,7 +53,6 @@ public class QuestListScrollSelect : SaviorListScroll
 
 	public override void OnBtnTap(int id)
 	{
-		GameManager.quest_id = (int)list[id]["quest_id"];
-		GameObject.Find("Canvas").GetComponent<ChangeQuest>().CheckEventQuestType(list[id]);
+		GameObject.Find("Canvas").GetComponent<ChangeQuest>().OnSelQuest((int)list[id]["idx"]);
 	}
 }

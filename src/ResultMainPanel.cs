@@ -11,7 +11,7 @@ public class ResultMainPanel : MonoBehaviour
 	public Text goldText;		// 獲得ゴールド
 	public Image expBar;		// 経験値バー
 
-	// クエスト終了(finish_quest)の player_data でプレイヤーのランクと経験値を更新して表示する
+	// クエスト終了(finish_quest)の player_data でプレイヤーのランクと経験値、ENを更新して表示する
 	// バーは今の位置から伸ばし、ランクが上がったらランクアップダイアログを出す
 	public IEnumerator UserLevelSetToPanel()
 	{
@@ -21,6 +21,9 @@ public class ResultMainPanel : MonoBehaviour
 		{
 			GameManager.rank = Convert.ToInt32(player["rank"]);
 			GameManager.exp = Convert.ToInt32(player["exp"]);
+			GameManager.now_act = Convert.ToInt32(player["now_act"]);
+			GameManager.max_act = Convert.ToInt32(player["max_act"]);
+			GameManager.act_recover_date = Convert.ToInt32(player["act_recover_date"]);
 		}
 
 		goldText.text = Convert.ToString(GameManager.finish_quest["get_gold"]);

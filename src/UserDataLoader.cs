@@ -10,7 +10,7 @@ public static class UserDataLoader
 	static readonly string[] USER_APIS = {
 		"get_savior", "get_deck", "get_item", "get_accessory", "get_mix_material", "get_awake_material",
 		"get_summon_material", "get_savior_dictionary", "get_presentbox", "get_friend",
-		"get_area", "get_stage", "get_quest", "get_scenario", "get_bgm", "get_bgm_scene",
+		"get_area", "get_stage", "get_quest", "get_scenario", "get_bgm", "get_bgm_scene", "get_tower_quest",
 	};
 
 	public static IEnumerator Execution(LoadingLevelTips2 progress, Connecting connect, DownloadDatas downloadDatas, Hashtable user)

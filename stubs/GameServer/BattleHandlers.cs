@@ -1,5 +1,6 @@
-// Stand-in for the game's server: the battle's APIs. A quest's start answers its waves from the quest master; its end
-// gives the rewards of the enemies the party beat (exp, gold, drops) and takes the items used, or takes the fallen
+// Stand-in for the game's server: the battle's APIs. A quest's start (a tower quest's from the tower master) answers
+// its waves from the quest master and keeps the prisoner to rescue and the helper; its end gives the rewards of the
+// enemies the party beat (exp, gold, drops), frees the rescued prisoner and takes the items used, or takes the fallen
 // saviours prisoner; a continue costs diamonds (define_mst id 7); the settings are kept with the user.
 using System;
 using System.Collections.Generic;
@@ -10,7 +11,7 @@ namespace ServerStandIn
 	public partial class GameServer
 	{
 		static readonly HashSet<string> battleApis = new HashSet<string> {
-			"start_quest", "finish_quest", "finish_tower_quest", "continue_quest", "continue_tower_quest", "update_setting" };
+			"start_quest", "start_tower_quest", "finish_quest", "finish_tower_quest", "continue_quest", "continue_tower_quest", "update_setting" };
 
 		/// <summary>An API of the battle, answered from the request, the user's state and the masters.</summary>
 		Dictionary<string, object> BattleApi(string api, Dictionary<string, object> req, Dictionary<string, object> user)
@@ -26,12 +27,15 @@ namespace ServerStandIn
 			switch (api)
 			{
 				case "start_quest":
+				case "start_tower_quest":
 					RecoverAct(user);
 					int act = Int(user["now_act"]) - Int(quest["dec_act"]);
 					if (act < 0) return Error("error", 4002, "ENが不足しています。");
 					if (Int(user["now_act"]) >= Int(user["max_act"])) user["act_recover_date"] = Now();
 					user["now_act"] = act;
-					user["battle"] = Clone(new Dictionary<string, object> { { "quest_id", quest["quest_id"] }, { "battle_data", quest["battle_data"] } });
+					user["battle"] = Clone(new Dictionary<string, object> { { "quest_id", quest["quest_id"] }, { "battle_data", quest["battle_data"] },
+						{ "release_user_savior_id", req.ContainsKey("release_user_savior_id") ? req["release_user_savior_id"] : 0 },
+						{ "supporter_user_id", req.ContainsKey("supporter_user_id") ? req["supporter_user_id"] : 0 } });
 					res["battle_data"] = Keyed((object[])quest["battle_data"]);
 					// the story after the quest; none is null (the master's index column holds 0)
 					res["after_scenario_id"] = Int(quest["after_scenario_id"]) == 0 ? null : quest["after_scenario_id"];
@@ -63,7 +67,8 @@ namespace ServerStandIn
 
 		/// <summary>
 		/// The end of a quest. Won (result 1): the exp, gold and drops of each enemy that did not get away, the exp to
-		/// each saviour of the party still standing, the quest cleared. Lost: the saviours that fell are prisoners.
+		/// each saviour of the party still standing, the quest cleared, the prisoner taken along freed, the helper named
+		/// (supporter_data). Lost: the saviours that fell are prisoners.
 		/// Either way the items used are gone.
 		/// </summary>
 		void FinishQuest(string api, Dictionary<string, object> req, Dictionary<string, object> user, Dictionary<string, object> quest, Dictionary<string, object> res)
@@ -75,6 +80,7 @@ namespace ServerStandIn
 					Dictionary<string, object> item = Rows(user, "item").FirstOrDefault(r => Int(r["item_id"]) == Int(used["item_id"]));
 					if (item != null) item["num"] = Math.Max(0, Int(item["num"]) - Int(used["num"]));
 				}
+			Dictionary<string, object> battle = user.ContainsKey("battle") ? (Dictionary<string, object>)user["battle"] : new Dictionary<string, object>();
 			user.Remove("battle");
 			List<object> saviors = new List<object>();
 			if (Int(req["result"]) != 1)
@@ -113,6 +119,13 @@ namespace ServerStandIn
 				}
 			}
 			foreach (Dictionary<string, object> d in drops) Give(user, Int(d["data_type"]), Int(d["data_id"]), Int(d["data_num"]));
+			Dictionary<string, object> rescued = Rows(user, "savior").FirstOrDefault(r => battle.ContainsKey("release_user_savior_id") && Int(r["user_savior_id"]) == Int(battle["release_user_savior_id"]));
+			if (rescued != null)
+			{
+				rescued["prisoner"] = 0;
+				rescued["prison_release_time"] = 0;
+			}
+			Dictionary<string, object> helper = battle.ContainsKey("supporter_user_id") && users.ContainsKey(Int(battle["supporter_user_id"])) ? users[Int(battle["supporter_user_id"])] : null;
 
 			user["gold"] = Int(user["gold"]) + gold;
 			user["exp"] = Int(user["exp"]) + exp;
@@ -130,7 +143,14 @@ namespace ServerStandIn
 				Dictionary<string, object> row = Equals(p["supporter"], true) ? null : Rows(user, "savior").FirstOrDefault(r => Int(r["user_savior_id"]) == Int(p["user_savior_id"]));
 				if (row == null)
 				{
-					saviors.Add(new Dictionary<string, object> { { "user_savior_id", p["user_savior_id"] } });
+					// the helper's saviour, as its owner has it
+					Dictionary<string, object> lent = helper == null ? null : Rows(helper, "savior").FirstOrDefault(r => Equals(p["supporter"], true) && Int(r["user_savior_id"]) == Int(p["user_savior_id"]));
+					saviors.Add(lent == null ? new Dictionary<string, object> { { "user_savior_id", p["user_savior_id"] } }
+						: new Dictionary<string, object> { { "user_savior_id", p["user_savior_id"] }, { "savior_structure", Savior(lent) } });
+					if (lent != null)
+						res["supporter_data"] = Keyed(new object[] { new Dictionary<string, object> { { "other_user_structure", new Dictionary<string, object> {
+							{ "user_id", helper["user_id"] }, { "nickname", helper["nickname"] }, { "rank", helper["rank"] }, { "comment", helper["comment"] },
+							{ "friend_id", helper["friend_id"] }, { "savior_structure", Savior(lent) } } } } });
 					continue;
 				}
 				if (!Equals(p["getaway"], true) && !Equals(p["prisoner"], true))
@@ -147,8 +167,10 @@ namespace ServerStandIn
 
 			// the quest is cleared; a first clear opens the next quest (and its stage and area)
 			bool first = !Rows(user, "quest").Any(q => Int(q["quest_id"]) == Int(quest["quest_id"]));
+			Func<object> areaStatus = () => Int(quest["quest_category"]) != 1 ? null : Progress(user, "area").Cast<Dictionary<string, object>>().Where(a => Int(a["area_id"]) == Int(Stage(quest)["area_id"])).Select(a => a["status"]).FirstOrDefault();
 			if (first && api == "finish_quest")
 			{
+				object before = areaStatus();
 				List<object> open = Progress(user, "quest").Cast<Dictionary<string, object>>().Select(q => q["quest_id"]).ToList();
 				List<object> stages = Progress(user, "stage").ToList(), areas = Progress(user, "area").ToList();
 				user["quest"] = ((object[])user["quest"]).Concat(new object[] { new Dictionary<string, object> { { "quest_id", quest["quest_id"] }, { "missions", new object[0] } } }).ToArray();
@@ -156,7 +178,9 @@ namespace ServerStandIn
 				List<object> next = Progress(user, "quest").Cast<Dictionary<string, object>>().Select(q => q["quest_id"]).Where(q => !open.Any(o => Int(o) == Int(q))).ToList();
 				if (next.Count > 0) unlock["quest_data"] = Keyed(next);
 				if (Progress(user, "stage").Count() > stages.Count) unlock["stage_data"] = Keyed(new object[] { 1 });
-				if (Progress(user, "area").Count() > areas.Count) res["area_data"] = unlock["area_data"] = Keyed(new object[] { 1 });
+				if (Progress(user, "area").Count() > areas.Count) unlock["area_data"] = Keyed(new object[] { 1 });
+				// the quest's area conquered by this clear: its governance opens
+				if (Equals(areaStatus(), 2) && !Equals(before, 2)) res["area_data"] = Keyed(new object[] { new Dictionary<string, object> { { "area_id", Stage(quest)["area_id"] } } });
 				if (unlock.Count > 0) res["unlock_data"] = unlock;
 			}
 			if (api == "finish_tower_quest" && first)
@@ -166,7 +190,9 @@ namespace ServerStandIn
 				{
 					foreach (Dictionary<string, object> r in ((object[])quest["first_reward_data"]).Cast<Dictionary<string, object>>())
 						Give(user, Int(r["data_type"]), Int(r["data_id"]), Int(r["data_num"]));
-					res["quest_reward_data"] = Keyed((object[])quest["first_reward_data"]);
+					// as the client names them: gold (7) or diamonds (8)
+					res["quest_reward_data"] = Keyed(((object[])quest["first_reward_data"]).Cast<Dictionary<string, object>>()
+						.Select(r => (object)new Dictionary<string, object> { { Int(r["data_type"]) == 7 ? "gold" : "diamond", r["data_num"] } }));
 				}
 			}
 

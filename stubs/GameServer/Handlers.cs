@@ -96,6 +96,7 @@ namespace ServerStandIn
 			}
 			if (battleApis.Contains(api)) return BattleApi(api, req, user);
 			if (questApis.Contains(api)) return QuestApi(api, req, user);
+			if (towerAreaApis.Contains(api)) return TowerAreaApi(api, req, user);
 			Dictionary<string, object> res = new Dictionary<string, object>();
 			switch (api)
 			{
@@ -218,11 +219,13 @@ namespace ServerStandIn
 			user["act_recover_date"] = act + gain >= max ? now : from + gain * span;
 		}
 
-		/// <summary>savior_structure: the savior master's row with the user's own values over it, and the skills learnt by its level.</summary>
+		/// <summary>savior_structure: the savior master's row with the user's own values over it, the skills learnt by its level and
+		/// its dress (dress_mst).</summary>
 		Dictionary<string, object> Savior(Dictionary<string, object> row)
 		{
 			Dictionary<string, object> s = new Dictionary<string, object>(Master("savior", "unit_id", row["unit_id"]));
 			foreach (KeyValuePair<string, object> kv in row) s[kv.Key] = kv.Value;
+			s["dress_mst"] = Master("dress", "dress_id", s["dress_id"]);
 			Dictionary<string, object> skills = Master("savior_skill", "savior_id", s["savior_id"]);
 			s["skill_data"] = skills == null ? new object[0] : ((object[])skills["skill_data"]).Cast<Dictionary<string, object>>()
 				.Where(k => Int(k["level"]) <= Int(s["level"])).ToArray();
