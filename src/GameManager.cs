@@ -185,7 +185,7 @@ public static class GameManager
 		{ "monster_skill_mst", Cols("monster_skill_id") },
 		{ "passive_skill_mst", Cols("passive_skill_id") },
 		{ "player_rank_mst", Cols("rank") },
-		{ "quest_mst", Cols("quest_id", "stage_id", "idx", "quest_category", "before_scenario_id", "after_scenario_id") },
+		{ "quest_mst", Cols("quest_id", "stage_id", "idx", "quest_category", "before_scenario_id", "after_scenario_id", "schedule_group_id") },
 		{ "savior_mst", Cols("savior_id", "unit_id") },
 		{ "savior_awake_mst", Cols("class") },
 		{ "savior_grow_mst", Cols("class", "level_data__level") },

@@ -49,6 +49,30 @@ public static partial class Scenes
 		Icon<ListBtnIconGovernance>(Add("ChangeBtn", template.transform));
 	}
 
+	// a floor of the training tower: its tap (ClickImg) shows the floor's details, with the floor's images
+	static GameObject TowerFloor()
+	{
+		GameObject floor = Item("TowerNode");
+		TowerQuestBtn button = Link(Add("ClickImg", floor.transform).AddComponent<TowerQuestBtn>(), "onNode", "nomalNode", "noNode");
+		Field(typeof(TowerQuestBtn), "questNumberTxt").SetValue(button, Add("QuestNumberTxt", floor.transform).AddComponent<Text>());
+		Field(typeof(TowerQuestBtn), "itemBaseImg").SetValue(button, Add("ItemBaseImg", floor.transform).AddComponent<Image>());
+		Field(typeof(TowerQuestBtn), "lockImg").SetValue(button, Add("LockImg", floor.transform).AddComponent<Image>());
+		Wire(floor.transform, "ClickImg", button.OnButtonTap);
+		return floor;
+	}
+
+	// the tower quest's settings page: the details under `ConfirmationPanel 2/InformationPanel 2`, with the tabs it finds deep
+	static void TowerSettings(TowerBattleSettingPanel settings, Transform body)
+	{
+		Transform information = Add("InformationPanel 2", Add("ConfirmationPanel 2", body).transform).transform;
+		foreach (string panel in new[] { "InformationDetailPanel", "TrendDetailPanel", "LimitDetailPanel", "RemunerationDetailPanel" }) Add(panel, information);
+		for (int i = 1; i <= 4; i++) Add("TabImg " + i, information);
+		Field(typeof(TowerBattleSettingPanel), "parentPanel").SetValue(settings, information);
+	}
+
+	// the dialog of a held saviour (SaviorListScroll): its OK takes the saviour along to be rescued
+	static void Prefab_Prefabs_PrisonerMainPanel(GameObject template) { template.AddComponent<PrisonerMainPanel>(); }
+
 	// a saviour's row of the result's second page (ResultUnitPanel)
 	static void Prefab_Prefabs_RizarudoStatus(GameObject template) { Icon<ListBtnIconSaviorSelect>(Add("SaviorListBtn", template.transform)); }
 }
