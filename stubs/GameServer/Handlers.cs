@@ -97,6 +97,7 @@ namespace ServerStandIn
 			if (battleApis.Contains(api)) return BattleApi(api, req, user);
 			if (questApis.Contains(api)) return QuestApi(api, req, user);
 			if (towerAreaApis.Contains(api)) return TowerAreaApi(api, req, user);
+			if (saviorApis.Contains(api)) return SaviorApi(api, req, user);
 			if (databaseApis.Contains(api)) return DataBaseApi(api, req, user);
 			if (modelChangeApis.Contains(api)) return ModelChangeApi(api, req, user);
 			Dictionary<string, object> res = new Dictionary<string, object>();
