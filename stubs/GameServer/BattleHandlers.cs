@@ -191,8 +191,9 @@ namespace ServerStandIn
 					foreach (Dictionary<string, object> r in ((object[])quest["first_reward_data"]).Cast<Dictionary<string, object>>())
 						Give(user, Int(r["data_type"]), Int(r["data_id"]), Int(r["data_num"]));
 					// as the client names them: gold (7) or diamonds (8)
-					res["quest_reward_data"] = Keyed(((object[])quest["first_reward_data"]).Cast<Dictionary<string, object>>()
-						.Select(r => (object)new Dictionary<string, object> { { Int(r["data_type"]) == 7 ? "gold" : "diamond", r["data_num"] } }));
+					List<object> named = ((object[])quest["first_reward_data"]).Cast<Dictionary<string, object>>().Where(r => Int(r["data_type"]) == 7 || Int(r["data_type"]) == 8)
+						.Select(r => (object)new Dictionary<string, object> { { Int(r["data_type"]) == 7 ? "gold" : "diamond", r["data_num"] } }).ToList();
+					if (named.Count > 0) res["quest_reward_data"] = Keyed(named);
 				}
 			}
 
