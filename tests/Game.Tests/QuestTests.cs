@@ -15,7 +15,7 @@ namespace Game.Tests
 		static readonly string[] Win = { "send Canvas OnTapQuestStart", "frames 600", "click UIButtonAuto", "frames 2500", "click Canvas/Screen", "frames 300", "run" };
 		static readonly string[] ToEventQuest = { "send Canvas EventPage", "run", "click EventContent/SaviorListBtn1/MainImg/BannerImg", "run",
 			"click EventQuestListContent/SaviorListBtn1", "run" };
-		static readonly string[] ScenarioQuest = { "click QuestListContent/SaviorListBtn2", "frames 200" };
+		static readonly string[] ScenarioQuest = { "click QuestListContent/SaviorListBtn2", "frames 400" };
 
 		static string Play(string user, string token, params string[][] lines)
 		{
