@@ -96,12 +96,21 @@ namespace Game.Tests
 			Assert.Equal(0, GameManager.GetSqlOne("get_savior", "user_savior_id = 504")["prisoner"]);
 		}
 
+		static readonly string[] AgainFromTheResult = { "send Canvas NextQuest", "run", "click EventQuestListContent/SaviorListBtn1", "run", "send Canvas OnTapQuestStart", "frames 200" };
+
 		[Fact]
-		public void TooLittleEnForAQuestSendsAPlayerWithoutDiamondsToTheShop()
+		public void TooLittleEnForAQuestIsRecoveredWithDiamondsElseTheShop()
 		{
-			Play("100003", "existingUserToken000000000000003", Run.ToQuestList, ToEventQuest, Win,
-				new[] { "send Canvas NextQuest", "run", "click EventQuestListContent/SaviorListBtn1", "run", "send Canvas OnTapQuestStart", "frames 200" });
+			// 7 EN left after the event quest of 15: the start offers a full recovery for 5 diamonds
+			Expedite(ToEventQuest, Win, AgainFromTheResult);
 			Assert.Equal("ENが不足しています。\nダイヤを5個消費し\nENを全回復しますか", Run.Text("ErorrDialogPanel(Clone)/DialogPanel/Panel/ErrorText"));
+			string log = Run.Lines("click ErorrDialogPanel(Clone)/DialogPanel/RightBtn", "frames 600");
+			Assert.True(log.IndexOf("API = recover_act") < log.IndexOf("API = start_quest"));
+			Assert.Equal(115, GameManager.diamond);
+			Assert.Equal("Battle/Scenes/Battle", Scene);
+
+			Play("100003", "existingUserToken000000000000003", Run.ToQuestList, ToEventQuest, Win, AgainFromTheResult);
+			Assert.Equal("ダイヤを購入", Run.Text("ErorrDialogPanel(Clone)/DialogPanel/RightBtn/Text"));
 			Run.Lines("click ErorrDialogPanel(Clone)/DialogPanel/RightBtn", "run");
 			Assert.Equal("Shop", Scene);
 		}
@@ -118,27 +127,29 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void ResultSendsAFriendRequestToTheHelperAndOffersEnForARetry()
+		public void ResultSendsAFriendRequestToTheHelperAndGoesToTheNextQuest()
 		{
-			string log = Expedite(ToEventQuest, new[] { "click GuestContent/SaviorListBtn1", "run" }, Win, new[] { "send Canvas Page2Open", "run" });
+			Expedite(ToEventQuest, new[] { "click GuestContent/SaviorListBtn1", "run" }, Win, new[] { "send Canvas Page2Open", "run" });
 			Assert.Equal("フレンド申請", Run.Text("SaviorListBtn4/FriendBtn/Text"));
-			log = Run.Lines("click SaviorListBtn4/FriendBtn", "frames 200", "click ReStartBtn", "run");
+			string log = Run.Lines("click SaviorListBtn4/FriendBtn", "frames 200");
 			Assert.Matches("request_friend.php:param=\\{[^\n]*\"type\":1", log);
 			Assert.Equal("申請済み", Run.Text("SaviorListBtn4/FriendBtn/Text"));
-			// 7 EN left for a quest of 15: the retry offers the recovery instead
-			Assert.Equal("ENが足りませんダイヤを5個使用してENを全回復しますか？", Run.Text("EnRecoverDialog/RetryTxt"));
-			Assert.NotNull(Program.Lookup("Canvas/DialogPanel"));
-			Assert.Throws<ArgumentException>(() => Program.Lookup("RetryDialog"));
 			Run.Lines("send Canvas NextQuest", "run");
 			Assert.Equal("Quest", Scene);
 			Assert.Equal("スライム祭り", Run.Text("EventQuestListContent/SaviorListBtn1/TitleTxt"));
 		}
 
 		[Fact]
-		public void RetryWithEnoughEnGoesBackToTheQuestsParty()
+		public void RetryChecksEnAgainAndOffersItsRecoveryFirst()
 		{
-			Play("100001", "existingUserToken000000000000001", Run.ToQuestList, new[] { "send Canvas OnSelStage 1", "run",
-				"click QuestListContent/SaviorListBtn1", "run" }, Win, new[] { "click ReStartBtn", "run", "click RetryDialog/OkBtn", "frames 100", "run" });
+			Expedite(ToEventQuest, Win, new[] { "click ReStartBtn", "run" });
+			// 7 EN left for a quest of 15: the recovery is offered, not the retry
+			Assert.NotNull(Program.Lookup("Canvas/DialogPanel"));
+			Assert.Throws<ArgumentException>(() => Program.Lookup("RetryDialog"));
+			string log = Run.Lines("click EnRecoverDialog/OkBtn", "frames 200", "click EnRecoverEndDialog/OkBtn", "click ReStartBtn", "run");
+			Assert.Contains("API = recover_act", log);
+			Assert.Equal(22, GameManager.now_act);
+			Run.Lines("click RetryDialog/OkBtn", "frames 100", "run");
 			Assert.Equal("Quest", Scene);
 			Assert.NotNull(Program.Lookup("ConfirmationPanel"));
 		}
