@@ -156,11 +156,7 @@ namespace ServerStandIn
 				if (!Equals(p["getaway"], true) && !Equals(p["prisoner"], true))
 				{
 					row["exp"] = Int(row["exp"]) + exp;
-					Dictionary<string, object> s = Master("savior", "unit_id", row["unit_id"]);
-					Dictionary<string, object> grow = Master("savior_grow", "class", s["class"]);
-					if (grow != null)
-						row["level"] = ((object[])grow["level_data"]).Cast<Dictionary<string, object>>()
-							.Where(l => Int(l["exp"]) <= Int(row["exp"]) && Int(l["level"]) <= Int(s["max_level"])).Select(l => Int(l["level"])).DefaultIfEmpty(Int(row["level"])).Max();
+					LevelUp(row, Master("savior", "unit_id", row["unit_id"]));
 				}
 				saviors.Add(new Dictionary<string, object> { { "user_savior_id", row["user_savior_id"] }, { "savior_structure", Savior(row) } });
 			}

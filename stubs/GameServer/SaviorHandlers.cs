@@ -51,16 +51,7 @@ namespace ServerStandIn
 					}
 					user["gold"] = Int(user["gold"]) - price;
 					mixBase["exp"] = Int(mixBase["exp"]) + (int)gain;
-					// a level's grow row holds the exp from the level below; the saviour's exp is the running total
-					List<Dictionary<string, object>> grow = MasterRows("savior_grow").Where(g => Int(g["class"]) == Int(baseMst["class"]))
-						.SelectMany(g => ((object[])g["level_data"]).Cast<Dictionary<string, object>>()).OrderBy(l => Int(l["level"])).ToList();
-					int cap = LevelCap(mixBase, baseMst), total = grow.Where(l => Int(l["level"]) <= Int(mixBase["level"])).Sum(l => Int(l["exp"]));
-					foreach (Dictionary<string, object> l in grow.Where(l => Int(l["level"]) > Int(mixBase["level"]) && Int(l["level"]) <= cap))
-					{
-						if (total + Int(l["exp"]) > Int(mixBase["exp"])) break;
-						total += Int(l["exp"]);
-						mixBase["level"] = l["level"];
-					}
+					LevelUp(mixBase, baseMst);
 					RemoveSaviors(user, fed);
 					user["mix_material"] = Rows(user, "mix_material").Where(r => !mats.Contains(r)).ToArray();
 					res["gold"] = user["gold"];
@@ -133,6 +124,20 @@ namespace ServerStandIn
 		}
 
 		/// <summary>The level cap of the awake count: max_level, awake_max_level1 or awake_max_level2.</summary>
+		/// <summary>Raises a saviour's level by its exp up to its cap: a level's grow row holds the exp from the level below, and the saviour's exp is the running total (as the client reads them).</summary>
+		void LevelUp(Dictionary<string, object> row, Dictionary<string, object> mst)
+		{
+			List<Dictionary<string, object>> grow = MasterRows("savior_grow").Where(g => Int(g["class"]) == Int(mst["class"]))
+				.SelectMany(g => ((object[])g["level_data"]).Cast<Dictionary<string, object>>()).OrderBy(l => Int(l["level"])).ToList();
+			int cap = LevelCap(row, mst), total = grow.Where(l => Int(l["level"]) <= Int(row["level"])).Sum(l => Int(l["exp"]));
+			foreach (Dictionary<string, object> l in grow.Where(l => Int(l["level"]) > Int(row["level"]) && Int(l["level"]) <= cap))
+			{
+				if (total + Int(l["exp"]) > Int(row["exp"])) break;
+				total += Int(l["exp"]);
+				row["level"] = l["level"];
+			}
+		}
+
 		static int LevelCap(Dictionary<string, object> s, Dictionary<string, object> mst)
 		{
 			return Int(mst[Int(s["awake"]) == 0 ? "max_level" : "awake_max_level" + Int(s["awake"])]);
