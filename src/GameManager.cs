@@ -188,7 +188,7 @@ public static class GameManager
 		{ "monster_skill_mst", Cols("monster_skill_id") },
 		{ "passive_skill_mst", Cols("passive_skill_id") },
 		{ "player_rank_mst", Cols("rank") },
-		{ "quest_mst", Cols("quest_id", "stage_id", "idx", "quest_category", "before_scenario_id", "after_scenario_id") },
+		{ "quest_mst", Cols("quest_id", "stage_id", "idx", "quest_category", "before_scenario_id", "after_scenario_id", "schedule_group_id") },
 		{ "savior_mst", Cols("savior_id", "unit_id") },
 		{ "savior_awake_mst", Cols("class") },
 		{ "savior_grow_mst", Cols("class", "level_data__level") },
@@ -248,6 +248,8 @@ public static class GameManager
 		{ "quest_mst", new[] { "mission_data" } },
 		{ "savior_awake_mst", new[] { "item_data" } },
 		{ "savior_grow_mst", new[] { "level_data" } },
+		{ "schedule_mst", new[] { "schedule_data" } },
+		{ "tower_quest_mst", new[] { "first_reward_data", "wave_scenario_data" } },
 	};
 
 	// 応答にテーブル名のキーが無いとき、行を持つキー。マスターの応答は行をテーブル名の下に置くので空
