@@ -59,10 +59,7 @@ namespace ServerStandIn
 						if (req.ContainsKey(k)) setting[k] = req[k];
 					break;
 			}
-			res["success"] = true;
-			res["connect_key"] = user["connect_key"];
-			res["mstlist_version"] = MstlistVersion;
-			return res;
+			return Answer(res, user);
 		}
 
 		/// <summary>

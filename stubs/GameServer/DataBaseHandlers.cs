@@ -126,10 +126,7 @@ namespace ServerStandIn
 					res["nickname"] = name;
 					break;
 			}
-			res["success"] = true;
-			res["connect_key"] = user["connect_key"];
-			res["mstlist_version"] = MstlistVersion;
-			return res;
+			return Answer(res, user);
 		}
 
 		/// <summary>

@@ -191,8 +191,14 @@ namespace ServerStandIn
 				default:
 					return Error("error", 404, api + " はこのサーバーにありません。");
 			}
+			return Answer(res, api == "create_id" ? null : user);
+		}
+
+		/// <summary>A successful answer: the user's connect key (none before the user has one) and the master list's version.</summary>
+		Dictionary<string, object> Answer(Dictionary<string, object> res, Dictionary<string, object> user)
+		{
 			res["success"] = true;
-			if (api != "create_id") res["connect_key"] = user["connect_key"];
+			if (user != null) res["connect_key"] = user["connect_key"];
 			res["mstlist_version"] = MstlistVersion;
 			return res;
 		}

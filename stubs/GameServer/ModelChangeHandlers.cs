@@ -44,10 +44,7 @@ namespace ServerStandIn
 					res["user_token"] = target["user_token"];
 					break;
 			}
-			res["success"] = true;
-			res["connect_key"] = user["connect_key"];
-			res["mstlist_version"] = MstlistVersion;
-			return res;
+			return Answer(res, user);
 		}
 
 		/// <summary>The password that CreatePassword.Aes encrypted (the key above, the IV mstkey["mst"]); "" when it is not one.</summary>

@@ -69,10 +69,7 @@ namespace ServerStandIn
 							user["scenario"] = ((object[])user["scenario"]).Concat(new object[] { Int(s["scenario_id"]) }).ToArray();
 					break;
 			}
-			res["success"] = true;
-			res["connect_key"] = user["connect_key"];
-			res["mstlist_version"] = MstlistVersion;
-			return res;
+			return Answer(res, user);
 		}
 	}
 }

@@ -103,10 +103,7 @@ namespace ServerStandIn
 					res["scenario_id"] = Int(Master("savior", "unit_id", talked["unit_id"])["savior_id"]) * 1000 + Int(talked["friendship"]);
 					break;
 			}
-			res["success"] = true;
-			res["connect_key"] = user["connect_key"];
-			res["mstlist_version"] = MstlistVersion;
-			return res;
+			return Answer(res, user);
 		}
 
 		/// <summary>A saviour may be sold or fed to another when it is in no party and not locked.</summary>

@@ -62,10 +62,7 @@ namespace ServerStandIn
 					res["gold"] = user["gold"];
 					break;
 			}
-			res["success"] = true;
-			res["connect_key"] = user["connect_key"];
-			res["mstlist_version"] = MstlistVersion;
-			return res;
+			return Answer(res, user);
 		}
 
 		/// <summary>An id of the lineup's rows of that data type (1 a saviour unit, 6 an accessory), drawn by the weights.</summary>

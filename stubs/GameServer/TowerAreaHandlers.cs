@@ -43,10 +43,7 @@ namespace ServerStandIn
 						{ "user_savior_id", governance.ContainsKey(Int(a["area_id"]).ToString()) ? governance[Int(a["area_id"]).ToString()] : 0 } }));
 					break;
 			}
-			res["success"] = true;
-			res["connect_key"] = user["connect_key"];
-			res["mstlist_version"] = MstlistVersion;
-			return res;
+			return Answer(res, user);
 		}
 	}
 }

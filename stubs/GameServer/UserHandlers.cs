@@ -40,10 +40,7 @@ namespace ServerStandIn
 					foreach (string k in new[] { "now_act", "max_act", "act_recover_date", "diamond" }) res[k] = user[k];
 					break;
 			}
-			res["success"] = true;
-			res["connect_key"] = user["connect_key"];
-			res["mstlist_version"] = MstlistVersion;
-			return res;
+			return Answer(res, user);
 		}
 
 		/// <summary>The tutorial's leader: a saviour of that savior_id (given when the user has none) leads party 1, the others follow.</summary>
