@@ -1226,7 +1226,7 @@ public static class GameManager
 	public static Hashtable SaviorRevisionStatus(Hashtable savior, bool accessory = true, bool flag = true)
 	{
 		Hashtable hash = (Hashtable)savior.Clone();
-		if (!accessory || savior["user_savior_id"] == null)
+		if (!accessory || !flag || savior["user_savior_id"] == null)
 		{
 			return hash;
 		}

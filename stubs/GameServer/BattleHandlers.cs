@@ -168,7 +168,7 @@ namespace ServerStandIn
 				List<object> stages = Progress(user, "stage").ToList(), areas = Progress(user, "area").ToList();
 				user["quest"] = ((object[])user["quest"]).Concat(new object[] { new Dictionary<string, object> { { "quest_id", quest["quest_id"] }, { "missions", new object[0] } } }).ToArray();
 				Dictionary<string, object> unlock = new Dictionary<string, object>();
-				List<object> next = Progress(user, "quest").Cast<Dictionary<string, object>>().Select(q => q["quest_id"]).Where(q => !open.Any(o => Int(o) == Int(q))).ToList();
+				List<object> next = Progress(user, "quest").Cast<Dictionary<string, object>>().Select(q => q["quest_id"]).Where(q => !open.Any(o => Int(o) == Int(q)) && Int(q) != Int(quest["quest_id"])).ToList();
 				if (next.Count > 0) unlock["quest_data"] = Keyed(next);
 				if (Progress(user, "stage").Count() > stages.Count) unlock["stage_data"] = Keyed(new object[] { 1 });
 				if (Progress(user, "area").Count() > areas.Count) unlock["area_data"] = Keyed(new object[] { 1 });
@@ -208,7 +208,7 @@ namespace ServerStandIn
 				case 1:
 					for (int i = 0; i < num; i++)
 						user["savior"] = ((object[])user["savior"]).Concat(new object[] { new Dictionary<string, object> {
-							{ "user_savior_id", Rows(user, "savior").Select(r => Int(r["user_savior_id"])).DefaultIfEmpty(0).Max() + 1 }, { "unit_id", id },
+							{ "user_savior_id", users.Values.SelectMany(u => Rows(u, "savior")).Select(r => Int(r["user_savior_id"])).DefaultIfEmpty(0).Max() + 1 }, { "unit_id", id },
 							{ "level", 1 }, { "exp", 0 }, { "awake", 0 }, { "favorite", 0 }, { "prisoner", 0 }, { "prison_release_time", 0 } } }).ToArray();
 					break;
 				case 2:

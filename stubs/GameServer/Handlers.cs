@@ -108,6 +108,10 @@ namespace ServerStandIn
 				case "create_id":
 					user = Clone(world["new_user"]);
 					int id = users.Keys.Max() + 1;
+					// user_savior_id is one number across all users: the template's saviours (and its deck) follow the highest
+					int last = users.Values.SelectMany(u => Rows(u, "savior")).Max(s => Int(s["user_savior_id"]));
+					foreach (Dictionary<string, object> row in Rows(user, "savior").Concat(Rows(user, "deck")))
+						row["user_savior_id"] = Int(row["user_savior_id"]) + last;
 					user["user_id"] = id;
 					user["user_token"] = NewToken(32);
 					// the connect key comes from initialize, which the client calls when it has none
@@ -164,7 +168,7 @@ namespace ServerStandIn
 					res["savior_data"] = Keyed(SaviorDictionary(user));
 					break;
 				case "get_scenario":
-					res["scenario_data"] = Keyed(((object[])user["scenario"]).Select(s => (object)new Dictionary<string, object> { { "scenario_id", s }, { "status", 1 } }));
+					res["scenario_data"] = Keyed(Rows(user, "scenario"));
 					break;
 				case "get_area":
 				case "get_stage":
@@ -290,8 +294,9 @@ namespace ServerStandIn
 				if (!cleared.ContainsKey(Int(q["quest_id"]))) break;
 			}
 			Func<IEnumerable<Dictionary<string, object>>, int> status = qs => qs.All(q => cleared.ContainsKey(Int(q["quest_id"]))) ? 2 : 1;
+			// the quests beyond the scenario's (events) are reported once cleared
 			if (kind == "quest")
-				return open.Select(q => (object)new Dictionary<string, object> { { "quest_id", q["quest_id"] }, { "status", status(new[] { q }) },
+				return open.Concat(MasterRows("quest").Where(q => Int(q["quest_category"]) != 1 && cleared.ContainsKey(Int(q["quest_id"])))).Select(q => (object)new Dictionary<string, object> { { "quest_id", q["quest_id"] }, { "status", status(new[] { q }) },
 					{ "mission_data", Keyed(((object[])q["mission_data"]).Select((m, i) => (object)new Dictionary<string, object> {
 						{ "idx", i + 1 }, { "mission_id", ((Dictionary<string, object>)m)["mission_id"] },
 						{ "clear", cleared.ContainsKey(Int(q["quest_id"])) && ((object[])cleared[Int(q["quest_id"])]["missions"]).Any(x => Int(x) == i + 1) ? 1 : 0 } })) } });

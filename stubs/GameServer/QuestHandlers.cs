@@ -1,6 +1,7 @@
 // Stand-in for the game's server: the APIs on the way into a quest. update_deck keeps the parties the client sends,
 // check_prisoner tells which saviours are held (and frees those whose time is up), get_supporter offers the leaders of
-// the other users as helpers (friends with the date of the friendship), update_scenario records the stories read.
+// the other users as helpers (friends with the date of the friendship), update_scenario records the stories read and
+// the status sent (1 a first read, 2 a read after that).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -65,8 +66,11 @@ namespace ServerStandIn
 					break;
 				case "update_scenario":
 					foreach (Dictionary<string, object> s in List(req, "scenario_data"))
-						if (!((object[])user["scenario"]).Any(x => Int(x) == Int(s["scenario_id"])))
-							user["scenario"] = ((object[])user["scenario"]).Concat(new object[] { Int(s["scenario_id"]) }).ToArray();
+					{
+						Dictionary<string, object> read = Rows(user, "scenario").FirstOrDefault(x => Int(x["scenario_id"]) == Int(s["scenario_id"]));
+						if (read != null) read["status"] = Int(s["status"]);
+						else user["scenario"] = ((object[])user["scenario"]).Concat(new object[] { new Dictionary<string, object> { { "scenario_id", Int(s["scenario_id"]) }, { "status", Int(s["status"]) } } }).ToArray();
+					}
 					break;
 			}
 			return Answer(res, user);

@@ -120,10 +120,11 @@ namespace ServerStandIn
 			user["savior"] = Rows(user, "savior").Where(s => !gone.Contains(s)).ToArray();
 		}
 
-		/// <summary>The level cap of the awake count: max_level, awake_max_level1 or awake_max_level2.</summary>
-		/// <summary>Raises a saviour's level by its exp up to its cap: a level's grow row holds the exp from the level below, and the saviour's exp is the running total (as the client reads them).</summary>
+		/// <summary>Raises a saviour's level by its exp up to its cap: a level's grow row holds the exp from the level below, and the saviour's exp is the running total (as the client reads them);
+		/// a raised level gets its hp, ap, atk and def from the master's attributes as the client's preview reckons them (SaviorFunction.calcLvUpStatus).</summary>
 		void LevelUp(Dictionary<string, object> row, Dictionary<string, object> mst)
 		{
+			object before = row["level"];
 			List<Dictionary<string, object>> grow = MasterRows("savior_grow").Where(g => Int(g["class"]) == Int(mst["class"]))
 				.SelectMany(g => ((object[])g["level_data"]).Cast<Dictionary<string, object>>()).OrderBy(l => Int(l["level"])).ToList();
 			int cap = LevelCap(row, mst), total = grow.Where(l => Int(l["level"]) <= Int(row["level"])).Sum(l => Int(l["exp"]));
@@ -133,7 +134,17 @@ namespace ServerStandIn
 				total += Int(l["exp"]);
 				row["level"] = l["level"];
 			}
+			if (Int(row["level"]) == Int(before)) return;
+			float level = Int(row["level"]);
+			Func<string, float, float, int> stat = (key, perLevel, perInt) =>
+				(int)((((Convert.ToSingle(mst[key]) * (level / 2f) * perLevel) + (Convert.ToSingle(mst["int"]) * perInt)) / 2) + (Convert.ToSingle(mst[key]) * 10));
+			row["hp"] = stat("vit", 10.15f, 80.0f);
+			row["ap"] = stat("mnd", 0.35f, 7.0f);
+			row["atk"] = stat("str", 4.50f, 30.0f);
+			row["def"] = stat("con", 4.50f, 30.0f);
 		}
+
+		/// <summary>The level cap of the awake count: max_level, awake_max_level1 or awake_max_level2.</summary>
 
 		static int LevelCap(Dictionary<string, object> s, Dictionary<string, object> mst)
 		{

@@ -2,7 +2,7 @@
 // get_tower_quest gives the floors open to the user, the cleared ones (status 2) and the first one not cleared
 // (status 1), in the order of the tower master; the helpers offered for a floor are those of get_supporter.
 // set_area_governance makes one of the user's saviours the consul of an area that the user has cleared;
-// get_area_governance answers, for each area asked, its consul (user_savior_id 0: none yet).
+// get_area_governance answers, for each area asked, its consul (user_savior_id 0: none yet); none asked: an empty object.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -39,8 +39,10 @@ namespace ServerStandIn
 					governance[area.ToString()] = savior;
 					break;
 				case "get_area_governance":
-					res["area_data"] = Keyed(List(req, "area_data").Select(a => (object)new Dictionary<string, object> { { "area_id", Int(a["area_id"]) },
+					object areas = Keyed(List(req, "area_data").Select(a => (object)new Dictionary<string, object> { { "area_id", Int(a["area_id"]) },
 						{ "user_savior_id", governance.ContainsKey(Int(a["area_id"]).ToString()) ? governance[Int(a["area_id"]).ToString()] : 0 } }));
+					// the client reads area_data as a keyed object, even when no area is asked for
+					res["area_data"] = areas is object[] ? new Dictionary<string, object>() : areas;
 					break;
 			}
 			return Answer(res, user);

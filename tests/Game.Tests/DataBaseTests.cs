@@ -76,6 +76,9 @@ namespace Game.Tests
 			Assert.Equal("DataBase", Scene);
 			Assert.Equal("街はずれ", Run.Text("StageListContent/MemorialStageBtn1/StagePanel/StageName"));
 			Assert.DoesNotContain("Exception:", log);
+			// the read after the first is recorded once: a second replay sends nothing
+			Assert.Contains("\"scenario_id\":10101,\"status\":2", log);
+			Assert.DoesNotContain("update_scenario", Run.Lines("click StageListContent/MemorialStageBtn1", "run", "send Canvas OnSkip", "run"));
 		}
 
 		[Fact]

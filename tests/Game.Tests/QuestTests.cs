@@ -32,7 +32,7 @@ namespace Game.Tests
 			Assert.Matches("start_quest.php:param=\\{[^\n]*\"quest_id\":10202", log);
 			Assert.True(log.IndexOf("API = finish_quest") < log.IndexOf("LoadScene BattleStory"));
 			Assert.Equal("森の語り部が昔話を始めた。", Run.Text("talkN0"));
-			Run.Lines("send Canvas OnSkip", "run");
+			Run.Lines("touch", "frames 100", "touch", "frames 100", "touch", "frames 100");
 			Assert.Equal("Rizarudo", Scene);
 			Assert.Equal(2, GameManager.GetSqlOne("get_quest", "quest_id = 10202")["status"]);
 		}
@@ -40,7 +40,10 @@ namespace Game.Tests
 		[Fact]
 		public void TheConqueredAreaGetsAConsulAndShowsThem()
 		{
-			Expedite(ScenarioQuest, new[] { "send Canvas OnSkip", "run", "send Canvas Page2Open", "run", "click AreaBtn", "run" });
+			// no area governed yet: the page opens empty and the connecting indicator closes
+			Expedite(new[] { "send Canvas GovernanceDetailPage", "run" });
+			Assert.Equal(0, GameManager.GetConnecting().showcount);
+			Run.Lines(new[] { "click MainFooterPanel/BackBtn", "run" }.Concat(ScenarioQuest).Concat(new[] { "send Canvas OnSkip", "run", "send Canvas Page2Open", "run", "click AreaBtn", "run" }).ToArray());
 			string log = Run.Lines("click GovernanceSaviorList/layout/SaviorListBtn1", "run", "send Canvas TapExecConsulGeneral", "run",
 				"send Canvas GovernanceDetailPage", "run");
 			Assert.Matches("set_area_governance.php:param=\\{[^\n]*\"user_savior_id\":505", log);
@@ -55,11 +58,13 @@ namespace Game.Tests
 			// the ended event (schedule group 2) is not listed
 			Assert.Equal("00:00～23:59", Run.Text("EventContent/SaviorListBtn1/MainImg/PeriodImg/PeriodTxt 2"));
 			Assert.Throws<ArgumentException>(() => Program.Lookup("EventContent/SaviorListBtn2"));
-			string log = Run.Lines(ToEventQuest.Skip(2).Concat(Win).ToArray());
-			Assert.Matches("start_quest.php:param=\\{[^\n]*\"quest_id\":90101", log);
+			// with another player's helper, whose saviour's id is not one of the party's
+			string log = Run.Lines(ToEventQuest.Skip(2).Concat(new[] { "click GuestContent/SaviorListBtn1", "run" }).Concat(Win).ToArray());
+			Assert.Matches("start_quest.php:param=\\{[^\n]*\"quest_id\":90101[^\n]*\"supporter_user_id\":100005", log);
 			Assert.Contains("スライムを倒した！", log);
 			Assert.Equal("Rizarudo", Scene);
 			Assert.Equal(1, GameManager.eventData["schedule_group_id"]);
+			Assert.Equal(2, GameManager.GetSqlOne("get_quest", "quest_id = 90101")["status"]);
 		}
 
 		[Fact]

@@ -45,7 +45,7 @@ namespace Game.Tests
 				"click PartyMemberPanel1/MainImg/SaviorListBtn5", "frames 90", "click SaviorListContent/SaviorListBtn1", "frames 90",
 				"click MainFooterPanel/BackBtn", "frames 400" }).ToArray());
 			Assert.Contains("\"select_deck_id\":2", log);
-			Assert.Contains("{\"member_type\":1,\"user_savior_id\":7,\"deck_id\":2,\"disp_order\":1}", log);
+			Assert.Contains("{\"member_type\":1,\"user_savior_id\":45,\"deck_id\":2,\"disp_order\":1}", log);
 			Assert.Equal("Quest", Scene);
 			Assert.Equal(2, GameManager.deck_id);
 			Assert.Equal("50", Run.Text("PartyMemberNode2/SaviorListBtn1/LayerLv2"));
@@ -59,31 +59,38 @@ namespace Game.Tests
 			Assert.Equal("125", Run.Text("TrainingStatus/StatusImg/DefTxt 2"));
 			Assert.Equal("(+15)", Run.Text("TrainingStatus/StatusImg/DefTxt Up"));
 			log += Run.Lines("click MainFooterPanel/BackBtn", "frames 120");
-			Assert.Contains("\"accessory_data\":[{\"equip\":1,\"user_savior_id\":7,\"user_accessory_id\":2}]", log);
-			Assert.Equal(7, (int)GameManager.GetSqlOne("get_accessory", "user_accessory_id = 2")["user_savior_id"]);
+			Assert.Contains("\"accessory_data\":[{\"equip\":1,\"user_savior_id\":45,\"user_accessory_id\":2}]", log);
+			Assert.Equal(45, (int)GameManager.GetSqlOne("get_accessory", "user_accessory_id = 2")["user_savior_id"]);
 
-			log = Run.Lines("click SaviorListContent/SaviorListBtn1", "run", "click EquipmentDetail 1", "run",
+			// reopened, the worn accessory counts once
+			Run.Lines("click SaviorListContent/SaviorListBtn1", "run");
+			Assert.Equal("125", Run.Text("TrainingStatus/StatusImg/DefTxt 2"));
+			log = Run.Lines("click EquipmentDetail 1", "run",
 				"click EquipmentListContent/EquipmentListBtn1/LayerRelease", "run", "click MainFooterPanel/BackBtn", "frames 60",
 				"click MainFooterPanel/BackBtn", "frames 120");
-			Assert.Contains("\"accessory_data\":[{\"equip\":0,\"user_savior_id\":7,\"user_accessory_id\":2}]", log);
+			Assert.Contains("\"accessory_data\":[{\"equip\":0,\"user_savior_id\":45,\"user_accessory_id\":2}]", log);
 			Assert.Equal(0, (int)GameManager.GetSqlOne("get_accessory", "user_accessory_id = 2")["user_savior_id"]);
 		}
 
 		[Fact]
 		public void FusionShowsPriceAndExpThenLevelsTheBaseForGoldAndMaterials()
 		{
-			Play(Training("SelectListPageSynthesis").Concat(new[] { "click SaviorListContent/SaviorListBtn7", "run",
-				"click MaterialImg/SaviorListBtn1", "frames 90", "click SaviorListContent/SaviorListBtn7", "click SaviorListContent/SaviorListBtn8",
+			// ベル (Lv 2) fed ルナ (Lv 5) and a mix material
+			Play(Training("SelectListPageSynthesis").Concat(new[] { "click SaviorListContent/SaviorListBtn6", "run",
+				"click MaterialImg/SaviorListBtn1", "frames 90", "click SaviorListContent/SaviorListBtn4", "click SaviorListContent/SaviorListBtn7",
 				"click SelectListPanel/OkBtn", "frames 90" }).ToArray());
-			Assert.Equal("200", Run.Text("SynthesisMainPanel/PriceImg/PriceTxt 2"));
-			Assert.Equal("2", Run.Text("SynthesisStatus2/LvImg/LvTxt 1"));
-			Assert.Equal("400", Run.Text("SynthesisStatus2/StatusImg/ExpTxt 2"));
+			Assert.Equal("400", Run.Text("SynthesisMainPanel/PriceImg/PriceTxt 2"));
+			Assert.Equal("7", Run.Text("SynthesisStatus2/LvImg/LvTxt 1"));
+			Assert.Equal("1250", Run.Text("SynthesisStatus2/StatusImg/ExpTxt 2"));
+			Assert.Equal("397", Run.Text("SynthesisStatus2/StatusImg/AtkTxt 2"));
 			string log = Run.Lines("click SynthesisMainPanel/ExecButton", "frames 10", "click SynthesisDialog 1/OkBtn", "frames 120",
 				"click SynthesisEffectPanel(Clone)", "frames 60");
 			Assert.Contains("/1.0/mix_savior.php", log);
-			Assert.Equal("2", Run.Text("SynthesisStatus1/LvImg/LvTxt 1"));
-			Assert.Equal(19800, GameManager.gold);
-			Assert.Single(GameManager.GetSql("get_mix_material"));
+			// what the preview promised comes back
+			Assert.Equal("7", Run.Text("SynthesisStatus1/LvImg/LvTxt 1"));
+			Assert.Equal("397", Run.Text("SynthesisStatus1/StatusImg/AtkTxt 2"));
+			Assert.Equal(19600, GameManager.gold);
+			Assert.Equal(2, GameManager.GetSql("get_mix_material").Count);
 		}
 
 		[Fact]
@@ -115,7 +122,7 @@ namespace Game.Tests
 				"click SaviorListContent/SaviorListBtn6", "click SaviorListContent/SaviorListBtn8", "frames 5");
 			Assert.Equal("200", Run.Text("SaviorListContent/sellPriceSumText"));
 			log += Run.Lines("click SaviorListContent/sellBtn", "frames 10", "click FarewellDialog 1/OkBtn", "frames 150");
-			Assert.Contains("\"sell_savior_data\":[{\"user_savior_id\":6}]", log);
+			Assert.Contains("\"sell_savior_data\":[{\"user_savior_id\":44}]", log);
 			Assert.Contains("\"sell_mix_material_data\":[{\"user_mix_material_id\":3}]", log);
 			Assert.Equal(20200, GameManager.gold);
 			Assert.Equal("8/50", Run.Text("SaviorListContent/saviorPossessionText"));
@@ -129,7 +136,7 @@ namespace Game.Tests
 			// a long press opens its details, whose lock goes to the server; back in the list it can no longer be sold
 			Program.Lookup("SaviorListContent/SaviorListBtn6").GetComponent<LongTapButton>().onLongPress.Invoke();
 			string log = Run.Lines("frames 30", "click SaviorDetailPanel/LockButton", "frames 30", "click MainFooterPanel/BackBtn", "frames 90");
-			Assert.Contains("\"savior_data\":[{\"user_savior_id\":6,\"favorite\":1}]", log);
+			Assert.Contains("\"savior_data\":[{\"user_savior_id\":44,\"favorite\":1}]", log);
 			Assert.Equal("0", Run.Text("SaviorListContent/sellPriceSumText"));
 			Assert.False(Program.Lookup("SaviorListContent/SaviorListBtn6").GetComponent<Button>().interactable);
 			Assert.True(Program.Lookup("SaviorListContent/SaviorListBtn6/LayerLockMark").activeSelf);
@@ -143,11 +150,11 @@ namespace Game.Tests
 			Assert.Equal("ブレイブ", Run.Text("SkillTxt"));
 			log += Run.Lines("click SaviorDetailPanel/LockButton", "frames 30");
 			Assert.Contains("/1.0/favorite_savior.php", log);
-			Assert.Equal(1, (int)GameManager.GetSqlOne("get_savior", "user_savior_id = 2")["favorite"]);
+			Assert.Equal(1, (int)GameManager.GetSqlOne("get_savior", "user_savior_id = 40")["favorite"]);
 			log += Run.Lines("click SaviorDetailPanel/CharaBtn", "run", "send Canvas CommunicationPage", "run", "send CommunicationPanel StartComm", "run",
 				"send Canvas AlbumPage", "run");
 			Assert.Equal("Communication", Scene);
-			Assert.Contains("\"user_savior_id\":2", log.Substring(log.IndexOf("start_friendship.php")));
+			Assert.Contains("\"user_savior_id\":40", log.Substring(log.IndexOf("start_friendship.php")));
 			Assert.Equal("解放条件0", Run.Text("AlbumListContent/AlbumNode(Clone)/LabelTxt"));
 		}
 
