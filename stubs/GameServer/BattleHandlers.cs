@@ -208,7 +208,7 @@ namespace ServerStandIn
 				case 1:
 					for (int i = 0; i < num; i++)
 						user["savior"] = ((object[])user["savior"]).Concat(new object[] { new Dictionary<string, object> {
-							{ "user_savior_id", users.Values.SelectMany(u => Rows(u, "savior")).Select(r => Int(r["user_savior_id"])).DefaultIfEmpty(0).Max() + 1 }, { "unit_id", id },
+							{ "user_savior_id", LastSaviorId() + 1 }, { "unit_id", id },
 							{ "level", 1 }, { "exp", 0 }, { "awake", 0 }, { "favorite", 0 }, { "prisoner", 0 }, { "prison_release_time", 0 } } }).ToArray();
 					break;
 				case 2:

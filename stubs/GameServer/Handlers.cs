@@ -108,8 +108,8 @@ namespace ServerStandIn
 				case "create_id":
 					user = Clone(world["new_user"]);
 					int id = users.Keys.Max() + 1;
-					// user_savior_id is one number across all users: the template's saviours (and its deck) follow the highest
-					int last = users.Values.SelectMany(u => Rows(u, "savior")).Max(s => Int(s["user_savior_id"]));
+					// the template's saviours (and its deck) follow the highest user_savior_id
+					int last = LastSaviorId();
 					foreach (Dictionary<string, object> row in Rows(user, "savior").Concat(Rows(user, "deck")))
 						row["user_savior_id"] = Int(row["user_savior_id"]) + last;
 					user["user_id"] = id;
@@ -328,6 +328,12 @@ namespace ServerStandIn
 		Dictionary<string, object> Master(string name, string key, object value)
 		{
 			return MasterRows(name).FirstOrDefault(r => Int(r[key]) == Int(value));
+		}
+
+		/// <summary>The highest user_savior_id of all users: the id is one number across them, as a server's is.</summary>
+		int LastSaviorId()
+		{
+			return users.Values.SelectMany(u => Rows(u, "savior")).Select(s => Int(s["user_savior_id"])).DefaultIfEmpty(0).Max();
 		}
 
 		static IEnumerable<Dictionary<string, object>> Rows(Dictionary<string, object> user, string table)

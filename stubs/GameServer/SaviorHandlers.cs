@@ -145,7 +145,6 @@ namespace ServerStandIn
 		}
 
 		/// <summary>The level cap of the awake count: max_level, awake_max_level1 or awake_max_level2.</summary>
-
 		static int LevelCap(Dictionary<string, object> s, Dictionary<string, object> mst)
 		{
 			return Int(mst[Int(s["awake"]) == 0 ? "max_level" : "awake_max_level" + Int(s["awake"])]);
