@@ -1221,8 +1221,8 @@ public static class GameManager
 	static readonly string[] STATUS = { "hp", "ap", "atk", "def", "agl", "vit", "mnd", "str", "con", "dex", "int" };
 	static readonly string[] STATUS_UP = { "hpUp", "spUp", "atkUp", "defUp", "spdUp", "vitUp", "mndUp", "strUp", "conUp", "dexUp", "intUp" };
 
-	// ステータスを補正した複製。accessory なら装備中のアクセサリ（get_accessory）の効果を SaviorFunction.EquipmentRevisionStatus で足す。
-	// 2つ目の bool は呼び出し側から意味が読めないので使わない
+	// ステータスを補正した複製。accessory と flag がともに true のときだけ、装備中のアクセサリ（get_accessory）の効果を SaviorFunction.EquipmentRevisionStatus で足す。
+	// 一覧・結果は (false, true)、パーティ・詳細は (true, true)、装備画面は枠がアクセサリを足すので (true, false)
 	public static Hashtable SaviorRevisionStatus(Hashtable savior, bool accessory = true, bool flag = true)
 	{
 		Hashtable hash = (Hashtable)savior.Clone();
