@@ -36,6 +36,8 @@ public class ArousalMainPanel : OHBehaviour
 
 		if (saviorData != null) {
 			this.saviorData = saviorData;
+		} else {
+			saviorData = this.saviorData;
 		}
 
 
