@@ -971,6 +971,14 @@ public class Battle : OHBehaviour
 		//負けた状態にして、リトライ用のボタンを表示する
 		if( GameManager.isRetry ){
 		
+			Hashtable monsters = (Hashtable)waveData["monster_data"];
+			for(int idx = 0; idx < mUnitEnemy.Count; idx++){
+				Hashtable monster = (Hashtable)monsters[(idx+1).ToString()];
+				if(monster != null){
+					mUnitEnemy[idx].exist = (bool)monster["exist"];
+					mUnitEnemy[idx].hp = (int)monster["hp"];
+				}
+			}
 			// A retry scene reload starts in Lose, which shows the retry dialog again; clearing
 			// isRetry keeps a later normal start from resuming.
 			mUIWindowPlayer.SetStatusAll(mUnitPlayer);
@@ -2010,7 +2018,9 @@ public class Battle : OHBehaviour
 		Destroy(mSettingPanel);
 		mSettingPanel = null;
 		}
-		Time.timeScale = mBaseTimeScale;
+		if(!mPause){
+			Time.timeScale = mBaseTimeScale;
+		}
 	}
 
 	private bool mClick;
@@ -2129,6 +2139,11 @@ public class Battle : OHBehaviour
 	private void Resume()
 	{
 		mUnitPlayer = UnitPlayer.CopyTo(mUnitPlayerSaveData);
+		for (int i=0; i<mUnitPlayer.Count; i++)
+		{
+			mUnit[i] = mUnitPlayer[i];
+			mUnitSide[0][i] = mUnitPlayer[i];
+		}
 		
 		if( mUnitEnemy != null && mUnitEnemy.Count > 0){
 			Hashtable monsters = (Hashtable)waveData["monster_data"];
@@ -2178,7 +2193,7 @@ public class Battle : OHBehaviour
 		if (mUIEffectLose != null)
 		{
 			mUIEffectLose.SetActive(false);
-			Destroy(mUIEffectLose);
+			Destroy(mUIEffectLose.gameObject);
 			mUIEffectLose = null;
 		}
 		

@@ -71,7 +71,9 @@ namespace Game.Tests
 			Assert.DoesNotContain("GetBattleMessage:", log);
 			string more = Run.Lines("click PausePanel(Clone)/OptionBtn", "send SettingPanel(Clone)/BGMSlider set_value 40",
 				"send SettingPanel(Clone)/VoiceSlider set_value 20", "click BattleEffectPanel/PushOffBtn", "click SettingPanel(Clone)/BackBtn",
-				"frames 30", "click PausePanel(Clone)/ExitBtn", "click UIWindowCommand/Panel1", "frames 400");
+				"frames 30");
+			Assert.Equal(0f, Time.timeScale);
+			more += Run.Lines("click PausePanel(Clone)/ExitBtn", "click UIWindowCommand/Panel1", "frames 400");
 			Assert.Matches("update_setting.php:param=\\{[^\n]*\"bgm\":40", more);
 			Assert.Contains("\"voice\":20", more);
 			Assert.Contains("GetBattleMessage:スライムに", more);
