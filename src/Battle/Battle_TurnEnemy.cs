@@ -358,6 +358,10 @@ namespace Battle
 						break;
 				}
 			}
+			else
+			{
+				return false;
+			}
 			((UnitEnemy)b.unit[b.turn]).previousAction = b.turnAction;
 			return true;
 		}
@@ -387,7 +391,6 @@ namespace Battle
 				//前回実行ﾀｰﾝからNﾀｰﾝ経過
 				case 4:
 					result = b.unit[b.turn].turn - ((UnitEnemy)b.unit[b.turn]).skillTurn > value;
-					((UnitEnemy)b.unit[b.turn]).skillTurn = b.unit[b.turn].turn;
 					break;
 				//自分のHPがN%以下
 				case 5:
@@ -609,9 +612,17 @@ namespace Battle
 							searchWeaknessAttribute("dark");
 						}
 
+						if (b.target != -1)
+						{
+							listTarget.Add(b.target);
+						}
 						if (listTarget.Count > 1)
 						{
 							b.target = listTarget[Battle.GetRandom(0, listTarget.Count - 1)];
+						}
+						else if (listTarget.Count == 1)
+						{
+							b.target = listTarget[0];
 						}
 					}
 
@@ -670,8 +681,7 @@ namespace Battle
 						//最大ＨＰに対する現在のＨＰを取得
 						if (rate >= referenceValue)
 						{
-							b.target = i;
-							break;
+							li.Add(i);
 						}
 					}
 				}
@@ -701,8 +711,7 @@ namespace Battle
 						
 						if (rate <= referenceValue)
 						{
-							b.target = i;
-							break;
+							li.Add(i);
 						}
 					}
 				}
@@ -721,6 +730,7 @@ namespace Battle
 		private void searchWeaknessAttribute(string attr)
 		{
 			Battle b = mBattle;
+			b.target = -1;
 			List<int> li = new List<int>();
 			{
 				int l = b.unitPlayer.Count;
