@@ -263,7 +263,7 @@ namespace Battle
 				}
 
 				// 混乱
-				if (tUnit.exist && tUnit.abnormalStatus[2] > 0 || tUnit.abnormalStatus[3] > 0)
+				if (tUnit.exist && (tUnit.abnormalStatus[2] > 0 || tUnit.abnormalStatus[3] > 0))
 				{
 					if (tUnit.abnormalStatus[2] > 0 && Battle.GetRandom(0, 100) < tUnit.abnormalStatus[2] * 20)
 					{
