@@ -247,6 +247,7 @@ namespace Battle
 			List<Hashtable> lh = GameManager.GetSql("ai_mst", "ai_id=" + aiId);
 			if (lh == null || (lh != null && lh.Count < 1))
 			{
+				b.state = Battle.State.UnitExecute;
 				b.uiWindowTurn.FadeOut();
 				yield break;
 			}

@@ -223,6 +223,7 @@ namespace Battle
 
             if (lh == null || (lh != null && lh.Count == 0))
             {
+                battle.state = Battle.State.TurnPlayer;
                 yield break;
             }
 
@@ -243,6 +244,7 @@ namespace Battle
 
                         if (lh == null || (lh != null && lh.Count == 0))
                         {
+                            battle.state = Battle.State.TurnPlayer;
                             yield break;
                         }
 
