@@ -80,9 +80,11 @@ public class Battle_UnitActivate {
 		l = tTurn.Length;
 		
 		var nextWait = battle.GetCountValue(tTurn[0].spd);
+		var nextInserted = false;
 		for(int i=0; i<l; i++) {
-			if(i > 0 && nextWait < tTurn[i].wait){
+			if(i > 0 && !nextInserted && nextWait < tTurn[i].wait){
 				tUnit.Add(tTurn[0]);
+				nextInserted = true;
 			}
 			
 			tUnit.Add(tTurn[i]);
