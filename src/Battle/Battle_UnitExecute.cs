@@ -131,6 +131,9 @@ public class Battle_UnitExecute {
 			if((i > 0) && ((victory == false && logicalTerms == 1) || (victory && logicalTerms == 2))) {
 				break;
 			}
+			if(logicalTerms == 1) {
+				victory = false;
+			}
 			
 			switch(winningTerms) {
 			case 1:
