@@ -134,7 +134,7 @@ namespace Battle
 					}
 					yield return b.StartCoroutine( b.space.ZoomEnemyModel( tNumber, mBattle.cameraTimeZoom, mBattle.cameraPosZoom - mBattle.cameraStandard.z ) );
 					tZoom = true;
-					yield return b.StartCoroutine( b.space.LoadEffectStatus( tNumber, b.unit[b.turn].effectAttackHit, mBattle.uiWindowPlayer ) );
+					yield return b.StartCoroutine( b.space.LoadEffectStatus( tTargetNumber, b.unit[b.turn].effectAttackHit, mBattle.uiWindowPlayer ) );
 
 					ModelEnemy me = b.space.enemy[tNumber];
 					me.PlayMotion( ModelBase.Motion.Attack );
