@@ -176,7 +176,7 @@ namespace Battle
 					//演出の使いまわし（普通攻撃から）
 					yield return b.StartCoroutine( b.space.ZoomEnemyModel( tNumber, mBattle.cameraTimeZoom, mBattle.cameraPosZoom - mBattle.cameraStandard.z ) );
 					tZoom = true;
-					yield return b.StartCoroutine( b.space.LoadEffectStatus( tNumber, b.unit[b.turn].effectFinisherHit, mBattle.uiWindowPlayer ) );
+					yield return b.StartCoroutine( b.space.LoadEffectStatus( tTargetNumber, b.unit[b.turn].effectFinisherHit, mBattle.uiWindowPlayer ) );
 
 					ModelEnemy me = b.space.enemy[tNumber];
 					me.PlayMotion( ModelBase.Motion.Finisher );
@@ -226,8 +226,8 @@ namespace Battle
 						Hashtable finisherData = lh[0];
 				
 						// targetSide is mapped with the same rules as skills, and only the tSide
-						// == 0 branch can run here. DoFinisher receives the effect_target value as
-						// read.
+						// == 0 branch can run here. DoFinisher receives the mapped targetSide.
+						tTargetNumber = b.target;
 						tTargetSide = (int)finisherData["effect_target"];
 						targetSide = tTargetSide;
 						if ( tSide == 0 )
@@ -239,8 +239,8 @@ namespace Battle
 							else
 							if ( tTargetSide == 2 || tTargetSide == 3 )
 							{
-								// tTargetNumber is not reset between entries, so a number set for
-								// one entry carries into the next.
+								// tTargetNumber is reset for each entry, so a number set for
+								// one entry does not carry into the next.
 								if ( tTargetSide == 2 )
 									tTargetNumber = tNumber;
 								targetSide = 0;
@@ -264,12 +264,12 @@ namespace Battle
 						// 攻撃範囲が全体（ランダム）ならターゲット選出
 						tTargetType = (int)finisherData["effect_range"];
 						// Range 3 picks a random living unit and becomes type 1. The list is
-						// chosen by testing tTargetSide, the value as read from the row, against
+						// chosen by testing targetSide, the mapped side, against
 						// 0.
 						if ( tTargetType == 3 )
 						{
 							List<int> nums = new List<int>();
-							if ( tTargetSide == 0 )
+							if ( targetSide == 0 )
 							{
 								for ( int j = 0; j < b.unitPlayer.Count; j++ )
 								{
@@ -313,7 +313,7 @@ namespace Battle
 						// attack_count comes from each finisher_mst row and applies to every
 						// damage entry of that row.
 						int attackCount = (int)finisherData[ "attack_count" ];
-						yield return b.StartCoroutine( DoFinisher( tSide, tNumber, tTargetSide, tTargetType, tTargetNumber, attackCount, ( List<object> )finisherData[ "proc_data" ] ) );
+						yield return b.StartCoroutine( DoFinisher( tSide, tNumber, targetSide, tTargetType, tTargetNumber, attackCount, ( List<object> )finisherData[ "proc_data" ] ) );
 					}
 				}
 			}
