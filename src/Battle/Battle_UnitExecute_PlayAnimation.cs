@@ -62,7 +62,7 @@ namespace Battle
                         tParent = null;
                         tPosition = b.uiWindowEnemy[i].GetScreenPosition();
                     }
-                    b.PlayBattleEffect(tParent, tPosition, tAnimeData.anime_number, 2.5f, 512f, 512f);
+                    b.PlayBattleEffect(tParent, tPosition, tAnimeData.anime_number, 2.5f, 512f * tScale, 512f * tScale);
                 }
                 yield return new WaitForSeconds(0.4f);
             }
