@@ -270,11 +270,11 @@ namespace Battle
                                         break;
                                 }
                             }
+                        }
 
-                            if (seId != Battle.Se.None)
-                            {
-                                battle.PlaySe(seId);
-                            }
+                        if (seId != Battle.Se.None)
+                        {
+                            battle.PlaySe(seId);
                         }
 
                         if (tTargetSide == 0)
@@ -367,7 +367,7 @@ namespace Battle
                         {
                             if (tUnit.abnormalStatus[3] == 0)
                             {
-                                yield return null;
+                                yield break;
                             }
                             else
                             {
@@ -465,7 +465,7 @@ namespace Battle
                         }
                         if (tUnit.skillList != null)
                         {
-                            for (var i = 0; i < tUnit.skillList.Count; i++)
+                            for (var i = tUnit.skillList.Count - 1; i >= 0; i--)
                             {
                                 var ht = tUnit.skillList[i];
                                 if (ht != null && (ht["proc_type"] != null))
