@@ -18,9 +18,8 @@ namespace Battle
 			UnitBase unit = b.unit[b.turn];
 			if (unit.skillList != null)
 			{
-				for (int i = 0; i < unit.skillList.Count; ++i)
+				foreach (Hashtable ht in new List<Hashtable>(unit.skillList))
 				{
-					Hashtable ht = unit.skillList[i];
 					if (ht["proc_turn"] != null)
 					{
 						int procTurn = (int)ht["proc_turn"] - 1;  // 持続ターン数を取得しカウントダウン

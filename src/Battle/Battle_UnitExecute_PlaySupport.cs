@@ -269,7 +269,7 @@ namespace Battle
 
                             if (tUnit.skillList != null)
                             {
-                                for (int i = 0; i < tUnit.skillList.Count; i++)
+                                for (int i = tUnit.skillList.Count - 1; i >= 0; i--)
                                 {
                                     Hashtable ht = tUnit.skillList[i];
                                     if (ht != null && ht["proc_type"] != null)
@@ -513,9 +513,9 @@ namespace Battle
                         {
 
                             player.finisherGauge += int.Parse(tProcessParam[0]) / 100f;
-                            if (((UnitPlayer)b.unit[b.turn]).finisherGauge >= 1)
+                            if (player.finisherGauge >= 1)
                             {
-                                ((UnitPlayer)b.unit[b.turn]).finisherGauge = 1;
+                                player.finisherGauge = 1;
                                 b.PlaySe(Battle.Se.FinisherGaugeFull);
                             }
 
@@ -550,13 +550,13 @@ namespace Battle
                             if (tUnit.dex + dex > 100)
                             {
                                 dex = 100 - tUnit.dex;
-                                tData["proc_param"] = dex + "@" + tProcessParam[1];
+                                tData["proc_param"] = dex * 100 + "@" + tProcessParam[1];
                                 tUnit.dex = 100;
                             }
                             else if (tUnit.dex + dex < 0)
                             {
                                 dex = 0 - tUnit.dex;
-                                tData["proc_param"] = dex + "@" + tProcessParam[1];
+                                tData["proc_param"] = dex * 100 + "@" + tProcessParam[1];
                                 tUnit.dex = 0;
                             }
                             else
@@ -587,7 +587,7 @@ namespace Battle
                     }
                     else
                     {
-                        tUnit.dex -= int.Parse(tProcessParam[0]);
+                        tUnit.dex -= int.Parse(tProcessParam[0]) / 100;
                         if (tUnit.dex == tUnit.dex_Ini)
                         {
                             s = b.GetBattleMessage(135, new string[] { "{target}", tUnit.name });
@@ -622,7 +622,7 @@ namespace Battle
                             {
                                 if (tUnit.skillPowerUp > 1f && tUnit.skillList != null)
                                 {
-                                    foreach (Hashtable data in tUnit.skillList)
+                                    foreach (Hashtable data in new List<Hashtable>(tUnit.skillList))
                                     {
                                         if ((int)data["proc_type"] == 402)
                                         {
