@@ -170,15 +170,16 @@ namespace Battle
 			List<object> list = (List<object>)tSkillData ["proc_data"];
 
 			OHBehaviour.DebugLog("Battle_UnitExecute_Skill:Run:#02:" + tSide);
+			int tTargetFlag = tTargetSide;
 			for (int i = 0; i < list.Count; i++) {
 
 				// (TEST)ターゲット単体フラグに対応
 				if (tSide == 0) {
-					if (tTargetSide == 4 || tTargetSide == 5) {
+					if (tTargetFlag == 4 || tTargetFlag == 5) {
 						tTargetSide = i == 0 ? 0 : 1;
 					}
 				} else {
-					if (tTargetSide == 4 || tTargetSide == 5) {
+					if (tTargetFlag == 4 || tTargetFlag == 5) {
 						tTargetSide = i == 0 ? 1 : 0;
 					}
 				}
