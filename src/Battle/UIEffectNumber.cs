@@ -67,7 +67,7 @@ namespace Battle
             }
             else
             {
-                int tCode = (int)(value * mTime + 0.5f);
+                int tCode = (int)(value * mTime / (tFade - 0.5f) + 0.5f);
                 view.value = tCode;
             }
 
