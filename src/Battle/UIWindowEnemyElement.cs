@@ -42,6 +42,9 @@ namespace Battle
 		// ターゲット時のイベント
 		private Action<int> mOnTarget = null;
 
+		// 属性アイコンのスプライト
+		private Sprite mBattleTypeSprite = null;
+
 		// ターゲットのオン/オフ
 		public bool targetingEnabled
 		{
@@ -212,7 +215,15 @@ namespace Battle
 			{
 				return;
 			}
-			img.sprite = Sprite.Create( tex, new Rect( 0.0f, 0.0f, tex.width, tex.height ), Vector2.zero );
+			if ( mBattleTypeSprite == null || mBattleTypeSprite.texture != tex )
+			{
+				if ( mBattleTypeSprite != null )
+				{
+					Destroy( mBattleTypeSprite );
+				}
+				mBattleTypeSprite = Sprite.Create( tex, new Rect( 0.0f, 0.0f, tex.width, tex.height ), Vector2.zero );
+			}
+			img.sprite = mBattleTypeSprite;
 
 			_Icon_BattleType.SetActive( true );
 		}
@@ -356,6 +367,14 @@ namespace Battle
 
 		private void Update()
 		{
+		}
+
+		private void OnDestroy()
+		{
+			if ( mBattleTypeSprite != null )
+			{
+				Destroy( mBattleTypeSprite );
+			}
 		}
 
 		/*
