@@ -36,6 +36,9 @@ namespace Battle
 		// ウィンドウをタップしたらおこなうイベント
 		private Action mAction = null;
 
+		// 実行中のメッセージ表示処理
+		private Coroutine mProcess = null;
+
 		/*
 		 * 閉じたかどうかの判定
 		 * 		参照したらフラグがおりるので、一回限り使える
@@ -82,7 +85,8 @@ namespace Battle
 			wait = tWait;
 			next = tNext;
 
-			StartCoroutine( Process() );
+			if ( mProcess != null ) { StopCoroutine( mProcess ); _Arrow.SetActive( false ); }
+			mProcess = StartCoroutine( Process() );
 		}
 
 		/*
@@ -102,7 +106,8 @@ namespace Battle
 			wait = tWait;
 			next = tNext;
 
-			StartCoroutine( Process() );
+			if ( mProcess != null ) { StopCoroutine( mProcess ); _Arrow.SetActive( false ); }
+			mProcess = StartCoroutine( Process() );
 		}
 		
 		/*
