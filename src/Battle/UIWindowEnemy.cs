@@ -95,13 +95,12 @@ namespace Battle
 		 */
 		public void ShowStatusAll( List<UnitEnemy> tUnit )
 		{
+			isShowStatus = true;
 			int l = mElement.Count;
 			for ( int i = 0; i < l; ++i )
 			{
 				if ( tUnit[i].exist && tUnit[i].hp > 0 ) { mElement[i].ShowState( tUnit[i] ); }
 			}
-
-			isShowStatus = true;
 		}
 
 		/*

@@ -203,7 +203,9 @@ namespace Battle
             }
             else
             {
-                _Icon_Status.SetActive(true);
+                GameObject parent = _Icon_Status.transform.parent.gameObject;
+                UIWindowEnemy parentEnemy = (UIWindowEnemy)parent.GetComponentInParent(typeof(UIWindowEnemy));
+                _Icon_Status.SetActive(parentEnemy == null || parentEnemy.isShowStatus);
             }
             busy = false;
         }
