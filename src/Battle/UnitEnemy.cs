@@ -104,7 +104,7 @@ namespace Battle
                 List<Hashtable> rMonster = GameManager.GetSql("monster_mst", "monster_id = " + cU.monster_id);
                 if (rMonster == null || (rMonster != null && rMonster.Count == 0))
                 {
-                    return;
+                    continue;
                 }
                 Hashtable m = rMonster[0];
                 cU.name = (string)m["monster_name"];
@@ -141,7 +141,7 @@ namespace Battle
 
                 if (rMonster == null || (rMonster != null && rMonster.Count == 0))
                 {
-                    return;
+                    continue;
                 }
                 m = rMonster[0];
                 
@@ -150,7 +150,7 @@ namespace Battle
                 string entryCameraPath = (string)m["entry_camera"];
                 string effectAttackPath = GetEffectPath((int)m["attack_effect_id"]);
                 string effectAttackHit = GetEffectPath((int)m["attack_hit_effect_id"]);
-                string[] effectAttackHitTmp = effectAttackHit.Split(';');
+                string[] effectAttackHitTmp = effectAttackHit != null ? effectAttackHit.Split(';') : null;
                 if (effectAttackHitTmp != null && effectAttackHitTmp.Length >= 3)
                 {
                     effectAttackHit = effectAttackHitTmp[0];
@@ -160,7 +160,7 @@ namespace Battle
 
                 string effectSkillPath = GetEffectPath((int)m["skill_effect_id"]);
                 string effectSkillHit = GetEffectPath((int)m["skill_hit_effect_id"]);
-                string[] effectSkillHitTmp = effectSkillHit.Split(';');
+                string[] effectSkillHitTmp = effectSkillHit != null ? effectSkillHit.Split(';') : null;
                 if (effectSkillHitTmp != null && effectSkillHitTmp.Length >= 2)
                 {
                     effectSkillHit = effectSkillHitTmp[0];
