@@ -95,7 +95,7 @@ namespace Battle {
                         tDef = enemyDef.def;
                         tDef /= 2;
                         tValue = attack - tDef;
-                        if (enemy.previousAction == Battle.TurnAction.Guard) {
+                        if (enemyDef.previousAction == Battle.TurnAction.Guard) {
                             tValue /= 2;
                         }
                         seId = seHit;
@@ -235,7 +235,7 @@ namespace Battle {
                         tDef = playerDef.def;
                         tDef /= 2;
                         tValue = attack - tDef;
-                        if (player.previousAction == "guard") {
+                        if (playerDef.previousAction == "guard") {
                             tValue /= 2;
                             b.RaiseFinisherGauge(playerDef, 10);
                         } else {
@@ -300,15 +300,16 @@ namespace Battle {
                             if (damageCorrectForAtk != 0) {
                                 damage = damage * damageCorrectForAtk;
                             }
+                            float hitCorrectForDef = damageCorrectForDef;
                             if (player.damageCorrect != 0) {
-                                if (damageCorrectForDef == 0.0f) {
-                                    damageCorrectForDef = player.damageCorrect;
+                                if (hitCorrectForDef == 0.0f) {
+                                    hitCorrectForDef = player.damageCorrect;
                                 } else {
-                                    damageCorrectForDef *= player.damageCorrect;
+                                    hitCorrectForDef *= player.damageCorrect;
                                 }
                             }
-                            if (damageCorrectForDef != 0) {
-                                damage = damage * damageCorrectForDef;
+                            if (hitCorrectForDef != 0) {
+                                damage = damage * hitCorrectForDef;
                             }
                             if (player.previousAction == "guard") {
                                 if (magicAttack > 0f) {
@@ -453,6 +454,7 @@ namespace Battle {
                             } else {
                                 tDef = 0;
                             }
+                            damageCorrectForDef = 0f;
                             EnemysPassiveSkillDefense(enemy, player.battle_type, ref damageCorrectForDef);
 
                             Hashtable ht = enemy.master;
@@ -539,6 +541,7 @@ namespace Battle {
                             }
                         } else {
                             player = (UnitPlayer)b.unitSide[tTargetSide][i];
+                            damageCorrectForDef = 0f;
                             tDef = SetupPlayerDefense(player, out fireResistance, out iceResistance, out thunderResistance, out earthResistance, out shineResistance, out darkResistance, ref damageCorrectForDef);
                             if (!player.availabilityDef) {
                                 tDef = 0;
@@ -566,15 +569,16 @@ namespace Battle {
                                 if (damageCorrectForAtk != 0) {
                                     damage = damage * damageCorrectForAtk;
                                 }
+                                float hitCorrectForDef = damageCorrectForDef;
                                 if (player.damageCorrect != 0) {
-                                    if (damageCorrectForDef == 0.0f) {
-                                        damageCorrectForDef = player.damageCorrect;
+                                    if (hitCorrectForDef == 0.0f) {
+                                        hitCorrectForDef = player.damageCorrect;
                                     } else {
-                                        damageCorrectForDef *= player.damageCorrect;
+                                        hitCorrectForDef *= player.damageCorrect;
                                     }
                                 }
-                                if (damageCorrectForDef != 0) {
-                                    damage = damage * damageCorrectForDef;
+                                if (hitCorrectForDef != 0) {
+                                    damage = damage * hitCorrectForDef;
                                 }
 
                                 if (player.previousAction == "guard") {
@@ -1455,10 +1459,11 @@ namespace Battle {
                         List<object> procData = (List<object>)ht["proc_data"];
                         if (procData != null && procData.Count > 0) {
                             for (int j = 0; j < procData.Count; j++) {
-                                int procType = (int)ht["proc_type"];
+                                Hashtable pd = (Hashtable)procData[j];
+                                int procType = (int)pd["proc_type"];
                                 if (procType == 105) {       // 敵個別防御
-                                    int workTerms = (int)ht["work_terms"];
-                                    string strParam = (string)ht["proc_param"];
+                                    int workTerms = (int)pd["work_terms"];
+                                    string strParam = (string)pd["proc_param"];
                                     string[] param = strParam.Split('@');
                                     int typeId = int.Parse(param[0]);
                                     if (typeId == 0 || typeId == playersBattleType) {
