@@ -218,6 +218,7 @@ public class BattleStory : MonoBehaviour
 	{
 		skipBtn.SetActive(false);
 		skip = true;
+		inputMode = INPUT_STOP;
 	}
 
 	private IEnumerator loadScr()
@@ -267,12 +268,17 @@ public class BattleStory : MonoBehaviour
 			if (!file.EndsWith(".json")) file+=".json";
 			string filepath = CreatePath(file);
 
-			// Downloads only when the script is not cached. A failed write hides the connecting
+			// Downloads only when the script is not cached. A failed download or write hides the connecting
 			// indicator and stops loading.
 			if (!File.Exists(filepath)){
 				print("savior url=https://static.example/resource/" + file);
 				WWW www = new WWW("https://static.example/resource/" + file);
 				yield return www;
+				if (!string.IsNullOrEmpty(www.error)){
+					GameManager.ShowConnecting(false,true);
+					print("savior "+www.error);
+					yield break;
+				}
 				print("savior filename="+filepath);
 				try{
 					File.WriteAllBytes(filepath,www.bytes);
