@@ -653,6 +653,8 @@ namespace BattleUIBase
 
                 SetItemPosition(tItem, tItemSize * i);
 
+                tItem.SetActive(true);
+
                 onUpdateItem.Invoke(i, tItem.gameObject);
             }
         }
@@ -1222,6 +1224,7 @@ namespace BattleUIBase
                         {
                             tItem.transform.SetParent(content.transform, false);
                         }
+                        tItem.SetActive(true);
                     }
                     tItem.identity = tIdentity;
                     tItem.name = "Item";
