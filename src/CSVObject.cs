@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 public class CSVObject
 {
@@ -112,6 +113,9 @@ public class CSVObject
 	          {
 	            tLines += 1;
 	            tLineState = 0;
+	          }
+	          else if(tChar == '\t' || tChar == ',')
+	          { // 空の項目
 	          }
 	          else if(tChar == '"')
 	          { // Allモード
@@ -543,7 +547,7 @@ public class CSVObject
 		int tInt = 0;
 		try
 		{
-		      tInt = (int)double.Parse(tValue);
+		      tInt = (int)double.Parse(tValue, CultureInfo.InvariantCulture);
 		}
 		catch(Exception e)
 		{
@@ -596,7 +600,7 @@ public class CSVObject
 		long tLng = 0;
 		try
 		{
-		      tLng = (long)double.Parse(tValue);
+		      tLng = (long)double.Parse(tValue, CultureInfo.InvariantCulture);
 		}
 		catch(Exception e)
 		{
@@ -649,7 +653,7 @@ public class CSVObject
 		uint tUint = 0;
 		try
 		{
-		      tUint = (uint)double.Parse(tValue);
+		      tUint = (uint)double.Parse(tValue, CultureInfo.InvariantCulture);
 		}
 		catch(Exception e)
 		{
@@ -701,7 +705,7 @@ public class CSVObject
 		float tFlt = 0;
 		try
 		{
-		      tFlt = (float)float.Parse(tValue);
+		      tFlt = (float)float.Parse(tValue, CultureInfo.InvariantCulture);
 		}
 		catch(Exception e)
 		{
@@ -754,7 +758,7 @@ public class CSVObject
 		double tDbl = 0;
 		try
 		{
-		      tDbl = (double)Double.Parse(tValue);
+		      tDbl = (double)Double.Parse(tValue, CultureInfo.InvariantCulture);
 		}
 		catch(Exception e)
 		{

@@ -520,13 +520,13 @@ public class DownloadDatas : MonoBehaviour {
         e = e;
       }
       try{
-        res[key] = float.Parse((string)res[key]);
+        res[key] = float.Parse((string)res[key], System.Globalization.CultureInfo.InvariantCulture);
         continue;
       }catch(Exception e){
         e = e;
       }
       try{
-        res[key] = Double.Parse((string)res[key]);
+        res[key] = Double.Parse((string)res[key], System.Globalization.CultureInfo.InvariantCulture);
         continue;
       }catch(Exception e){
         e = e;

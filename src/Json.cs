@@ -211,8 +211,8 @@ public class Json : MonoBehaviour {
     }
     string num = data.Substring(0, p);
     data = Skipspc(data.Substring(p));
-    if(f || dp) return float.Parse(num);
-    if(d) return double.Parse(num);
+    if(f || dp) return float.Parse(num, System.Globalization.CultureInfo.InvariantCulture);
+    if(d) return double.Parse(num, System.Globalization.CultureInfo.InvariantCulture);
     try {
       return int.Parse(num);
     } catch(System.OverflowException) {
