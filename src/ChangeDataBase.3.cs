@@ -180,7 +180,7 @@ public partial class ChangeDataBase : OHBehaviour
                 var parentObj = GameObject.Find("AchievementListScrollView" + (achievementSelectTabIndex + 1) + "/AchievementListContent");
                 if (parentObj == null)
                 {
-                    Debug.Log("parent(" + parentObj.name + ") is Null");
+                    Debug.Log("parent(AchievementListContent) is Null");
                     return;
                 }
 
