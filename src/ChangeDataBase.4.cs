@@ -753,6 +753,7 @@ public partial class ChangeDataBase : OHBehaviour
 		InfoView_Panel.SetActive(value: false);
 		Setting_Panel.SetActive(value: false);
 		Transfer_Panel.SetActive(value: false);
+		Confirmation_Panel.SetActive(value: false);
 		Friend_Panel.SetActive(value: false);
 		Credit_Panel.SetActive(value: false);
 		Agreement_Panel.SetActive(value: false);
