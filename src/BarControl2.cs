@@ -21,7 +21,7 @@ public class BarControl2 : MonoBehaviour
         Hashtable basicexp = GameManager.GetSqlOne("player_rank_mst", "rank = " + GameManager.rank, null, 0);
         float all_exp =0;
         float defaultTime=0;
-        if (exp_list[0] != null && exp_list[0]["exp"] != null&&basicexp!=null && basicexp["exp"]!=null)
+        if (exp_list.Count > 0 && exp_list[0] != null && exp_list[0]["exp"] != null&&basicexp!=null && basicexp["exp"]!=null)
         {
            all_exp = System.Convert.ToSingle((int)exp_list[0]["exp"] - System.Convert.ToSingle((int)basicexp["exp"]));
            defaultTime=((GameManager.exp - (int)basicexp["exp"]) / all_exp) / 1f;

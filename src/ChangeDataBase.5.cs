@@ -109,7 +109,7 @@ public partial class ChangeDataBase : OHBehaviour
         Rank_Txt_text.text = GameManager.rank.ToString();
         int nowRank = GameManager.rank + 1;
         var player_rank_mst = GameManager.GetSql("player_rank_mst", "rank = " + nowRank);
-        Exp_Txt_text.text = GameManager.exp.ToString()+"/"+ player_rank_mst[0]["exp"].ToString();
+        Exp_Txt_text.text = (player_rank_mst != null && player_rank_mst.Count > 0) ? GameManager.exp.ToString()+"/"+ player_rank_mst[0]["exp"].ToString() : GameManager.exp.ToString();
         En_Txt_text.text = GameManager.now_act.ToString() + "/" + GameManager.max_act.ToString();
 
         var getSavior= GameManager.GetSql("get_savior");
@@ -328,8 +328,9 @@ public partial class ChangeDataBase : OHBehaviour
                     continue;
                 }
             }
-            GameObject img = GameObject.Find("BGMSelectImg" + (i+1).ToString());
+            GameObject img = SelectBGMDialog_Panel.FindDeep("BGMSelectImg" + (i+1).ToString(), true);
             img.SetActive(true);
+            img.transform.Find("Play_StopBtn").GetComponent<Image>().sprite = GameManager.GetSprite("images/in011030");
             img.transform.Find("BGMNameTxt").GetComponent<Text>().text = (string)row["bgm_name"];
         }
         for ( ; i<4; i++)
@@ -398,6 +399,7 @@ public partial class ChangeDataBase : OHBehaviour
         if (playBgmCur != -1)
         {
             GameManager.playBgm();
+            playBgmCur = -1;
         }
         Connecting con = GameManager.GetConnecting();
         Hashtable res = null;
@@ -648,6 +650,11 @@ public partial class ChangeDataBase : OHBehaviour
                 updateName.text = inputField.text;
                 GameManager.nickname = updateName.text;
                 Debug.Log("UpdateNickname:#05:nicname=" + updateName.text);
+            }
+            else
+            {
+                nameBtn.enabled = true;
+                ErorrDialogPage(res);
             }
         });
     }

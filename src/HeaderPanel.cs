@@ -53,7 +53,7 @@ public class HeaderPanel : MonoBehaviour
     {
         int nexttank = rank + 1;
         List<Hashtable> row = GameManager.GetSql("player_rank_mst", "rank = " + nexttank, null, 0, 0);
-        
+        if (row.Count == 0) return 0;
         int newTankExp = (int)Convert.ToSingle(row[0]["exp"]);
 
 
