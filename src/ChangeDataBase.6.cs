@@ -228,6 +228,7 @@ public partial class ChangeDataBase : OHBehaviour {
             return;
         }
         bgmSlider.value = (float)volume_bgm;
+        bgmSlider.onValueChanged.RemoveAllListeners();
         bgmSlider.onValueChanged.AddListener((float value) => {
             volume_bgm = (int)value;
             Debug.Log("BGMSlider.onValueChanged="+volume_bgm);
@@ -239,6 +240,7 @@ public partial class ChangeDataBase : OHBehaviour {
             return;
         }
         seSlider.value = (float)volume_se;
+        seSlider.onValueChanged.RemoveAllListeners();
         seSlider.onValueChanged.AddListener((float value) => {
             volume_se = (int)value;
             Debug.Log("SESlider.onValueChanged="+volume_se);
@@ -249,6 +251,7 @@ public partial class ChangeDataBase : OHBehaviour {
             return;
         }
         voiceSlider.value = (float)volume_voice;
+        voiceSlider.onValueChanged.RemoveAllListeners();
         voiceSlider.onValueChanged.AddListener((float value) => {
             volume_voice = (int)value;
             Debug.Log("VoiceSlider.onValueChanged="+volume_voice);
