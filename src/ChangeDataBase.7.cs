@@ -72,7 +72,7 @@ public partial class ChangeDataBase : OHBehaviour
 			SaviorFunction.FriendTextInit();
 			
 			CountOn = 1;
-			GameObject.Find("UnapprovedListContent").GetComponent<FriendResponseDbScroll>().Init(FriendRequestDetailPage);
+			GameObject.Find("UnapprovedListContent").GetComponent<FriendResponseDbScroll>().Init(FriendResponseDetailPage);
 		}
 		else //初回以外の遷移の場合
 		{
@@ -117,7 +117,7 @@ public partial class ChangeDataBase : OHBehaviour
 				SaviorFunction.FriendTextInit();
 
 				CountOn = 1;
-				GameObject.Find("UnapprovedListContent").GetComponent<FriendResponseDbScroll>().Init(FriendRequestDetailPage);
+				GameObject.Find("UnapprovedListContent").GetComponent<FriendResponseDbScroll>().Init(FriendResponseDetailPage);
 				
 				fadeManager.FadeIn(1.0f, Color.black, delegate {  });
 			} );
