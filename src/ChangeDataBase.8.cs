@@ -317,8 +317,8 @@ public partial class ChangeDataBase : OHBehaviour
 
 		float width = bounds.width * scaleX;
 		float height = bounds.height * scaleX;
-		float positionX = Screen.currentResolution.width / 2;
-		float positionY = Screen.currentResolution.height / 2;
+		float positionX = Screen.width / 2;
+		float positionY = Screen.height / 2;
 		Debug.Log("<color=red>width:" + width + ", height:" + height + "</color>");
 		Debug.Log("<color=red>positionX:" + positionX + "positionY:" + positionY + "</color>");
 

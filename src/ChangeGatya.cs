@@ -422,8 +422,8 @@ public class ChangeGatya : OHBehaviour
             float width = Bounds.width * scaleX;
             float height = Bounds.height * scaleX;
 
-            float positionX = Screen.currentResolution.width / 2;
-            float positionY = Screen.currentResolution.height / 2;
+            float positionX = Screen.width / 2;
+            float positionY = Screen.height / 2;
 
             Debug.Log("<color=red>width:" + width + ", height:" + height + "</color>");
             Debug.Log("<color=red>positionX:" + positionX + "positionY:" + positionY + "</color>");
@@ -462,8 +462,8 @@ public class ChangeGatya : OHBehaviour
             float width = Bounds.width * scaleX;
             float height = Bounds.height * scaleX;
 
-            float positionX = Screen.currentResolution.width / 2;
-            float positionY = Screen.currentResolution.height / 2;
+            float positionX = Screen.width / 2;
+            float positionY = Screen.height / 2;
 
             Debug.Log("<color=red>width:" + width + ", height:" + height + "</color>");
             Debug.Log("<color=red>positionX:" + positionX + "positionY:" + positionY + "</color>");
@@ -500,8 +500,8 @@ public class ChangeGatya : OHBehaviour
             float width = Bounds.width * scaleX;
             float height = Bounds.height * scaleX;
 
-            float positionX = Screen.currentResolution.width / 2;
-            float positionY = Screen.currentResolution.height / 2;
+            float positionX = Screen.width / 2;
+            float positionY = Screen.height / 2;
 
             Debug.Log("<color=red>width:" + width + ", height:" + height + "</color>");
             Debug.Log("<color=red>positionX:" + positionX + "positionY:" + positionY + "</color>");

@@ -256,10 +256,8 @@ public class  ChangeMain : MonoBehaviour
 			float width = Bounds.width * scaleX;
 			float height = Bounds.height * scaleX;
 
-            Resolution r = Screen.currentResolution;
-			float positionX = r.width / 2;
-            r = Screen.currentResolution;
-			float positionY = r.height / 2;
+			float positionX = Screen.width / 2;
+			float positionY = Screen.height / 2;
 
 			Debug.Log("<color=red>width:"
 					+ width + ", height:" + height + "</color>");
@@ -307,10 +305,8 @@ public class  ChangeMain : MonoBehaviour
 			float width = Bounds.width * scaleX;
 			float height = Bounds.height * scaleX;
 
-            Resolution r = Screen.currentResolution;
-			float positionX = r.width / 2;
-            r = Screen.currentResolution;
-			float positionY = r.height / 2;
+			float positionX = Screen.width / 2;
+			float positionY = Screen.height / 2;
 
 			Debug.Log("<color=red>width:"
 					+ width + ", height:" + height + "</color>");
@@ -355,10 +351,8 @@ public class  ChangeMain : MonoBehaviour
 			float width = Bounds.width * scaleX;
 			float height = Bounds.height * scaleX;
 
-            Resolution r = Screen.currentResolution;
-			float positionX = r.width / 2;
-            r = Screen.currentResolution;
-			float positionY = r.height / 2;
+			float positionX = Screen.width / 2;
+			float positionY = Screen.height / 2;
 
 			Debug.Log("<color=red>width:"
 					+ width + ", height:" + height + "</color>");

@@ -359,8 +359,8 @@ public class ChangeMainFooter : MonoBehaviour {
 				          + "</color>");
 				float width  = Bounds.width  * scaleX;
 				float height = Bounds.height * scaleX;
-				float	positionX = Screen.currentResolution.width / 2;
-				float	positionY = Screen.currentResolution.height / 2;
+				float	positionX = Screen.width / 2;
+				float	positionY = Screen.height / 2;
 				
 				Debug.Log("<color=red>width:"+ width +", height:" + height +"</color>"); 
 				Debug.Log("<color=red>positionX:"+ positionX +"positionY:" + positionY +"</color>"); 
@@ -415,8 +415,8 @@ public class ChangeMainFooter : MonoBehaviour {
 				          + "</color>");
 				float width  = Bounds.width * scaleX;
 				float height = Bounds.height  * scaleX;
-				float	positionX = Screen.currentResolution.width / 2;
-				float	positionY = Screen.currentResolution.height / 2;
+				float	positionX = Screen.width / 2;
+				float	positionY = Screen.height / 2;
 				
 				Debug.Log("<color=red>width:"+ width +", height:" + height +"</color>"); 
 				Debug.Log("<color=red>positionX:"+ positionX +"positionY:" + positionY +"</color>"); 
@@ -467,8 +467,8 @@ public class ChangeMainFooter : MonoBehaviour {
 				          + "</color>");
 				float width  = Bounds.width * scaleX;
 				float height = Bounds.height * scaleX;
-				float	positionX = Screen.currentResolution.width / 2;
-				float	positionY = Screen.currentResolution.height / 2;
+				float	positionX = Screen.width / 2;
+				float	positionY = Screen.height / 2;
 				
 				Debug.Log("<color=red>width:"+ width +", height:" + height +"</color>"); 
 				Debug.Log("<color=red>positionX:"+ positionX +"positionY:" + positionY +"</color>"); 

@@ -47,8 +47,8 @@ public partial class ChangeQuest : MonoBehaviour
         var width = bounds.width * scaleX;
         var height = bounds.height * scaleX;
 
-        int positionX = (int)Screen.currentResolution.width / 2;
-        int positionY = (int)Screen.currentResolution.height / 2;
+        int positionX = Screen.width / 2;
+        int positionY = Screen.height / 2;
 
         UnityEngine.Debug.Log("<color=red>width:" + width + ", height:" + height + "</color>");
         UnityEngine.Debug.Log("<color=red>positionX:" + positionX + "positionY:" + positionY + "</color>");
