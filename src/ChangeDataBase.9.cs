@@ -46,7 +46,11 @@ public partial class ChangeDataBase : OHBehaviour
 		//売却指定数を取得
 		InputField inputField = Sell_Panel.FindDeep("SaleInputField").GetComponent<InputField>();
 		string text = inputField.text;
-		int item_num = int.Parse(text);
+		int item_num;
+		if (!int.TryParse(text, out item_num))
+		{
+			return;
+		}
 		if (item_num > 10)
 		{
 			// 10個以上が指定された場合はダイアログを表示する。
