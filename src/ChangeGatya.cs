@@ -992,7 +992,7 @@ public class ChangeGatya : OHBehaviour
         {
             if (resultData["new_flag"] != null)
             {
-                cut.isNew = true;
+                cut.isNew = (bool)resultData["new_flag"];
             }
         }
         else
@@ -1448,7 +1448,7 @@ public class ChangeGatya : OHBehaviour
         Toll_Panel.SetActive(false);
         ErorrDialog_Panel.SetActive(false);
 
-        ShowWebView(ACCESSORIES_URL);
+        ShowWebView(ACCESSORIES_URL + summonId);
     }
 
     public void GatyaSummonsPage(int inSummonId)
@@ -1899,7 +1899,7 @@ public class ChangeGatya : OHBehaviour
 
     public void ErorrDialogEndPage()
     {
-        Dialog_Panel.SetActive(true);
+        Dialog_Panel.SetActive(false);
         LawDialog_Panel.SetActive(false);
         ConfirmationDialog_Panel.SetActive(false);
         SaviorDetail_Panel.SetActive(false);
