@@ -1152,6 +1152,10 @@ public class ChangeMyRoom : MonoBehaviour {
 		Community_Panel.SetActive (false);
 		MyRoom_Panel.SetActive (false);
 		Savior_Panel.SetActive (false);
+		Party_Panel.SetActive (false);
+		SaviorExplanation_Panel.SetActive (false);
+		SaviorEvolutionUp_Panel.SetActive (false);
+		SaviorLevelUp_Panel.SetActive (false);
 		DressSortDialog_Panel.SetActive (false);
 		SortDialog_Panel.SetActive (false);
 		ErorrDialog_Panel.SetActive (false);
@@ -1430,6 +1434,7 @@ public class ChangeMyRoom : MonoBehaviour {
 
 		}catch(Exception e){
 			print("savior "+e);
+			SaviorStatus = new List<Hashtable>();
 		}
 	}
 	public void SaviorPictureBookPage1(int sel){
