@@ -108,7 +108,7 @@ public partial class ChangeQuest : MonoBehaviour
 		yield return StartCoroutine(con.Ajax("finish_quest", reqf, r => res = r));
 		GameManager.ShowConnecting(false);
 
-		if ((bool)res["success"])
+		if (res["success"] is bool && (bool)res["success"])
 		{
 			GameManager.finish_quest = res;
 			LoadingLevel.Execution("BattleStory");
