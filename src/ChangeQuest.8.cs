@@ -290,7 +290,11 @@ public partial class ChangeQuest : MonoBehaviour
 				// キャラ表示
 				unit_mst = GameManager.GetSqlOne("savior_mst", "unit_id = " + drop_data_type);
 				if (unit_mst == null)
+				{
+					Destroy(addObj);
+					Destroy(iconImg);
 					continue;
+				}
 				// キャラ
 				string img = string.Format(OHDefines.ICON_UNIT_CHARA, (int)unit_mst["savior_id"] - 1, (int)unit_mst["class"]);
  				dropItem.sprite =  GameManager.GetSprite(img);
