@@ -329,7 +329,7 @@ public partial class ChangeQuest : MonoBehaviour {
                 QuestStage_Txt_text[i].text = "SUB STAGE";
             }
 
-            if (stage_mst[i].ContainsKey("status")) {
+            if (i < stage_mst.Count && stage_mst[i].ContainsKey("status")) {
                 if (stage_mst[i]["status"].Equals(null))
                     break;
 
@@ -497,7 +497,7 @@ public partial class ChangeQuest : MonoBehaviour {
         for (int i = 0; i < len; i++) {
             Numbers[i] = id.Substring(i, 1);
         }
-        int No = int.Parse(Numbers[len - 2]) + int.Parse(Numbers[len - 1]);
+        int No = int.Parse(Numbers[len - 2] + Numbers[len - 1]);
         return String.Concat("no.", No);
     }
 
