@@ -103,6 +103,7 @@ public class ChangeRizarudo: OHBehaviour
 
         List<int> savers = new List<int>();
 
+        if (GameManager.finish_quest.ContainsKey("savior_data"))
         foreach(Hashtable row in ((Hashtable)GameManager.finish_quest["savior_data"]).Values){
             Hashtable saveiorData = (Hashtable)row["savior_structure"];
 

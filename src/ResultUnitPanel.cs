@@ -61,6 +61,7 @@ public class ResultUnitPanel : ListPanelIcon {
 
 		//戦場後解放済みUNIT情報
 		Hashtable hashTemp = (Hashtable)GameManager.finish_quest ["savior_data"];
+		if (hashTemp == null) { return list; }
 
 		int j = 1;
 		int k = 0;
