@@ -578,7 +578,14 @@ public class ChangeTitle : OHBehaviour
         // フォルダを削除する
         if (GameManager.datapath != path)
         {
-            Directory.Delete(path, false);
+            try
+            {
+                Directory.Delete(path, false);
+            }
+            catch
+            {
+                // 中にファイルが残っているなどして削除できない場合は何もしない
+            }
         }
     }
 }
