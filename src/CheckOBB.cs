@@ -109,6 +109,7 @@ public class CheckOBB : MonoBehaviour
 
 			do
 			{
+				ret = null;
 				string movieURL = "https://static.example/resource/android/sound/bgm/bgm29";
 				coroutine = SplitFileDownloader.Execution(movieURL, moviePath);
 				while (coroutine.MoveNext())

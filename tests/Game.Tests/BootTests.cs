@@ -88,6 +88,19 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AFailedBgmDownloadIsRetriedFromItsDialogAndTheBootGoesOn()
+		{
+			FirstStart();
+			File.Delete(GameManager.datapath + "sound/bgm/bgm29");
+			Run.Server.FailNextStatus(500, 1);
+			Run.Restart();
+			Assert.True(Run.Until(() => Engine.SceneObjects().Any(g => g.activeInHierarchy && g.name == "CenterBtn")));
+			Run.Frames(30);
+			Run.Tap("CenterBtn");
+			Assert.True(Run.UntilScene("Title"));
+		}
+
+		[Fact]
 		public void RebootErrorShowsTheDialogThenGoesBackToCheckOBB()
 		{
 			FirstStart();
