@@ -126,6 +126,12 @@ public class CommStory : MonoBehaviour
 				case TouchPhase.Moved:
 					break;
 				case TouchPhase.Ended:
+					if (inputMode == INPUT_TAP) {
+						if (touch.position.x < tapL || touch.position.x > tapR || touch.position.y > tapT || touch.position.y < tapB)
+							break;
+						tapLastX = touch.position.x;
+						tapLastY = touch.position.y;
+					}
 					if (inputMode != INPUT_STOP) {
 						inputMode = INPUT_STOP;
 					}
@@ -462,7 +468,7 @@ public class CommStory : MonoBehaviour
 					}
 					if(line.Length > wpos) {
 						talkLine.Add(String.Empty);
-						for (int j = talkLine.Count - 2; j > (i + 1); j--) {
+						for (int j = talkLine.Count - 2; j > i; j--) {
 							talkLine[j+1] = talkLine[j];
 						}
 						talkLine[i+1] = line.Substring(wpos);
