@@ -70,6 +70,8 @@ public class Connecting : MonoBehaviour
             AjaxRequest request = ajaxs[i];
             if (request.www.isDone)
             {
+                bool retrying = false;
+                bool answered = false;
                 try
                 {
                     string iv = ajaxs[i].www.responseHeaders.ContainsKey("SVR_IV") ? ajaxs[i].www.responseHeaders["SVR_IV"] : null;
@@ -79,7 +81,7 @@ public class Connecting : MonoBehaviour
                         try
                         {
                             string txt = ajaxs[i].www.text;
-                            while ((txt[0] < 'A' || txt[0] > 'Z') && (txt[0] < 'a' || txt[0] > 'z') &&
+                            while (txt.Length > 0 && (txt[0] < 'A' || txt[0] > 'Z') && (txt[0] < 'a' || txt[0] > 'z') &&
                             (txt[0] < '0' || txt[0] > '9') && txt[0] != '+' && txt[0] != '/')
                             {
                                 txt = txt.Substring(1);
@@ -144,17 +146,39 @@ public class Connecting : MonoBehaviour
                     }
                     if (IsErrorOccurred(res))
                     {
+                        retrying = true;
                         StartCoroutine(ExecutionRetryDialog(ajaxs[i], res));
                     }
                     else
                     {
+                        answered = true;
                         ajaxs[i].callback(ajaxs[i].post, res);
                     }
                 }
                 catch (Exception e)
                 {
                     print(e);
+                    if (!retrying && !answered)
+                    {
+                        Hashtable failed = new Hashtable();
+                        failed["status"] = 403;
+                        retrying = true;
+                        StartCoroutine(ExecutionRetryDialog(request, failed));
+                    }
                 }
+                if (!retrying)
+                {
+                    request.www.Dispose();
+                }
+                ajaxs.RemoveAt(i);
+                GameManager.ShowConnecting(false);
+                i--;
+            }
+            else if (Time.realtimeSinceStartup >= request.timeout)
+            {
+                Hashtable expired = new Hashtable();
+                expired["status"] = 408;
+                StartCoroutine(ExecutionRetryDialog(request, expired));
                 ajaxs.RemoveAt(i);
                 GameManager.ShowConnecting(false);
                 i--;
@@ -454,7 +478,7 @@ public class Connecting : MonoBehaviour
                 res["friend_status"] = res["status"];
             }
             res["status"] = 200;
-            if (isApi && (bool)res["success"])
+            if (isApi && res.ContainsKey("success") && (bool)res["success"])
             {
                 print("savior connect_key updated");
                 GameManager.connectkey = (string)res["connect_key"];
@@ -566,7 +590,7 @@ public class Connecting : MonoBehaviour
         AndroidJavaObject contentResolver = currentActivity.Call<AndroidJavaObject>("getContentResolver");
         AndroidJavaClass secure = new AndroidJavaClass("android.provider.Settings$Secure");
         string androidId = secure.CallStatic<string>("getString", contentResolver, "android_id");
-        AndroidJavaObject TM = new AndroidJavaObject("android.telephony.TelephonyManager");
+        AndroidJavaObject TM = currentActivity.Call<AndroidJavaObject>("getSystemService", "phone");
         string imei = TM.Call<string>("getDeviceId");
         string simId = TM.Call<string>("getSimSerialNumber");
         data["locale"] = Application.systemLanguage.ToString();
@@ -602,6 +626,7 @@ public class Connecting : MonoBehaviour
                 else
                 {
                     www.Dispose();
+                    regetConnectKey = 1;
                     callback(false);
                     yield break;
                 }
@@ -609,6 +634,8 @@ public class Connecting : MonoBehaviour
         }
         if (!string.IsNullOrEmpty(www.error))
         {
+            www.Dispose();
+            regetConnectKey = 1;
             yield break;
         }
         string iv = www.responseHeaders.ContainsKey("SVR_IV") ? www.responseHeaders["SVR_IV"] : null;
@@ -628,12 +655,14 @@ public class Connecting : MonoBehaviour
         catch
         {
             www.Dispose();
+            regetConnectKey = 1;
             callback(false);
             yield break;
         }
         www.Dispose();
-        if (!(bool)res["success"])
+        if (res == null || !res.ContainsKey("success") || !(bool)res["success"])
         {
+            regetConnectKey = 1;
             callback(false);
             yield break;
         }
@@ -818,7 +847,7 @@ public class Connecting : MonoBehaviour
             default:
                 {
                     string tb = api.Substring(4);
-                    GameManager.userdb.ExecuteNonQuery("delete from api where " + where);
+                    GameManager.userdb.ExecuteNonQuery("delete from " + api + " where " + where);
                     InsertUserData(api, ExpandMaster(row, tb + "_id", tb, tb + "_id"));
                 }
                 break;
@@ -1247,14 +1276,14 @@ public class Connecting : MonoBehaviour
             string idx = (string)indexes[j];
             if (check.ContainsKey(idx))
             {
-                if (prm[idx].Equals(typeof(int)))
+                if (prm[idx] is int)
                 {
                     if ((int)check[idx] != (int)prm[idx])
                     {
                         throw new Exception();
                     }
                 }
-                else if (prm[idx].Equals(typeof(string)))
+                else if (prm[idx] is string)
                 {
                     if ((string)check[idx] != (string)prm[idx])
                     {
@@ -1376,7 +1405,7 @@ public class Connecting : MonoBehaviour
                 key = key.Substring(0, i);
                 if (prm[key].GetType().Name.StartsWith("List"))
                 {
-                    print("savior Connecting.ExpandUser prm[key][0].GetType=" + ((List<object>)prm[key])[0].GetType().FullName);
+                    print("savior Connecting.ExpandUser prm[key].GetType=" + prm[key].GetType().FullName);
                     if (prm[key].GetType().FullName.IndexOf("Hashtable") > 0)
                     {
                         int index2 = ik;
