@@ -20,6 +20,7 @@ public static class CreatePassword {
 
         HMACSHA256 sha = new HMACSHA256(bs2);
         Byte[] hashValue = sha.ComputeHash(bs);
+        sha.Clear();
 
         String ret = String.Empty;
         foreach (Byte b in hashValue)
@@ -51,6 +52,10 @@ public static class CreatePassword {
         cryptStream.Write(original, 0, original.Length);
         cryptStream.FlushFinalBlock();
         byte[] encryptBytes = encryptStream.ToArray();
+        cryptStream.Close();
+        encryptStream.Close();
+        encryptor.Dispose();
+        rijndael.Clear();
 
         return Convert.ToBase64String(encryptBytes);
     }
