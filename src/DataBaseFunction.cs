@@ -44,7 +44,7 @@ public class DataBaseFunction:OHBehaviour
 		}
         //-------
 		int presents = 0;
-		if (ht.ContainsKey ("success") && ht.ContainsKey ("present_num") && (bool)ht ["success"]) {
+		if (ht != null && ht.ContainsKey ("success") && ht.ContainsKey ("present_num") && (bool)ht ["success"]) {
 			presents = (int)ht ["present_num"];
 		}
 		//ここまで
