@@ -261,6 +261,7 @@ public class EquipmentListScrollSelect : SaviorListScroll {
         equipBtn.Init(null, saviorData);
         Debug.Log(saviorData);
         /* リストのデータから開放なしにする */
+        list[id]["isReleaseBtn"] = false;
         GameObject other_obj = (GameObject)list[id]["GameObject"];
         InfiniteBtnIconEquipmentSelect other_btn = other_obj.GetComponent<InfiniteBtnIconEquipmentSelect>();
         other_btn.LayerRelease.SetActive(false);        
