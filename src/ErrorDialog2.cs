@@ -168,7 +168,7 @@ public class ErrorDialog2 : MonoBehaviour
                 this.CenterButton = 2;
                 text3 = ErrorDialog2.CENTER_BUTTON;
             }else{
-                GameObject.Find(ErrorDialog2.CENTER_BUTTON).SetActive(false);
+                base.transform.Find(ErrorDialog2.CENTER_BUTTON).gameObject.SetActive(false);
             }
         }
         Debug.Log("ErrorDialogPanel2.show:LeftButton=" + this.LeftButton);
@@ -180,7 +180,7 @@ public class ErrorDialog2 : MonoBehaviour
         if (!string.IsNullOrEmpty(text2)){
             base.transform.Find(text2 + "/Text").GetComponent<Text>().text = cancelButton;
         }
-        if (!string.IsNullOrEmpty(otherButton)){
+        if (!string.IsNullOrEmpty(text3)){
             base.transform.Find(text3 + "/Text").GetComponent<Text>().text = otherButton;
         }
         Debug.Log("ErrorDialogPanel2.show:StartCoroutine->");
