@@ -136,7 +136,7 @@ public class FriendRequestDbScroll : SaviorListScroll
 		// the list before the overlay is hidden.
 		yield return new WaitForSeconds (1);
 
-		Init ();
+		Init (this.onclick);
 
 		GameManager.ShowConnecting(false, true);
 
