@@ -193,7 +193,7 @@ public class FriendResponseDbScroll : SaviorListScroll
 		// longer contain the answered ones.
 		yield return StartCoroutine(GameObject.Find ("Canvas").GetComponent<FriendUpdate> ().ExecFriend());
 
-		Init ();
+		Init (onclick);
 		GameManager.ShowConnecting (false, true);
 	}
 
