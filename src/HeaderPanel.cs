@@ -19,6 +19,7 @@ public class HeaderPanel : MonoBehaviour
     
     private int beforLelel = GameManager.rank; // ランクアップしているかチェックするため
     private int nextExp = GameManager.exp;
+    private int beforExp = GameManager.exp; // 経験値が変化しているかチェックするため
 
     // Use this for initialization
     void Start ()
@@ -35,11 +36,12 @@ public class HeaderPanel : MonoBehaviour
 
         
 
-        // ランクアップしていたら次のランクまでの経験値を再計算
-        if (beforLelel<GameManager.rank)
+        // ランクアップまたは経験値が変化していたら次のランクまでの経験値を再計算
+        if (beforLelel<GameManager.rank || beforExp != GameManager.exp)
         {
             nextExp = getNextExp(GameManager.rank);
             beforLelel = GameManager.rank;
+            beforExp = GameManager.exp;
         }
         ExpText.text = "あと" + nextExp.ToString();
 
