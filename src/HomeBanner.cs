@@ -113,6 +113,7 @@ public class HomeBanner : MonoBehaviour {
 
             }
 
+            if (page >= list.Count) { page = 0; }
             DrawBanner();
             
         }
@@ -127,6 +128,11 @@ public class HomeBanner : MonoBehaviour {
    private IEnumerator AutoNext()
     {
         yield return new WaitForSeconds(10);   // 10秒待つよ
+        if (list == null || list.Count == 0 || GameManager.gamestatus != 7)
+        {
+            autostarted = false;
+            yield break;
+        }
         OnTapNext();
         StartCoroutine(AutoNext());
     }
