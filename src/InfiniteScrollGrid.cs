@@ -91,7 +91,7 @@ public class InfiniteScrollGrid : InfiniteScroll{
 			while (AnchoredPosition - m_diffPreFrameGridPosition < -ItemScale * (2))
 			{
 				//グリッドをずらす
-				m_diffPreFrameGridPosition -= ItemScale;
+				m_diffPreFrameGridPosition -= ItemScale + spacing;
 
 				//グリッド5体分の移動は配列を入れ替える.
 				for (int i = 1; i <= gritNum; i++) {
@@ -117,7 +117,7 @@ public class InfiniteScrollGrid : InfiniteScroll{
 			{
 				int loopCnt = gritNum;
 				//グリッドをずらす
-				m_diffPreFrameGridPosition += ItemScale;
+				m_diffPreFrameGridPosition += ItemScale + spacing;
 				//ここは特殊.動く距離に応じて位置を抑える.
 				m_instantateItemGridCount--;
 
