@@ -25,12 +25,18 @@ public class ItemDetailPanel: MonoBehaviour {
 
 		data = new Hashtable ();
 		data ["id"] = id;
-		data ["useNum"] = int.Parse (useNum);
+		int parsedNum;
+		if (!int.TryParse (useNum, out parsedNum)) {
+			Hashtable prev = useList.FirstOrDefault(con => (int)con["id"] == id);
+			inputField.GetComponent<InputField>().text = prev != null ? prev["useNum"].ToString() : "0";
+			return;
+		}
+		data ["useNum"] = parsedNum;
 		data ["num"] = itemList [id] ["num"];
 
 		List<Hashtable> useData = useList.Where(con => (int)con["id"] == id).ToList();
 
-		if(int.Parse(useNum) <= (int)data["num"]){
+		if(parsedNum <= (int)data["num"]){
 
 			//使われていないアイテムが入力値を超えてたら
 			if (useData.Count <= 0) {
