@@ -62,6 +62,9 @@ public class ItemListPanel : OHBehaviour
 		case MODE_EQUIP:
 			list = GameManager.GetSql ("get_accessory", where, order);
 			break;
+		default:
+			list = new List<Hashtable> ();
+			break;
 
 		}
 		print("savior ItemListPanel:list.Count=" + list.Count);
