@@ -70,7 +70,10 @@ public class ListPanelDbEvent : ListPanelIcon
             }
         }
 
-        new_list = GameManager.GetSql("quest_mst", "( quest_category = 5 or quest_category = 3 ) and ( " + sqlScheduleId + " )", "order by stage_id");
+        if (sqlScheduleId != null)
+        {
+            new_list = GameManager.GetSql("quest_mst", "( quest_category = 5 or quest_category = 3 ) and ( " + sqlScheduleId + " )", "order by stage_id");
+        }
 
         int stageId = 0;
         int questType = 0;
