@@ -129,7 +129,7 @@ public class ListPanelDbFriendList : FriendBase
         }
 
         yield return new WaitForSeconds(1.0f);
-        Init(null, null);
+        Init(header, onret, onclick, mode, onlist);
         GameManager.ShowConnecting(false, true);
     }
 }

@@ -127,7 +127,7 @@ public class ListPanelDbFriendRequest : FriendBase
         }
 
         yield return new WaitForSeconds(1.0f);
-        Init(null, null);
+        Init(header, onret, onclick, mode, onlist);
         GameManager.ShowConnecting(false, true);
     }
 }
