@@ -181,7 +181,7 @@ public class ListPanelDbFriendResponse : FriendBase
 			else
 			{
 				yield return this.StartCoroutine(base.GetComponent<FriendUpdate>().ExecFriend());
-				this.Init(null, null, null, 0, null);
+				this.Init(this.header, this.onret, this.onclick, this.mode, this.onlist);
 				GameManager.ShowConnecting(false, true);
 			}
 		}
