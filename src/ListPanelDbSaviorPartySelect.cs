@@ -25,7 +25,7 @@ public class ListPanelDbSaviorPartySelect : ListPanelDbSaviorSelect
 
         tapBtnData = panel.tapBtnData;
 
-        var tapSaviorData = ((List<Hashtable>)tapBtnData["get_savior"]).First();
+        var tapSaviorData = ((List<Hashtable>)tapBtnData["get_savior"]).FirstOrDefault();
 
         var ssel = GameManager.GetSql("get_savior");
 
