@@ -201,7 +201,7 @@ public class ListPanelDbSaviorUnit : ListPanelIcon
                 }
             }
         }
-        this.saviorstt = used[0];
+        this.saviorstt = used.FirstOrDefault();
         GetComponent<ChangeDataBase>().SaviorUnitSetPage2();
     }
 }
