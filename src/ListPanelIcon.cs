@@ -265,6 +265,7 @@ public class ListPanelIcon : OHBehaviour
         DeleteButton();
 
         list = OnCreateList(where, order);
+        selsvr = -1;
 
         print("savior mode=" + mode);
 
@@ -291,6 +292,7 @@ public class ListPanelIcon : OHBehaviour
         DeleteButton();
         //逆順表示
         list.Reverse();
+        selsvr = -1;
         CreateButton();
     }
 
