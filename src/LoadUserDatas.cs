@@ -169,7 +169,7 @@ public class LoadUserDatas : MonoBehaviour {
 				}
 				CreateTable ("get_deck");
 				foreach (Hashtable ii in ((Hashtable)res ["deck_data"]).Values) {
-					Hashtable body = ExpandMaster(ii,"galaxy","galaxy_id","deck_id");
+					Hashtable body = ExpandMaster(ii,"deck_id","galaxy","galaxy_id");
 					InsertUserData("get_deck",body);
 				}
 				GetClear ();
@@ -201,7 +201,7 @@ public class LoadUserDatas : MonoBehaviour {
 				}
 				CreateTable ("get_item");
 				foreach (Hashtable ii in ((Hashtable)res ["item_data"]).Values) {
-					Hashtable body = ExpandMaster(ii,"item","item_id","item_id");
+					Hashtable body = ExpandMaster(ii,"item_id","item","item_id");
 					InsertUserData("get_item",body);
 				}
 				GetAccessory ();
@@ -219,7 +219,7 @@ public class LoadUserDatas : MonoBehaviour {
 				}
 				CreateTable ("get_accessory");
 				foreach (Hashtable ii in ((Hashtable)res ["accessory_data"]).Values) {
-					Hashtable body = ExpandMaster(ii,"accessory","accessory_id","accessory_id");
+					Hashtable body = ExpandMaster(ii,"accessory_id","accessory","accessory_id");
 					InsertUserData("get_accessory",body);
 				}
 				GetMixMaterial ();
@@ -237,7 +237,7 @@ public class LoadUserDatas : MonoBehaviour {
 				}
 				CreateTable ("get_mix_material");
 				foreach (Hashtable ii in ((Hashtable)res ["mix_material_data"]).Values) {
-					Hashtable body = ExpandMaster(ii,"mix_material","mix_material_id",
+					Hashtable body = ExpandMaster(ii,"mix_material_id","mix_material",
 					                              "mix_material_id");
 					InsertUserData("get_mix_material",body);
 				}
@@ -256,7 +256,7 @@ public class LoadUserDatas : MonoBehaviour {
 				}
 				CreateTable ("get_evolution_material");
 				foreach (Hashtable ii in ((Hashtable)res ["evolution_material_data"]).Values) {
-					Hashtable body = ExpandMaster(ii,"evolution_material","evolution_material_id",
+					Hashtable body = ExpandMaster(ii,"evolution_material_id","evolution_material",
 					                              "evolution_material_id");
 					InsertUserData("get_evolution_material",body);
 				}
@@ -275,7 +275,7 @@ public class LoadUserDatas : MonoBehaviour {
 				}
 				CreateTable ("get_summon_material");
 				foreach (Hashtable ii in ((Hashtable)res ["summon_material_data"]).Values) {
-					Hashtable body = ExpandMaster(ii,"summon_material","summon_material_id",
+					Hashtable body = ExpandMaster(ii,"summon_material_id","summon_material",
 					                              "summon_material_id");
 					InsertUserData("get_summon_material",body);
 				}
