@@ -176,7 +176,7 @@ public class MasterPlayerData : MasterDataBase
             }
         }
 
-        MasterPlayerData.id_all = new int[datas.Count];
+        MasterPlayerData.id_all = new int[MasterPlayerData.table.Count];
         MasterPlayerData.table.Keys.CopyTo( MasterPlayerData.id_all, 0 );
 
         return true;
