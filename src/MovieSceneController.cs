@@ -369,7 +369,7 @@ public class MovieSceneController : MonoBehaviour
 		AndroidJavaObject contentResolver = currentActivity.Call<AndroidJavaObject>("getContentResolver");
 		AndroidJavaClass secure = new AndroidJavaClass("android.provider.Settings$Secure");
 		string androidId = secure.CallStatic<string>("getString", contentResolver, "android_id");
-		AndroidJavaObject TM = new  AndroidJavaObject("android.telephony.TelephonyManager");
+		AndroidJavaObject TM = currentActivity.Call<AndroidJavaObject>("getSystemService", "phone");
 		String imei = TM.Call<string>("getDeviceId");
 		String simId = TM.Call<string>("getSimSerialNumber");
 
@@ -507,7 +507,7 @@ public class MovieSceneController : MonoBehaviour
 		}
 
 		var inputPath = StreamingAssetsPath + "/empty.db";
-		using (var www = new WWW(WWW.EscapeURL(inputPath)))
+		using (var www = new WWW(inputPath))
 		{
 			yield return www;
 
