@@ -34,5 +34,6 @@ public class NoTapPanel : MonoBehaviour
 	public void ClosePanel()
 	{
 		NoTap_Panel.SetActive(false);
+		Act = 0;
 	}
 }
