@@ -26,6 +26,7 @@ public class OHBehaviour : MonoBehaviour
     public static int RightButton = (int)ButtonNum.NotPressed;
 
     private GameObject ErorrDialog_Panel;
+    private Coroutine asyncCoroutine;
 #endregion
 
 #region Instance Field
@@ -122,7 +123,7 @@ public class OHBehaviour : MonoBehaviour
                 Debug.Log("Panel.bounds=" + wvrect.x + ", " + wvrect.y + ", " + wvrect.width + ", " + wvrect.height);
                 Debug.Log("World position:x=" + Panel.transform.position.x + ", y=" + Panel.transform.position.y);
                 float width = wvrect.width * scaleX;
-                float height = wvrect.height * scaleX;
+                float height = wvrect.height * scaleY;
                 int x = (int)(( Panel.transform.position.x) - (width / 2.0));
                 int y = (int)(( Panel.transform.position.y) - (height / 2.0));
                 int bottom = (int)(Screen.width - x - width);
@@ -138,7 +139,9 @@ public class OHBehaviour : MonoBehaviour
             }
             else {
                 errorMessage.text = message;
-                webView.SetActive(false);
+                if (webView != null) {
+                    webView.SetActive(false);
+                }
             }
 
             Debug.Log("ErrorMessage.text=" + errorMessage.text);
@@ -228,13 +231,16 @@ public class OHBehaviour : MonoBehaviour
 
 
 
+        if (asyncCoroutine != null) {
+            StopCoroutine(asyncCoroutine);
+        }
         if (callback != null) {
             Debug.Log("StartCoroutine->");
-            StartCoroutine(Async(callback));
+            asyncCoroutine = StartCoroutine(Async(callback));
             Debug.Log("<-StartCoroutine");
         }
         else {
-            StartCoroutine(Async(DefaultClickedButtonAtIndex));
+            asyncCoroutine = StartCoroutine(Async(DefaultClickedButtonAtIndex));
         }
 
         Debug .Log ("<-ShowDialog:" + dialogShowStart);
