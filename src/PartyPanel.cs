@@ -403,7 +403,7 @@ public class PartyPanel : ListPanelDbSaviorSelect
 
 			res = new Hashtable ();
 			req = new Hashtable ();
-			res ["user_id"] = GameManager.userid;
+			req ["user_id"] = GameManager.userid;
 
 			//DL
 			Connecting connectScript = connectgo.GetComponent<Connecting>();
