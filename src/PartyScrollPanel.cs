@@ -508,7 +508,7 @@ public class PartyScrollPanel : UIBehaviour, IInfiniteScrollSetup
 
             res = new Hashtable();
             req = new Hashtable();
-            res["user_id"] = GameManager.userid;
+            req["user_id"] = GameManager.userid;
 
             Connecting connectScript = obj.GetComponent<Connecting>();
             bool isSuccess;
