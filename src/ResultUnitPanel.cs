@@ -324,7 +324,7 @@ public class ResultUnitPanel : ListPanelIcon {
 					afterExp = getExp;
 					afterNextExp = (int)level ["exp"];
 					break;
-				} else if (afterExp > 0) {
+				} else {
 					getExp = afterExp;
 					count++;
 				}
