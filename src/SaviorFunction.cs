@@ -236,7 +236,7 @@ public class SaviorFunction : OHBehaviour {
 					calcData["after_exp"] = getExp;
 					calcData["after_next_exp"] = (int)grow["exp"];
  					break;
- 				} else if (afterExp > 0) {
+ 				} else if (afterExp >= 0) {
  					getExp = afterExp;
 
  					lvUp +=1;
@@ -377,6 +377,7 @@ public class SaviorFunction : OHBehaviour {
 				if (!sqliteSuccess) {
 					var errorDialog = GameManager.ErrorDialog(mono.transform);
 					yield return mono.StartCoroutine(errorDialog.Show("データ更新に失敗しました", "一覧に戻る", null, null, null));
+					GameManager.ShowConnecting(false, true);
 					yield break;
 				}
 				if (isSort && (int)resSaviorData["status"] == 2) {
