@@ -65,6 +65,7 @@ public class SaviorListDbScrollSelect : SaviorListScroll {
 
         obj.SetActive(true);
         Image image = obj.GetComponent<Image>();
+        ((Graphic)image).material = null;
 
         switch ((int)list[itemCount]["have"])
         {
