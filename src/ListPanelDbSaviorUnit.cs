@@ -61,7 +61,7 @@ public class ListPanelDbSaviorUnit : ListPanelIcon
             foreach (Hashtable mstData in sMstList)
             {
                 Hashtable row = (Hashtable)mstData.Clone();
-                Hashtable ucd = (Hashtable)uData.Where(row2 => (int)((Hashtable)row2)["unit_id"] == (int)mstData["unit_id"] && (int)((Hashtable)row2)["have"] == 1).FirstOrDefault();
+                Hashtable ucd = (Hashtable)uData.Where(row2 => (int)((Hashtable)row2)["unit_id"] == (int)mstData["unit_id"] && (int)((Hashtable)row2)["have"] >= 0).FirstOrDefault();
                 row["is_select"] = false;
                 if (ucd != null)
                 {

@@ -44,7 +44,7 @@ public class SaviorListDbScrollUnit : SaviorListScroll {
                 Hashtable tmp = (Hashtable)mstData.Clone();
                 Hashtable used = (Hashtable)usedList.Where(row => 
                     ((int)((Hashtable)row)["unit_id"] == (int)mstData["unit_id"])
-                    && ((int)((Hashtable)row)["have"] == 1)
+                    && ((int)((Hashtable)row)["have"] >= 0)
                 ).FirstOrDefault();
                 tmp["is_select"] = false;
                 if (used != null)
@@ -79,6 +79,10 @@ public class SaviorListDbScrollUnit : SaviorListScroll {
         {
             case -1:
                 image.sprite = brank;
+                image.material = null;
+                InfiniteBtnIconSaviorSelect blankBtn = obj.GetComponent<InfiniteBtnIconSaviorSelect>();
+                blankBtn.LayerFrame.GetComponent<Image>().gameObject.SetActive(false);
+                blankBtn.LayerClass.GetComponent<Image>().gameObject.SetActive(false);
                 break;
             case 0:
                 setButtonInfo(obj.GetComponent<InfiniteBtnIconSaviorSelect>(), saviorData,true);
@@ -137,6 +141,12 @@ public class SaviorListDbScrollUnit : SaviorListScroll {
             ((Graphic)btnImage).material = gray;
             ((Graphic)frameImage).material = gray;
             ((Graphic)classImage).material = gray;
+        }
+        else
+        {
+            ((Graphic)btnImage).material = null;
+            ((Graphic)frameImage).material = null;
+            ((Graphic)classImage).material = null;
         }
 
     }
@@ -206,6 +216,7 @@ public class SaviorListDbScrollUnit : SaviorListScroll {
             }
         }
 
+        if (used.Count == 0) yield break;
         saviorstt = used[0];
         GameObject.Find("Canvas").GetComponent<ChangeDataBase>().SaviorUnitSetPage2();
     }
