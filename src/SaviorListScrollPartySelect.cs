@@ -106,6 +106,7 @@ public class SaviorListScrollPartySelect : SaviorListScroll
 				else {
 					listBtnIcon.LayerSaviorListBtnReleaseBtn.SetActive (true);
 					Button btn = listBtnIcon.LayerSaviorListBtnReleaseBtn.GetComponent<Button> ();
+					btn.onClick.RemoveAllListeners ();
 					btn.onClick.AddListener (() => {
 						listBtnIcon.OnButtonRelease ();
 					});
