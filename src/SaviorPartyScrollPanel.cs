@@ -101,7 +101,7 @@ public class SaviorPartyScrollPanel : UIBehaviour, IInfiniteScrollSetup
 				if (!tmp.Where (data => (int)data ["disp_order"] == i).Any ()) {
 
 					Hashtable tmpvalue = new Hashtable ();
-					tmpvalue ["deck_id"] = PartyNum;
+					tmpvalue ["deck_id"] = page;
 					tmpvalue ["disp_order"] = i;
 					List<Hashtable> tmpList = new List<Hashtable>();
 					tmpList.Add(null);
