@@ -212,7 +212,7 @@ public class ScoutMainPanel : MonoBehaviour
             Debug.LogFormat("<color=blue>現在の所持金{0}</color>\n<color=blue>費用{1}</color>", GameManager.gold.ToString(), goldText.text);          
             ErrorDialog2 dlg = GameManager.ErrorDialog(transform);
             GameManager.ShowConnecting(false, true);
-            StartCoroutine(dlg.Show("登録素材が足りません", "戻る", null, null, (num) =>
+            StartCoroutine(dlg.Show("所持金が足りません", "戻る", null, null, (num) =>
             {
                 GetComponent<ChangeGatya>().FreePanelEndPage();
             }));
