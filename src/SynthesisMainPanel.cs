@@ -44,14 +44,10 @@ public class SynthesisMainPanel : ListPanelDbSaviorSelect
 		onClick = callback;
 		this.saviorData = saviorData;
 		for(int i = 0; i < btnMax; i++){
-			int index = i;
 			InfiniteBtnIconSaviorSelect scr = layout.FindChild("SaviorListBtn" + (i+1)).GetComponent<InfiniteBtnIconSaviorSelect>();
 			scr.Init(this, i);
 			scr.Reset();
 			scr.GetComponent<Image>().sprite = brank;
-			scr.GetComponent<LongTapButton>().onClick.AddListener(()=>{
-				OnBtnTap(index);
-			});
 			this.btnList.Add(scr);
 		}
 		execBtnCheck();
