@@ -77,6 +77,7 @@ public class TopMovie : MonoBehaviour {
 			print("savior TopMovie:res[status="+res["status"]+":code="+res["code"]+":success="+res["success"]+":usermsg="+res["userMessage"]+":devmsg="+res["developerMessage"]);
 			if ((int)res["status"]==200 && !(bool)res["success"]){
 				//エラーが発生した
+				yield break;
 			}
 		}
 
@@ -373,7 +374,7 @@ public class TopMovie : MonoBehaviour {
 					data["tutorial_id"]=2;
 					res=null;
 					yield return StartCoroutine(m_con.Ajax("update_tutorial",data,delegate(Hashtable r) {				res=r;			}));
-					if ((int)res["status"]!=200 && !(bool)res["success"]){
+					if ((int)res["status"]!=200 || !(bool)res["success"]){
 						yield break;
 					}
 					GameManager.tutorialid=2;
@@ -388,7 +389,7 @@ public class TopMovie : MonoBehaviour {
 					data["tutorial_id"]=3;
 					res=null;
 					yield return StartCoroutine(m_con.Ajax("update_tutorial",data,delegate(Hashtable r) {				res=r;			}));
-					if ((int)res["status"]!=200 && !(bool)res["success"]){
+					if ((int)res["status"]!=200 || !(bool)res["success"]){
 						yield break;
 					}
 					GameManager.tutorialid=3;
