@@ -108,6 +108,7 @@ public class TowerEventPanel : InfiniteScroll
 			{
 				Destroy( node );
 			}
+			nodeList.Clear();
 			
 			m_currentItemNo 			= 0;
 			m_diffPreFramePosition 		= 0.0f;
@@ -150,7 +151,7 @@ public class TowerEventPanel : InfiniteScroll
 		int panelTotal 			= 12;
 		int repral 				= 0;
 		
-		while( repral < panelTotal )
+		while( repral < panelTotal && m_instantateItemCount > 0 )
 		{
 			int Un_LockCheck = m_instantateItemCount - 1;
 
