@@ -86,7 +86,7 @@ public class UVAlphaAnimation : MonoBehaviour
 		}
 
 		mTime += Time.deltaTime * timeScale;
-		float time = mTime;
+		float time = mTime - delay;
 		if (mTime < delay){
 			time = 0.0f;
 		}
