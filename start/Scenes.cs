@@ -16,7 +16,7 @@ public static partial class Scenes
 	{
 		UnityEngine.SceneManagement.SceneManager.sceneBuilder = Build;
 		Resources.prefabBuilder = (path, template) => Find("Prefab_" + path)?.Invoke(null, new object[] { template });
-		// panels that only some scenes hold and that the code looks for and skips when absent (ErrorDialog2, ChangeDataBase.8,
+		// panels that only some scenes hold and that the code looks for and skips when absent (ErrorDialog2, ChangeDataBase.ShowWebView,
 		// the connecting icon of Connecting and GameManager.ShowConnecting)
 		Engine.ProbedOnly.UnionWith(new[] { "MainTxts", "WebViewObject", "ConnectingPanel" });
 	}
