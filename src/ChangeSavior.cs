@@ -2756,7 +2756,7 @@ public class ChangeSavior : MonoBehaviour
 
     public Hashtable CorrectSaviorList(Hashtable correctData)
     {
-        foreach ( tk<Hashtable, int>a in sort_base_savior_list.Select((v, i) => { return new tk<Hashtable, int>(v, i); }))
+        foreach ( ValueIndex<Hashtable, int>a in sort_base_savior_list.Select((v, i) => { return new ValueIndex<Hashtable, int>(v, i); }))
         {
             if( Convert.ToInt64(a.v["user_savior_id"]) == Convert.ToInt64(correctData["user_savior_id"]))
             {
