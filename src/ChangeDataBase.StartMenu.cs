@@ -10,384 +10,384 @@ public partial class ChangeDataBase : OHBehaviour
 	void Start()
 	{
 		//BGPanel
-		BG_Panel = GameObject.Find("BGPanel") as GameObject;
+		BG_Panel = GameObject.Find("BGPanel");
 
 		//MainPanel
-		Main_Panel = GameObject.Find("MainPanel") as GameObject;
+		Main_Panel = GameObject.Find("MainPanel");
 
 		//MainBodyPanel
-		MainBody_Panel = GameObject.Find("MainBodyPanel") as GameObject;
+		MainBody_Panel = GameObject.Find("MainBodyPanel");
 
 		//MainHeaderPanel3
-		MainHeader_Panel = GameObject.Find("MainHeaderPanel3") as GameObject;
+		MainHeader_Panel = GameObject.Find("MainHeaderPanel3");
 
 		//MainFooterPanel
-		MainFooter_Panel = GameObject.Find("MainFooterPanel") as GameObject;
+		MainFooter_Panel = GameObject.Find("MainFooterPanel");
 
 		//MenuFooterPanel
-		MenuFooter_Panel = GameObject.Find("MenuFooterPanel") as GameObject;
+		MenuFooter_Panel = GameObject.Find("MenuFooterPanel");
 
 		//DBMenuPanel
-		DBMenu_Panel = GameObject.Find("DBMenuPanel") as GameObject;
+		DBMenu_Panel = GameObject.Find("DBMenuPanel");
 
 		//DBListPanel
-		DBList_Panel = GameObject.Find("DBListPanel") as GameObject;
+		DBList_Panel = GameObject.Find("DBListPanel");
 
 		//DB_Btn3
-		DB_Btn3 = GameObject.Find("DBBtn3") as GameObject;
+		DB_Btn3 = GameObject.Find("DBBtn3");
 
 		//DB_Btn2
-		DB_Btn2 = GameObject.Find("DBBtn2") as GameObject;
+		DB_Btn2 = GameObject.Find("DBBtn2");
 
 		//DB_Btn17
-		DB_Btn17 = GameObject.Find("DBBtn17") as GameObject;
+		DB_Btn17 = GameObject.Find("DBBtn17");
 
 		//AchievementPanel
-		Achievement_Panel = GameObject.Find("AchievementPanel") as GameObject;
+		Achievement_Panel = GameObject.Find("AchievementPanel");
 
 		//AchievementListPanel
-		AchievementList_Panel = GameObject.Find("AchievementListPanel") as GameObject;
+		AchievementList_Panel = GameObject.Find("AchievementListPanel");
 
 		//AchievementListScrollView1
-		AchievementListScroll_View1 = GameObject.Find("AchievementListScrollView1") as GameObject;
+		AchievementListScroll_View1 = GameObject.Find("AchievementListScrollView1");
 
 		//AchievementListScrollView2
-		AchievementListScroll_View2 =  GameObject.Find("AchievementListScrollView2") as GameObject;
+		AchievementListScroll_View2 =  GameObject.Find("AchievementListScrollView2");
 
 		//AchievementListScrollView3
-		AchievementListScroll_View3 = GameObject.Find("AchievementListScrollView3") as GameObject;
+		AchievementListScroll_View3 = GameObject.Find("AchievementListScrollView3");
 
 		//AchievementDialog 1
-		Achievement_Dialog1 = GameObject.Find("AchievementDialog 1") as GameObject;
+		Achievement_Dialog1 = GameObject.Find("AchievementDialog 1");
 
 		//AchievementDialog 2
-		Achievement_Dialog2 = GameObject.Find("AchievementDialog 2") as GameObject;
+		Achievement_Dialog2 = GameObject.Find("AchievementDialog 2");
 
 		//BarrierPanel
-		Barrier_Panel = GameObject.Find("BarrierPanel") as GameObject;
+		Barrier_Panel = GameObject.Find("BarrierPanel");
 
 		//AllReceivePanel
-		AllReceive_Panel = GameObject.Find("AllReceivePanel") as GameObject;
+		AllReceive_Panel = GameObject.Find("AllReceivePanel");
 
 		//PresentPanel
-		Present_Panel = GameObject.Find("PresentPanel") as GameObject;
+		Present_Panel = GameObject.Find("PresentPanel");
 
 		//PresentBacePanel
-		PresentBace_Panel = GameObject.Find("PresentBacePanel") as GameObject;
+		PresentBace_Panel = GameObject.Find("PresentBacePanel");
 
 		//PresentListContent
-		PresentList_Content = GameObject.Find("PresentListContent") as GameObject;
+		PresentList_Content = GameObject.Find("PresentListContent");
 
 		//PresentDialog
-		Present_Dialog = GameObject.Find("PresentDialog") as GameObject;
+		Present_Dialog = GameObject.Find("PresentDialog");
 
 		//ReceiveDialogMain
-		ReceiveDialog_Main = GameObject.Find("ReceiveDialogMain") as GameObject;
+		ReceiveDialog_Main = GameObject.Find("ReceiveDialogMain");
 
 		//ReceiveDialogMain
-		ReceiveDialog_Main2 = GameObject.Find("ReceiveDialogMain 2") as GameObject;
+		ReceiveDialog_Main2 = GameObject.Find("ReceiveDialogMain 2");
 
 		//PresentDialog
-		Present_Dialog2 = GameObject.Find("PresentDialog 2") as GameObject;
+		Present_Dialog2 = GameObject.Find("PresentDialog 2");
 
 		//Scrollbar Vertical
-		Present_ScrollbarVertical = PresentBace_Panel.FindDeep("Scrollbar Vertical") as GameObject;
+		Present_ScrollbarVertical = PresentBace_Panel.FindDeep("Scrollbar Vertical");
 
 		//SaleDialogMain
-		SaleDialog_Main = GameObject.Find("SaleDialogMain") as GameObject;
+		SaleDialog_Main = GameObject.Find("SaleDialogMain");
 
 		//SaleDialogMain
-		SaleDialog_Main2 = GameObject.Find("SaleDialogMain 2") as GameObject;
+		SaleDialog_Main2 = GameObject.Find("SaleDialogMain 2");
 
 		//NotificationPanel
-		Notification_Panel = GameObject.Find("NotificationPanel") as GameObject;
+		Notification_Panel = GameObject.Find("NotificationPanel");
 
 
 		//SaviorPanel
-		Savior_Panel = GameObject.Find("SaviorPanel") as GameObject;
+		Savior_Panel = GameObject.Find("SaviorPanel");
 
 		//SaviorListPanel
-		SaviorList_Panel = GameObject.Find("SaviorListPanel") as GameObject;
+		SaviorList_Panel = GameObject.Find("SaviorListPanel");
 
 		//SaviorMainPanel
-		SaviorMain_Panel = GameObject.Find("SaviorMainPanel") as GameObject;
+		SaviorMain_Panel = GameObject.Find("SaviorMainPanel");
 
 		//UnitListPanel
-		UnitList_Panel = GameObject.Find("UnitListPanel") as GameObject;
+		UnitList_Panel = GameObject.Find("UnitListPanel");
 
 		//EquipmentPanel
-		Equipment_Panel = GameObject.Find("EquipmentPanel") as GameObject;
+		Equipment_Panel = GameObject.Find("EquipmentPanel");
 
 		//EquipmentListPanel
-		EquipmentList_Panel = GameObject.Find("EquipmentListPanel") as GameObject;
+		EquipmentList_Panel = GameObject.Find("EquipmentListPanel");
 
 		//EquipmentMainPanel
-		EquipmentMain_Panel = GameObject.Find("EquipmentMainPanel") as GameObject;
+		EquipmentMain_Panel = GameObject.Find("EquipmentMainPanel");
 
 		//ItemPanel
-		Item_Panel = GameObject.Find("ItemPanel") as GameObject;
+		Item_Panel = GameObject.Find("ItemPanel");
 
 		//ItemListPanel
-		ItemList_Panel = GameObject.Find("ItemListPanel") as GameObject;
+		ItemList_Panel = GameObject.Find("ItemListPanel");
 
 		//ItemMainPanel
-		ItemMain_Panel = GameObject.Find("ItemMainPanel") as GameObject;
+		ItemMain_Panel = GameObject.Find("ItemMainPanel");
 
 		//ItemRemoveBtn
-		ItemRemove_Btn = GameObject.Find("ItemRemoveBtn") as GameObject;
+		ItemRemove_Btn = GameObject.Find("ItemRemoveBtn");
 
 		//PossessionPanel
-		Possession_Panel = GameObject.Find("PossessionPanel") as GameObject;
+		Possession_Panel = GameObject.Find("PossessionPanel");
 
 
 		//MemorialPanel
-		Memorial_Panel = GameObject.Find("MemorialPanel") as GameObject;
+		Memorial_Panel = GameObject.Find("MemorialPanel");
 
 		//MemorialListPanel
-		MemorialList_Panel = GameObject.Find("MemorialListPanel") as GameObject;
+		MemorialList_Panel = GameObject.Find("MemorialListPanel");
 
 		//MemorialEpicPanel
-		MemorialEpic_Panel = GameObject.Find("MemorialEpicPanel") as GameObject;
+		MemorialEpic_Panel = GameObject.Find("MemorialEpicPanel");
 
 		//AreaMainImg
-		AreaMain_Img = GameObject.Find("AreaMainImg") as GameObject;
+		AreaMain_Img = GameObject.Find("AreaMainImg");
 
 		//StageMainImg
-		StageMain_Img = GameObject.Find("StageMainImg") as GameObject;
+		StageMain_Img = GameObject.Find("StageMainImg");
 
 		//QuestMainImg
-		QuestMain_Img = GameObject.Find("QuestMainImg") as GameObject;
+		QuestMain_Img = GameObject.Find("QuestMainImg");
 
 		//MemorialMoviePanel
-		MemorialMovie_Panel = GameObject.Find("MemorialMoviePanel") as GameObject;
+		MemorialMovie_Panel = GameObject.Find("MemorialMoviePanel");
 
 
 		//SupportMenuPanel
-		SupportMenu_Panel = GameObject.Find("SupportMenuPanel") as GameObject;
+		SupportMenu_Panel = GameObject.Find("SupportMenuPanel");
 
 		//UserPanel
-		User_Panel = GameObject.Find("UserPanel") as GameObject;
+		User_Panel = GameObject.Find("UserPanel");
 
 		//UserMenuPanel
-		UserMenu_Panel = GameObject.Find("UserMenuPanel") as GameObject;
+		UserMenu_Panel = GameObject.Find("UserMenuPanel");
 
 		//InfoViewPanel
-		InfoView_Panel = GameObject.Find("InfoViewPanel") as GameObject;
+		InfoView_Panel = GameObject.Find("InfoViewPanel");
 
 		//CopyBtn
-		Copy_Btn = GameObject.Find("CopyBtn") as GameObject;
+		Copy_Btn = GameObject.Find("CopyBtn");
 
 		//SettingPanel
-		Setting_Panel = GameObject.Find("SettingPanel") as GameObject;
+		Setting_Panel = GameObject.Find("SettingPanel");
 
 		//TransferPanel
-		Transfer_Panel = GameObject.Find("TransferPanel") as GameObject;
+		Transfer_Panel = GameObject.Find("TransferPanel");
 
 		//MainImgPanel
-		MainImg_Panel = GameObject.Find("MainImgPanel") as GameObject;
+		MainImg_Panel = GameObject.Find("MainImgPanel");
 
 
 		//UnitAlreadySetPanel
-		UnitAlreadySet_Panel = GameObject.Find("UnitAlreadySetPanel") as GameObject;
+		UnitAlreadySet_Panel = GameObject.Find("UnitAlreadySetPanel");
 
 
 		//FriendPanel
-		Friend_Panel = GameObject.Find("FriendPanel") as GameObject;
+		Friend_Panel = GameObject.Find("FriendPanel");
 
 		//FriendMainPanel
-		FriendMain_Panel = GameObject.Find("FriendMainPanel") as GameObject;
+		FriendMain_Panel = GameObject.Find("FriendMainPanel");
 		
 		//FriendListPanel
-		FriendList_Panel = GameObject.Find("FriendListPanel") as GameObject;
+		FriendList_Panel = GameObject.Find("FriendListPanel");
 		
 		//UnapprovedPanel
-		Unapproved_Panel = GameObject.Find("UnapprovedPanel") as GameObject;
+		Unapproved_Panel = GameObject.Find("UnapprovedPanel");
 		
 		//UnapprovedBasePanel
-		UnapprovedBase_Panel = GameObject.Find("UnapprovedBasePanel") as GameObject;
+		UnapprovedBase_Panel = GameObject.Find("UnapprovedBasePanel");
 		
 		//ApplyingPanel
-		Applying_Panel = GameObject.Find("ApplyingPanel") as GameObject;
+		Applying_Panel = GameObject.Find("ApplyingPanel");
 		
 		//ApplyingBasePanel
-		ApplyingBase_Panel = GameObject.Find("ApplyingBasePanel") as GameObject;
+		ApplyingBase_Panel = GameObject.Find("ApplyingBasePanel");
 		
 		//SearchPanel
-		Search_Panel = GameObject.Find("SearchPanel") as GameObject;
+		Search_Panel = GameObject.Find("SearchPanel");
 		
 		//SearchIDPanel
-		SearchID_Panel = GameObject.Find("SearchIDPanel") as GameObject;
+		SearchID_Panel = GameObject.Find("SearchIDPanel");
 		
 		//SearchFriendPanel
-		SearchFriend_Panel = GameObject.Find("SearchFriendPanel") as GameObject;
+		SearchFriend_Panel = GameObject.Find("SearchFriendPanel");
 
 
 		
 		//CreditPanel
-		Credit_Panel = GameObject.Find("CreditPanel") as GameObject;
+		Credit_Panel = GameObject.Find("CreditPanel");
 		
 		//AgreementPanel
-		Agreement_Panel = GameObject.Find("AgreementPanel") as GameObject;
+		Agreement_Panel = GameObject.Find("AgreementPanel");
 		
 		//HelpsPanel
-		Help_Panel = GameObject.Find("HelpsPanel") as GameObject;
+		Help_Panel = GameObject.Find("HelpsPanel");
 
 		//SupportPanel
-		Support_Panel = GameObject.Find("SupportPanel") as GameObject;
+		Support_Panel = GameObject.Find("SupportPanel");
 
 		//TransferGuidPanel
-		TransferGuid_Panel = GameObject.Find("TransferGuidPanel") as GameObject;
+		TransferGuid_Panel = GameObject.Find("TransferGuidPanel");
 
 		//PrivacyPolicyPanel
-		PrivacyPolicy_Panel = GameObject.Find("PrivacyPolicyPanel") as GameObject;
+		PrivacyPolicy_Panel = GameObject.Find("PrivacyPolicyPanel");
 
 
 		//SortDialogPanel 
-		SortDialog_Panel = GameObject.Find("SortDialogPanel") as GameObject;
+		SortDialog_Panel = GameObject.Find("SortDialogPanel");
 
 		//DialogPanel
-		Dialog_Panel = GameObject.Find("DialogPanel") as GameObject;
+		Dialog_Panel = GameObject.Find("DialogPanel");
 
 		//SaviorPanel 2
-		Savior_Panel2 = GameObject.Find("SaviorPanel 2") as GameObject;
+		Savior_Panel2 = GameObject.Find("SaviorPanel 2");
 
 		//UnitMainPanel
-		UnitMain_Panel = GameObject.Find("UnitMainPanel") as GameObject;
+		UnitMain_Panel = GameObject.Find("UnitMainPanel");
 
 		//ConfirmationImgPanel
-		ConfirmationImg_Panel = GameObject.Find("ConfirmationImgPanel") as GameObject;
+		ConfirmationImg_Panel = GameObject.Find("ConfirmationImgPanel");
 
 		//MemorialPanel 2
-		Memorial_Panel2 = GameObject.Find("MemorialPanel 2") as GameObject;
+		Memorial_Panel2 = GameObject.Find("MemorialPanel 2");
 
 		//MovieUnLockPanel
-		MovieUnLock_Panel = GameObject.Find("MovieUnLockPanel") as GameObject;
+		MovieUnLock_Panel = GameObject.Find("MovieUnLockPanel");
 
 
 		//SellPanel
-		Sell_Panel = GameObject.Find("SellPanel") as GameObject;
+		Sell_Panel = GameObject.Find("SellPanel");
 
 		//SellMainPanel
-		SellMain_Panel = GameObject.Find("SellMainPanel") as GameObject;
+		SellMain_Panel = GameObject.Find("SellMainPanel");
 
 		//SellConfirmationPanel
-		SellConfirmation_Panel = GameObject.Find("SellConfirmationPanel") as GameObject;
+		SellConfirmation_Panel = GameObject.Find("SellConfirmationPanel");
 
 		//SellEndPanel
-		SellEnd_Panel = GameObject.Find("SellEndPanel") as GameObject;
+		SellEnd_Panel = GameObject.Find("SellEndPanel");
 
 		//UserPanel2
-		User_Panel2 = GameObject.Find("UserPanel 2") as GameObject;
+		User_Panel2 = GameObject.Find("UserPanel 2");
 
 		//PlayerNameDialog
-		PlayerNameDialog_Panel = GameObject.Find("PlayerNameDialog") as GameObject;
+		PlayerNameDialog_Panel = GameObject.Find("PlayerNameDialog");
 
 		//CopyDialog
-		CopyDialog_Panel = GameObject.Find("CopyDialog") as GameObject;
+		CopyDialog_Panel = GameObject.Find("CopyDialog");
 
 		//SelectBGMDialog
-		SelectBGMDialog_Panel = GameObject.Find("SelectBGMDialog") as GameObject;
+		SelectBGMDialog_Panel = GameObject.Find("SelectBGMDialog");
 
 
 		//FriendPanel 2
-		Friend_Panel2 = GameObject.Find("FriendPanel 2") as GameObject;
+		Friend_Panel2 = GameObject.Find("FriendPanel 2");
 
 		//FriendDetailPanel
-		FriendDetail_Panel = GameObject.Find("FriendDetailPanel") as GameObject;
+		FriendDetail_Panel = GameObject.Find("FriendDetailPanel");
 
 		//FriendReleasePanel
-		FriendRelease_Panel = GameObject.Find("FriendReleasePanel") as GameObject;
+		FriendRelease_Panel = GameObject.Find("FriendReleasePanel");
 
 		//ReleaseBase1
-		Release_Base1 = GameObject.Find("ReleaseBase1") as GameObject;
+		Release_Base1 = GameObject.Find("ReleaseBase1");
 
 		//ReleaseBase2
-		Release_Base2 =  GameObject.Find("ReleaseBase2") as GameObject;
+		Release_Base2 =  GameObject.Find("ReleaseBase2");
 
 		//UnapprovedDetailPanel
-		UnapprovedDetail_Panel = GameObject.Find("UnapprovedDetailPanel") as GameObject;
+		UnapprovedDetail_Panel = GameObject.Find("UnapprovedDetailPanel");
 
 		//ApprovalBase1
-		Approval_Base1 = GameObject.Find("ApprovalBase1") as GameObject;
+		Approval_Base1 = GameObject.Find("ApprovalBase1");
 
 		//ApprovalBase2
-		Approval_Base2 = GameObject.Find("ApprovalBase2") as GameObject;
+		Approval_Base2 = GameObject.Find("ApprovalBase2");
 
 		//RefuseBase1
-		Refuse_Base1 = GameObject.Find("RefuseBase1") as GameObject;
+		Refuse_Base1 = GameObject.Find("RefuseBase1");
 
 		//RefuseBase2
-		Refuse_Base2 = GameObject.Find("RefuseBase2") as GameObject;
+		Refuse_Base2 = GameObject.Find("RefuseBase2");
 
 		//UnapprovedErrorPanel
-		UnapprovedError_Panel = GameObject.Find("UnapprovedErrorPanel") as GameObject;
+		UnapprovedError_Panel = GameObject.Find("UnapprovedErrorPanel");
 
 		//ApplyingDetailPanel
-		ApplyingDetail_Panel = GameObject.Find("ApplyingDetailPanel") as GameObject;
+		ApplyingDetail_Panel = GameObject.Find("ApplyingDetailPanel");
 
 		//ApplyingBase1
-		Applying_Base1 = GameObject.Find("ApplyingBase1") as GameObject;
+		Applying_Base1 = GameObject.Find("ApplyingBase1");
 
 		//ApplyingBase2
-		Applying_Base2 = GameObject.Find("ApplyingBase2") as GameObject;
+		Applying_Base2 = GameObject.Find("ApplyingBase2");
 
 		//ApplicationDetailPanel
-		ApplicationDetail_Panel = GameObject.Find("ApplicationDetailPanel") as GameObject;
+		ApplicationDetail_Panel = GameObject.Find("ApplicationDetailPanel");
 
 		//ApplicationBase1
-		Application_Base1 =  GameObject.Find("ApplicationBase1") as GameObject;
+		Application_Base1 =  GameObject.Find("ApplicationBase1");
 
 		//ApplicationBase2
-		Application_Base2 = GameObject.Find("ApplicationBase2") as GameObject;
+		Application_Base2 = GameObject.Find("ApplicationBase2");
 
 		//SearchErrorPanel
-		SearchError_Panel = GameObject.Find("SearchErrorPanel") as GameObject;
+		SearchError_Panel = GameObject.Find("SearchErrorPanel");
 
 		//PresenceErrorBase
-		PresenceError_Base = GameObject.Find("PresenceErrorBase") as GameObject;
+		PresenceError_Base = GameObject.Find("PresenceErrorBase");
 
 		//SettledErrorBase
-		SettledError_Base = GameObject.Find("SettledErrorBase") as GameObject;
+		SettledError_Base = GameObject.Find("SettledErrorBase");
 
 		//OneselfErrorBase
-		OneselfError_Base = GameObject.Find("OneselfErrorBase") as GameObject;
+		OneselfError_Base = GameObject.Find("OneselfErrorBase");
 
 		//OverErrorBase
-		OverError_Base = GameObject.Find("OverErrorBase") as GameObject;
+		OverError_Base = GameObject.Find("OverErrorBase");
 
 
 		//TransferBasePanel
-		TransferBase_Panel = GameObject.Find("TransferBasePanel") as GameObject;
+		TransferBase_Panel = GameObject.Find("TransferBasePanel");
 
 		//ConfirmationPanel
-		Confirmation_Panel = GameObject.Find("ConfirmationPanel") as GameObject;
+		Confirmation_Panel = GameObject.Find("ConfirmationPanel");
 
 		//IssuePanel
-		Issue_Panel = GameObject.Find("IssuePanel") as GameObject;
+		Issue_Panel = GameObject.Find("IssuePanel");
 
 		//SupportDialog
-		SupportDialog_Panel = GameObject.Find("SupportDialog") as GameObject;
+		SupportDialog_Panel = GameObject.Find("SupportDialog");
 
 		//NameTxt
-		Name_Txt = GameObject.Find("NameTxt") as GameObject;
+		Name_Txt = GameObject.Find("NameTxt");
 
 		//IDTxt
-		ID_Txt = GameObject.Find("IDTxt") as GameObject;
+		ID_Txt = GameObject.Find("IDTxt");
 
 		//RankTxt
-		Rank_Txt = GameObject.Find("RankTxt") as GameObject;
+		Rank_Txt = GameObject.Find("RankTxt");
 
 		//ExpTxt
-		Exp_Txt = GameObject.Find("ExpTxt") as GameObject;
+		Exp_Txt = GameObject.Find("ExpTxt");
 
 		//EnTxt
-		En_Txt = GameObject.Find("EnTxt") as GameObject;
+		En_Txt = GameObject.Find("EnTxt");
 
 		//PossessionTxt
-		Possession_Txt = GameObject.Find("PossessionTxt") as GameObject;
+		Possession_Txt = GameObject.Find("PossessionTxt");
 
 		//FriendTxt
-		Friend_Txt = GameObject.Find("FriendTxt") as GameObject;
+		Friend_Txt = GameObject.Find("FriendTxt");
 		Name_Txt_text = Name_Txt.GetComponent<Text>();
 		ID_Txt_text = ID_Txt.GetComponent<Text>();
 		Rank_Txt_text = Rank_Txt.GetComponent<Text>();
@@ -398,7 +398,7 @@ public partial class ChangeDataBase : OHBehaviour
 
 
 		//InquiryIDTxt
-		InquiryID_Txt = GameObject.Find("InquiryIDTxt") as GameObject;
+		InquiryID_Txt = GameObject.Find("InquiryIDTxt");
 		InquiryID_Txt_text = InquiryID_Txt.GetComponent<Text>();
 
 
@@ -461,7 +461,7 @@ public partial class ChangeDataBase : OHBehaviour
 		achievementCheckImg = new GameObject[2];
 		achievementChecked = new bool[2];
 		for (int i = 0; i < 2; i++) {
-			achievementCheckImg[i] = GameObject.Find("AchievementCheckImg" + (i+1)) as GameObject;
+			achievementCheckImg[i] = GameObject.Find("AchievementCheckImg" + (i+1));
 			if (achievementCheckImg[i] != null) {
 				achievementCheckImg[i].SetActive(false);
 			}

@@ -9,28 +9,28 @@ public class  ChangeGatyaPrefab : OHBehaviour
 	public void GatyaSaviorPage()
 	 {
 		GameManager.playSe();
-		GameObject obj = GameObject.Find("Canvas") as GameObject;
+		GameObject obj = GameObject.Find("Canvas");
 		ChangeGatya cGatya = obj.GetComponent<ChangeGatya>() as ChangeGatya;
 		cGatya.GatyaSaviorPage();
 	 }
 
 	public void FreePanelPage()
 	{
-		GameObject obj = GameObject.Find("Canvas") as GameObject;
+		GameObject obj = GameObject.Find("Canvas");
 		ChangeGatya cGatya = obj.GetComponent<ChangeGatya>() as ChangeGatya;
 		cGatya.FreePanelPage();
 	}
 
 	public void FreePanelPage2()
 	{
-		GameObject obj = GameObject.Find("Canvas") as GameObject;
+		GameObject obj = GameObject.Find("Canvas");
 		ChangeGatya cGatya = obj.GetComponent<ChangeGatya>() as ChangeGatya;
 		cGatya.FreePanelPage2();
 	}
 
 	public void FreeDetailPage()
 	{
-		GameObject obj = GameObject.Find("Canvas") as GameObject;
+		GameObject obj = GameObject.Find("Canvas");
 		ChangeGatya cGatya = obj.GetComponent<ChangeGatya>() as ChangeGatya;
 		cGatya.FreeDetailPage();
 	}
@@ -38,20 +38,20 @@ public class  ChangeGatyaPrefab : OHBehaviour
 	public void SaviorDetailsPage(int index)
 	 {
 		GameManager.playSe();
-		GameObject obj = GameObject.Find("Canvas") as GameObject;
+		GameObject obj = GameObject.Find("Canvas");
 		ChangeGatya cGatya = obj.GetComponent<ChangeGatya>() as ChangeGatya;
 		cGatya.SaviorDetailsPage(index);
 	 }
 
 	public void GatyaAccessoryPage()
 	{
-	  GameObject obj = GameObject.Find("Canvas") as GameObject;
+	  GameObject obj = GameObject.Find("Canvas");
 	  ChangeGatya cGatya = obj.GetComponent<ChangeGatya>() as ChangeGatya;
 	  cGatya.GatyaAccessoryPage();
 	}
 	public void ItemDetailPage(int index)
 	{
-		GameObject obj = GameObject.Find("Canvas") as GameObject;
+		GameObject obj = GameObject.Find("Canvas");
 		ChangeGatya cGatya = obj.GetComponent<ChangeGatya>() as ChangeGatya;
 		cGatya.ItemDetailPage(index);
 	}

@@ -44,16 +44,16 @@ public class  ChangeMain : MonoBehaviour
 		}
 		GameManager.ShowConnecting(true,true);
 		
-		Main_Panel = GameObject.Find("MainPanel") as GameObject;
-		MainBody_Panel = GameObject.Find("MainBodyPanel") as GameObject;
-		MainHeader_Panel = GameObject.Find("MainHeaderPanel1") as GameObject;
-		MenuFooter_Panel = GameObject.Find("MenuFooterPanel2") as GameObject;
-		MyPage_Panel = GameObject.Find("MyPagePanel") as GameObject;
-		Directional_light = GameObject.Find("Directional light") as GameObject;
-		Bunner_Panel1 = GameObject.Find("BunnerPanel") as GameObject;
-		Bunner_Panel2 = GameObject.Find("BunnerPanel 2") as GameObject;
-		Bunner_Panel3 = GameObject.Find("BunnerPanel 3") as GameObject;
-		PresentInfo = GameObject.Find("CheckImg") as GameObject;
+		Main_Panel = GameObject.Find("MainPanel");
+		MainBody_Panel = GameObject.Find("MainBodyPanel");
+		MainHeader_Panel = GameObject.Find("MainHeaderPanel1");
+		MenuFooter_Panel = GameObject.Find("MenuFooterPanel2");
+		MyPage_Panel = GameObject.Find("MyPagePanel");
+		Directional_light = GameObject.Find("Directional light");
+		Bunner_Panel1 = GameObject.Find("BunnerPanel");
+		Bunner_Panel2 = GameObject.Find("BunnerPanel 2");
+		Bunner_Panel3 = GameObject.Find("BunnerPanel 3");
+		PresentInfo = GameObject.Find("CheckImg");
 		if(Bunner_Panel1 != null)
 		{
 			Bunner_Panel1.SetActive(false);
@@ -71,7 +71,7 @@ public class  ChangeMain : MonoBehaviour
 			PresentInfo.SetActive(false);
 		}
 
-		Dialog_Panel = GameObject.Find("DialogPanel") as GameObject;
+		Dialog_Panel = GameObject.Find("DialogPanel");
 		HomeBanner hb = GetComponent<HomeBanner>();
 		if(hb != null)
 		{
@@ -238,7 +238,7 @@ public class  ChangeMain : MonoBehaviour
 			}
 
 			// 画面のScaleを取得
-			GameObject obj = GameObject.Find("Canvas") as GameObject;
+			GameObject obj = GameObject.Find("Canvas");
 			Vector3 scale = obj.GetComponent<RectTransform>().localScale;
 
             float scaleX = 1f;
@@ -287,7 +287,7 @@ public class  ChangeMain : MonoBehaviour
 			}
 
 			// 画面のScaleを取得
-			GameObject obj = GameObject.Find("Canvas") as GameObject;
+			GameObject obj = GameObject.Find("Canvas");
 			Vector3 scale = obj.GetComponent<RectTransform>().localScale;
 
             float scaleX = 1f;
@@ -333,7 +333,7 @@ public class  ChangeMain : MonoBehaviour
 			}
 
 			// 画面のScaleを取得
-			GameObject obj = GameObject.Find("Canvas") as GameObject;
+			GameObject obj = GameObject.Find("Canvas");
 			Vector3 scale = obj.GetComponent<RectTransform>().localScale;
 
             float scaleX = 1f;
