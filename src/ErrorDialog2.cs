@@ -89,10 +89,10 @@ public class ErrorDialog2 : MonoBehaviour
         RectTransform transform4 = transform3.GetComponent<RectTransform>();
         Rect rect2 = transform4.rect;
         Debug.Log(string.Concat(new object[]{"ErrorDialogPanel2.show:ErrorText:width=", rect2.width, " height=", rect2.height}));
-        Vector2 sd = ((RectTransform)transform3.GetComponent<RectTransform>()).sizeDelta;
+        Vector2 sd = transform3.GetComponent<RectTransform>().sizeDelta;
         sd.x *= rect.width / rect2.width;
         sd.y *= rect.height / rect2.height;
-        ((RectTransform)transform3.GetComponent<RectTransform>()).sizeDelta = sd;
+        transform3.GetComponent<RectTransform>().sizeDelta = sd;
         Scrollbar scrollbar = base.transform.Find("DialogPanel/Scrollbar").GetComponent<Scrollbar>();
         if (!string.IsNullOrEmpty(message)){
             Text component = transform3.GetComponent<Text>();

@@ -103,7 +103,7 @@ public class ItemListPanel : OHBehaviour
 			var lbIL = obj.GetComponent<ItemListBtn>();
 			if(lbIL == null)
 			{
-				lbIL = obj.AddComponent<ItemListBtn>() as ItemListBtn;
+				lbIL = obj.AddComponent<ItemListBtn>();
 			}
 			lbIL.Init(this, n);
 

@@ -122,8 +122,8 @@ public class ListPanelDbEvent : ListPanelIcon
 
     protected override void OnCreateButton(int i, GameObject btn)
     {
-        Text periodText = (Text)btn.transform.FindChild("MainImg/PeriodImg/PeriodTxt 2").GetComponent<Text>();
-        Button button = (Button)btn.transform.FindChild("MainImg/BannerImg").GetComponent<Button>();
+        Text periodText = btn.transform.FindChild("MainImg/PeriodImg/PeriodTxt 2").GetComponent<Text>();
+        Button button = btn.transform.FindChild("MainImg/BannerImg").GetComponent<Button>();
 
         periodText.text = list[i]["start_time"].ToString().Substring(0, 5) + "～" + list[i]["end_time"].ToString().Substring(0, 5);
         button.image.sprite = GameManager.GetSprite(String.Format(OHDefines.BANNER_EVQUEST, list[i]["stage_id"]));

@@ -40,12 +40,12 @@ public class ListPanelDbEventQuest : ListPanelIcon
 
     protected override void OnCreateButton(int i, GameObject btn)
     {
-        Text questTitleText = (Text)btn.transform.FindChild("TitleTxt").GetComponent<Text>();
-        Text supportText = (Text)btn.transform.FindChild("EnergyImg/EnergyTxt").GetComponent<Text>();
-        Text difficultyText = (Text)btn.transform.FindChild("DifficultyImg/DifficultyTxt").GetComponent<Text>();
-        Text chapterText = (Text)btn.transform.FindChild("NumberLabel/SceneTxt").GetComponent<Text>();
+        Text questTitleText = btn.transform.FindChild("TitleTxt").GetComponent<Text>();
+        Text supportText = btn.transform.FindChild("EnergyImg/EnergyTxt").GetComponent<Text>();
+        Text difficultyText = btn.transform.FindChild("DifficultyImg/DifficultyTxt").GetComponent<Text>();
+        Text chapterText = btn.transform.FindChild("NumberLabel/SceneTxt").GetComponent<Text>();
 
-        Image missionImage = (Image)btn.transform.FindChild("MissionImg").GetComponent<Image>();
+        Image missionImage = btn.transform.FindChild("MissionImg").GetComponent<Image>();
         GameObject checkMarkObject = (GameObject)btn.transform.FindChild("CheckMark").gameObject;
 
         if ((int)GameManager.eventData["quest_category"] == (int)QuestCategory.MAIN)

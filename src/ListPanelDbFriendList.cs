@@ -43,12 +43,12 @@ public class ListPanelDbFriendList : FriendBase
 
     protected override void OnCreateButton(int i, GameObject btn)
     {
-        Image friendIcon = (Image)btn.transform.FindChild("FrinedIconImg").gameObject.GetComponent<Image>();
-        Text friendName = (Text)btn.transform.FindChild("FrinedName").gameObject.GetComponent<Text>();
-        Text rank = (Text)btn.transform.FindChild("RankImg/RankTxt2").gameObject.GetComponent<Text>();
-        Text lastLogin = (Text)btn.transform.FindChild("LoginTxt2").gameObject.GetComponent<Text>();
+        Image friendIcon = btn.transform.FindChild("FrinedIconImg").gameObject.GetComponent<Image>();
+        Text friendName = btn.transform.FindChild("FrinedName").gameObject.GetComponent<Text>();
+        Text rank = btn.transform.FindChild("RankImg/RankTxt2").gameObject.GetComponent<Text>();
+        Text lastLogin = btn.transform.FindChild("LoginTxt2").gameObject.GetComponent<Text>();
         GameObject saviorBtnIcon = (GameObject)btn.transform.FindChild("SaviorListBtn").gameObject;
-        Button releaseBtn = (Button)btn.transform.FindChild("ReleaseBtn").GetComponent<Button>();
+        Button releaseBtn = btn.transform.FindChild("ReleaseBtn").GetComponent<Button>();
         releaseBtn.onClick.RemoveAllListeners();
         releaseBtn.onClick.AddListener(() => btn.GetComponent<ListBtnIconFriendSelect>().OnButtonTap());
         //列挙したものを登録する。（わかりやすいように列挙してある）

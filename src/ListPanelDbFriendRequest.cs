@@ -43,11 +43,11 @@ public class ListPanelDbFriendRequest : FriendBase
 
     protected override void OnCreateButton(int i, GameObject btn)
     {
-        Image friendIcon = (Image)btn.transform.FindChild("FrinedIconImg").gameObject.GetComponent<Image>();
-        Text friendName = (Text)btn.transform.FindChild("FriendName").gameObject.GetComponent<Text>();
-        Text rank = (Text)btn.transform.FindChild("RankImg/RankTxt2").gameObject.GetComponent<Text>();
+        Image friendIcon = btn.transform.FindChild("FrinedIconImg").gameObject.GetComponent<Image>();
+        Text friendName = btn.transform.FindChild("FriendName").gameObject.GetComponent<Text>();
+        Text rank = btn.transform.FindChild("RankImg/RankTxt2").gameObject.GetComponent<Text>();
         GameObject saviorBtnIcon = (GameObject)btn.transform.FindChild("SaviorListBtn").gameObject;
-        Button cancelBtn = (Button)btn.transform.FindChild("CancelBtn").GetComponent<Button>(); ;
+        Button cancelBtn = btn.transform.FindChild("CancelBtn").GetComponent<Button>(); ;
         cancelBtn.onClick.RemoveAllListeners();
         cancelBtn.onClick.AddListener(() => btn.GetComponent<ListBtnIconFriendSelect>().OnButtonTap());
         //列挙したものを登録する。（わかりやすいように列挙してある）

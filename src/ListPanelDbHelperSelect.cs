@@ -275,7 +275,7 @@ public class ListPanelDbHelperSelect : PartyPanel {
 			SaviorList.SetActive (true);
 			SelectData.SetActive (true);
 
-			((Image)saviorDataComp.GetComponent<Image> ()).sprite = brank;
+			saviorDataComp.GetComponent<Image> ().sprite = brank;
 		}
 	
 	}

@@ -197,7 +197,7 @@ public class PartyScrollPanel : UIBehaviour, IInfiniteScrollSetup
     protected void OnCreateButton(int i,GameObject btn)
     {
         //リストの仲間情報を格納しておく
-        ListBtnIconSaviorStatus saviorInfo = btn.GetComponent<ListBtnIconSaviorStatus>() as ListBtnIconSaviorStatus;
+        ListBtnIconSaviorStatus saviorInfo = btn.GetComponent<ListBtnIconSaviorStatus>();
 
         this.setStatusData(saviorInfo, this.list[i], i);
 
