@@ -292,7 +292,7 @@ public class BattleStory : MonoBehaviour
 			string json = File.ReadAllText(filepath);
 			// The decoded script must hold the lists bg, chara, charaname, bgm, se, voice and
 			// main; main is a list of command blocks, and play starts at block 0.
-			scrbuf = (Hashtable)Json.Decode(json);
+			scrbuf = Json.Decode(json);
 			bg_data = (List<object>)scrbuf["bg"];
 			chara_data = (List<object>)scrbuf["chara"];
 			charaname_data = (List<object>)scrbuf["charaname"];

@@ -1264,7 +1264,7 @@ public class Connecting : MonoBehaviour
             return new Hashtable();
         }
         DataRow prm = q.Rows[0];
-        Hashtable mst = (Hashtable)Json.Decode(GameManager.responseDecrypt((string)prm["data"], GameManager.mstkey[table], GameManager.mstkey["mst"]));
+        Hashtable mst = Json.Decode(GameManager.responseDecrypt((string)prm["data"], GameManager.mstkey[table], GameManager.mstkey["mst"]));
         Hashtable check = (Hashtable)mst["checkkey"];
         if ((int)prm["_id"] != (int)check["_id"] || (int)prm["ref"] != (int)check["ref"])
         {

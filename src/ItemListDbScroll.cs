@@ -39,7 +39,7 @@ public class ItemListDbScroll : SaviorListScroll
 				//自分が持っているアイテムなら格納
 				if(get_item.Count > 0){
 					Debug.Log("<color=blue>" + Json.Encode(get_item[0]) + "</color>");
-					Hashtable getItem = (Hashtable)get_item[0];
+					Hashtable getItem = get_item[0];
 					if ((int)getItem["num"] == 0) {
 						continue;
 					}
@@ -67,7 +67,7 @@ public class ItemListDbScroll : SaviorListScroll
 
 				if(get_item.Count > 0){
 					Debug.Log("<color=blue>" + Json.Encode(get_item[0]) + "</color>");
-					Hashtable getItem = (Hashtable)get_item[0];
+					Hashtable getItem = get_item[0];
 					if ((int)getItem["num"] == 0) {
 						continue;
 					}
@@ -96,7 +96,7 @@ public class ItemListDbScroll : SaviorListScroll
 
 				if(get_item.Count > 0){
 					Debug.Log("<color=blue>" + Json.Encode(get_item[0]) + "</color>");
-					Hashtable getItem = (Hashtable)get_item[0];
+					Hashtable getItem = get_item[0];
 					if ((int)getItem["num"] == 0) {
 						continue;
 					}

@@ -143,7 +143,7 @@ public class LoadUserDatas : MonoBehaviour {
 		                  null,
 		                  (Hashtable req, Hashtable res) => {
 			if ((int)res ["status"] == 200) {
-				print ("savior get_savior="+Json.Encode((Hashtable)res));
+				print ("savior get_savior="+Json.Encode(res));
 				if (UpdateMaster(res)) {
 					return;
 				}
@@ -163,7 +163,7 @@ public class LoadUserDatas : MonoBehaviour {
 	{
 		GameManager.Ajax ("get_deck", null, (Hashtable req, Hashtable res) => {
 			if ((int)res ["status"] == 200) {
-				print ("savior get_deck="+Json.Encode((Hashtable)res));
+				print ("savior get_deck="+Json.Encode(res));
 				if (UpdateMaster(res)) {
 					return;
 				}
@@ -181,7 +181,7 @@ public class LoadUserDatas : MonoBehaviour {
 	{
 		GameManager.Ajax ("get_clear", null, (Hashtable req, Hashtable res) => {
 			if ((int)res ["status"] == 200) {
-				print ("savior get_clear="+Json.Encode((Hashtable)res));
+				print ("savior get_clear="+Json.Encode(res));
 				if (UpdateMaster(res)) {
 					return;
 				}
@@ -195,7 +195,7 @@ public class LoadUserDatas : MonoBehaviour {
 	{
 		GameManager.Ajax ("get_item", null, (Hashtable req, Hashtable res) => {
 			if ((int)res ["status"] == 200) {
-				print ("savior get_item="+Json.Encode((Hashtable)res));
+				print ("savior get_item="+Json.Encode(res));
 				if (UpdateMaster(res)) {
 					return;
 				}
@@ -213,7 +213,7 @@ public class LoadUserDatas : MonoBehaviour {
 	{
 		GameManager.Ajax ("get_accessory", null, (Hashtable req, Hashtable res) => {
 			if ((int)res ["status"] == 200) {
-				print ("savior get_accessory="+Json.Encode((Hashtable)res));
+				print ("savior get_accessory="+Json.Encode(res));
 				if (UpdateMaster(res)) {
 					return;
 				}
@@ -231,7 +231,7 @@ public class LoadUserDatas : MonoBehaviour {
 	{
 		GameManager.Ajax ("get_mix_material", null, (Hashtable req, Hashtable res) => {
 			if ((int)res ["status"] == 200) {
-				print ("savior get_mix_material="+Json.Encode((Hashtable)res));
+				print ("savior get_mix_material="+Json.Encode(res));
 				if (UpdateMaster(res)) {
 					return;
 				}
@@ -250,7 +250,7 @@ public class LoadUserDatas : MonoBehaviour {
 	{
 		GameManager.Ajax ("get_evolution_material", null, (Hashtable req, Hashtable res) => {
 			if ((int)res ["status"] == 200) {
-				print ("savior get_evolution_material="+Json.Encode((Hashtable)res));
+				print ("savior get_evolution_material="+Json.Encode(res));
 				if (UpdateMaster(res)) {
 					return;
 				}
@@ -269,7 +269,7 @@ public class LoadUserDatas : MonoBehaviour {
 	{
 		GameManager.Ajax ("get_summon_material", null, (Hashtable req, Hashtable res) => {
 			if ((int)res ["status"] == 200) {
-				print ("savior get_summon_material="+Json.Encode((Hashtable)res));
+				print ("savior get_summon_material="+Json.Encode(res));
 				if (UpdateMaster(res)) {
 					return;
 				}
@@ -288,7 +288,7 @@ public class LoadUserDatas : MonoBehaviour {
 	{
 		GameManager.Ajax ("get_presentbox", null, (Hashtable req, Hashtable res) => {
 			if ((int)res ["status"] == 200) {
-				print ("savior get_presentbox="+Json.Encode((Hashtable)res));
+				print ("savior get_presentbox="+Json.Encode(res));
 				if (UpdateMaster(res)) {
 					return;
 				}
