@@ -143,7 +143,7 @@ public partial class ChangeDataBase : OHBehaviour {
 
         for (int i = 0; i < 2; ++i) {
             string name = i == 0 ? "bt000010" : "bt000020";
-            Sprite sprite = getSpriteByName (name) as Sprite;
+            Sprite sprite = getSpriteByName (name);
             if (sprite == null) {
                 Debug.Log("sprite " + name + " is null");
                 return;
@@ -167,7 +167,7 @@ public partial class ChangeDataBase : OHBehaviour {
         for (int i = 0; i < 2; ++i) {
             for (int j = 0; j < 2; ++j) {
                 string name = "bt0110" + (i+1) + j;
-                Sprite sprite = getSpriteByName (name) as Sprite;
+                Sprite sprite = getSpriteByName (name);
                 if (sprite == null) {
                     Debug.Log("sprite " + name + " is null");
                     return;
