@@ -493,10 +493,10 @@ public class SaviorFunction : OHBehaviour {
 
 		//NOTE HASHに更新した神情報を持たせるために必要
 		Hashtable hash = (Hashtable)saviorData.Clone ();
-		hash ["hp"] = (int)((int)((((Convert.ToSingle (saviorData ["vit"]) * (nextLv / 2f) * 10.15f) + (Convert.ToSingle (saviorData ["int"]) * 80.0f)) / 2) + (Convert.ToSingle (saviorData ["vit"]) * 10)));
-		hash ["ap"] = (int)((int)((((Convert.ToSingle (saviorData ["mnd"]) * (nextLv / 2f) * 0.35f) + (Convert.ToSingle (saviorData ["int"]) * 7.0f)) / 2) + (Convert.ToSingle (saviorData ["mnd"]) * 10)));
-		hash ["atk"] = (int)((int)((((Convert.ToSingle (saviorData ["str"]) * (nextLv / 2f) * 4.50f) + (Convert.ToSingle (saviorData ["int"]) * 30.0f)) / 2) + (Convert.ToSingle (saviorData ["str"]) * 10)));
-		hash ["def"] = (int)((int)((((Convert.ToSingle (saviorData ["con"]) * (nextLv / 2f) * 4.50f) + (Convert.ToSingle (saviorData ["int"]) * 30.0f)) / 2) + (Convert.ToSingle (saviorData ["con"]) * 10)));
+		hash ["hp"] = (int)((((Convert.ToSingle (saviorData ["vit"]) * (nextLv / 2f) * 10.15f) + (Convert.ToSingle (saviorData ["int"]) * 80.0f)) / 2) + (Convert.ToSingle (saviorData ["vit"]) * 10));
+		hash ["ap"] = (int)((((Convert.ToSingle (saviorData ["mnd"]) * (nextLv / 2f) * 0.35f) + (Convert.ToSingle (saviorData ["int"]) * 7.0f)) / 2) + (Convert.ToSingle (saviorData ["mnd"]) * 10));
+		hash ["atk"] = (int)((((Convert.ToSingle (saviorData ["str"]) * (nextLv / 2f) * 4.50f) + (Convert.ToSingle (saviorData ["int"]) * 30.0f)) / 2) + (Convert.ToSingle (saviorData ["str"]) * 10));
+		hash ["def"] = (int)((((Convert.ToSingle (saviorData ["con"]) * (nextLv / 2f) * 4.50f) + (Convert.ToSingle (saviorData ["int"]) * 30.0f)) / 2) + (Convert.ToSingle (saviorData ["con"]) * 10));
 		hash ["agl"] = Convert.ToInt32 (saviorData ["agl"]);
 
 		hash["atk"] = Convert.ToInt32 (hash ["atk"]) + weapon;
