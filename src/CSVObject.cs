@@ -705,7 +705,7 @@ public class CSVObject
 		float tFlt = 0;
 		try
 		{
-		      tFlt = (float)float.Parse(tValue, CultureInfo.InvariantCulture);
+		      tFlt = float.Parse(tValue, CultureInfo.InvariantCulture);
 		}
 		catch(Exception e)
 		{
@@ -758,7 +758,7 @@ public class CSVObject
 		double tDbl = 0;
 		try
 		{
-		      tDbl = (double)Double.Parse(tValue, CultureInfo.InvariantCulture);
+		      tDbl = Double.Parse(tValue, CultureInfo.InvariantCulture);
 		}
 		catch(Exception e)
 		{
