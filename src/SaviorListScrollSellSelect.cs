@@ -231,14 +231,12 @@ public class SaviorListScrollSellSelect : SaviorListScroll
 
         var sellSaviorList = checkSaviorList.Where(data =>
         {
-            bool flag = !(bool)data["is_material"];
-            return flag;
+            return !(bool)data["is_material"];
         }).ToList();
 
         var sellMixMaterialList = checkSaviorList.Where(data =>
         {
-            bool flag = true;
-            return (bool)data["is_material"] == flag;
+            return (bool)data["is_material"];
         }).ToList();
 
         if ((sellSaviorList.Any()))
