@@ -103,30 +103,19 @@ public class ErrorDialog2 : MonoBehaviour
             component.text = message;
             Debug.Log("ErrorMessage.text=" + component.text);
             RectTransform componentInChildren = component.transform.GetComponent<RectTransform>();
-            float num = component.preferredHeight;
-            Rect rect3 = componentInChildren.rect;
-            float dif = num - rect3.height;
+            float dif = component.preferredHeight - componentInChildren.rect.height;
             if (dif > 0f) {
                 bool scroll = false;
                 componentInChildren = base.transform.Find("DialogPanel").GetComponent<RectTransform>();
                 Vector2 sizeDelta = componentInChildren.sizeDelta;
                 if (sizeDelta.y + dif > 1800f) {
-                    float num2 = 1800f;
-					Vector2 s = componentInChildren.sizeDelta;
-                    dif = num2 - s.y;
+                    dif = 1800f - sizeDelta.y;
                     scroll = true;
                 }
-                RectTransform rectTransform = componentInChildren;
-				Vector2 si = componentInChildren.sizeDelta;
-                float x = si.x;
-				Vector2 sp = componentInChildren.sizeDelta;
-                rectTransform.sizeDelta = new Vector2(x, sp.y + dif);
+                componentInChildren.sizeDelta = new Vector2(sizeDelta.x, sizeDelta.y + dif);
                 componentInChildren = transform3.GetComponent<RectTransform>();
-                RectTransform rectTransform2 = componentInChildren;
 				Vector2 spd = componentInChildren.sizeDelta;
-                float x2 = spd.x;
-				Vector2 spds = componentInChildren.sizeDelta;
-                rectTransform2.sizeDelta = new Vector2(x2, spds.y + dif);
+                componentInChildren.sizeDelta = new Vector2(spd.x, spd.y + dif);
                 if (!scroll) {
                     base.transform.Find("DialogPanel/Scrollbar").gameObject.SetActive(false);
                 }
