@@ -73,49 +73,49 @@ public class ErrorDialog2 : MonoBehaviour
 			});
 		}
         Debug.Log("ErrorDialogPanel2.show:" + message);
-        Transform transform = base.transform.Find("DialogPanel/Panel");
-        if (transform == null){
+        Transform panel = base.transform.Find("DialogPanel/Panel");
+        if (panel == null){
             Debug.Log("ErrorDialogPanel2.show:Panel is Null");
             yield break;
         }
-        RectTransform transform2 = transform.GetComponent<RectTransform>();
-        Rect rect = transform2.rect;
+        RectTransform panelRect = panel.GetComponent<RectTransform>();
+        Rect rect = panelRect.rect;
         Debug.Log(string.Concat(new object[]{"ErrorDialogPanel2.show:Panel:width=", rect.width, " height=", rect.height}));
-        Transform transform3 = transform.Find("ErrorText");
-        if (transform3 == null){
+        Transform errorText = panel.Find("ErrorText");
+        if (errorText == null){
             Debug.Log("ErrorDialogPanel2.show:ErrorText is Null");
             yield break;
         }
-        RectTransform transform4 = transform3.GetComponent<RectTransform>();
-        Rect rect2 = transform4.rect;
+        RectTransform errorTextRect = errorText.GetComponent<RectTransform>();
+        Rect rect2 = errorTextRect.rect;
         Debug.Log(string.Concat(new object[]{"ErrorDialogPanel2.show:ErrorText:width=", rect2.width, " height=", rect2.height}));
-        Vector2 sd = transform3.GetComponent<RectTransform>().sizeDelta;
+        Vector2 sd = errorText.GetComponent<RectTransform>().sizeDelta;
         sd.x *= rect.width / rect2.width;
         sd.y *= rect.height / rect2.height;
-        transform3.GetComponent<RectTransform>().sizeDelta = sd;
+        errorText.GetComponent<RectTransform>().sizeDelta = sd;
         Scrollbar scrollbar = base.transform.Find("DialogPanel/Scrollbar").GetComponent<Scrollbar>();
         if (!string.IsNullOrEmpty(message)){
-            Text component = transform3.GetComponent<Text>();
-            if (component == null){
+            Text errorTextLabel = errorText.GetComponent<Text>();
+            if (errorTextLabel == null){
                 Debug.Log("ErrorDialogPanel2.show:ErrorMessage is Null");
                 yield break;
             }
-            component.text = message;
-            Debug.Log("ErrorMessage.text=" + component.text);
-            RectTransform componentInChildren = component.transform.GetComponent<RectTransform>();
-            float dif = component.preferredHeight - componentInChildren.rect.height;
+            errorTextLabel.text = message;
+            Debug.Log("ErrorMessage.text=" + errorTextLabel.text);
+            RectTransform rectTransform = errorTextLabel.transform.GetComponent<RectTransform>();
+            float dif = errorTextLabel.preferredHeight - rectTransform.rect.height;
             if (dif > 0f) {
                 bool scroll = false;
-                componentInChildren = base.transform.Find("DialogPanel").GetComponent<RectTransform>();
-                Vector2 sizeDelta = componentInChildren.sizeDelta;
+                rectTransform = base.transform.Find("DialogPanel").GetComponent<RectTransform>();
+                Vector2 sizeDelta = rectTransform.sizeDelta;
                 if (sizeDelta.y + dif > 1800f) {
                     dif = 1800f - sizeDelta.y;
                     scroll = true;
                 }
-                componentInChildren.sizeDelta = new Vector2(sizeDelta.x, sizeDelta.y + dif);
-                componentInChildren = transform3.GetComponent<RectTransform>();
-				Vector2 spd = componentInChildren.sizeDelta;
-                componentInChildren.sizeDelta = new Vector2(spd.x, spd.y + dif);
+                rectTransform.sizeDelta = new Vector2(sizeDelta.x, sizeDelta.y + dif);
+                rectTransform = errorText.GetComponent<RectTransform>();
+				Vector2 errorTextSize = rectTransform.sizeDelta;
+                rectTransform.sizeDelta = new Vector2(errorTextSize.x, errorTextSize.y + dif);
                 if (!scroll) {
                     base.transform.Find("DialogPanel/Scrollbar").gameObject.SetActive(false);
                 }
@@ -123,39 +123,39 @@ public class ErrorDialog2 : MonoBehaviour
         }else {
             base.transform.Find("DialogPanel/Scrollbar").gameObject.SetActive(false);
         }
-        string text = string.Empty;
-        string text2 = string.Empty;
-        string text3 = string.Empty;
-        int num3 = 0;
+        string okButtonPath = string.Empty;
+        string cancelButtonPath = string.Empty;
+        string otherButtonPath = string.Empty;
+        int buttonCount = 0;
         if (!string.IsNullOrEmpty(okButton)){
-            num3++;
+            buttonCount++;
         }
         if (!string.IsNullOrEmpty(cancelButton)){
-            num3++;
+            buttonCount++;
         }
         if (!string.IsNullOrEmpty(otherButton)){
-            num3++;
+            buttonCount++;
         }
         this.LeftButton = (this.CenterButton = (this.RightButton = -1));
-        if (num3 == 0){
+        if (buttonCount == 0){
             base.transform.Find(ErrorDialog2.CENTER_BUTTON).gameObject.SetActive(false);
             base.transform.Find(ErrorDialog2.LEFT_BUTTON).gameObject.SetActive(false);
             base.transform.Find(ErrorDialog2.RIGHT_BUTTON).gameObject.SetActive(false);
         }
-        if (num3 == 1){
+        if (buttonCount == 1){
             this.CenterButton = 0;
-            text = ErrorDialog2.CENTER_BUTTON;
+            okButtonPath = ErrorDialog2.CENTER_BUTTON;
             base.transform.Find(ErrorDialog2.LEFT_BUTTON).gameObject.SetActive(false);
             base.transform.Find(ErrorDialog2.RIGHT_BUTTON).gameObject.SetActive(false);
         }
-        if (num3 >= 2){
+        if (buttonCount >= 2){
             this.RightButton = 0;
             this.LeftButton = 1;
-            text = ErrorDialog2.RIGHT_BUTTON;
-            text2 = ErrorDialog2.LEFT_BUTTON;
-            if (num3 == 3){
+            okButtonPath = ErrorDialog2.RIGHT_BUTTON;
+            cancelButtonPath = ErrorDialog2.LEFT_BUTTON;
+            if (buttonCount == 3){
                 this.CenterButton = 2;
-                text3 = ErrorDialog2.CENTER_BUTTON;
+                otherButtonPath = ErrorDialog2.CENTER_BUTTON;
             }else{
                 base.transform.Find(ErrorDialog2.CENTER_BUTTON).gameObject.SetActive(false);
             }
@@ -163,14 +163,14 @@ public class ErrorDialog2 : MonoBehaviour
         Debug.Log("ErrorDialogPanel2.show:LeftButton=" + this.LeftButton);
         Debug.Log("ErrorDialogPanel2.show:CenterButton=" + this.CenterButton);
         Debug.Log("ErrorDialogPanel2.show:RightButton=" + this.RightButton);
-        if (!string.IsNullOrEmpty(text)){
-            base.transform.Find(text + "/Text").GetComponent<Text>().text = okButton;
+        if (!string.IsNullOrEmpty(okButtonPath)){
+            base.transform.Find(okButtonPath + "/Text").GetComponent<Text>().text = okButton;
         }
-        if (!string.IsNullOrEmpty(text2)){
-            base.transform.Find(text2 + "/Text").GetComponent<Text>().text = cancelButton;
+        if (!string.IsNullOrEmpty(cancelButtonPath)){
+            base.transform.Find(cancelButtonPath + "/Text").GetComponent<Text>().text = cancelButton;
         }
-        if (!string.IsNullOrEmpty(text3)){
-            base.transform.Find(text3 + "/Text").GetComponent<Text>().text = otherButton;
+        if (!string.IsNullOrEmpty(otherButtonPath)){
+            base.transform.Find(otherButtonPath + "/Text").GetComponent<Text>().text = otherButton;
         }
         Debug.Log("ErrorDialogPanel2.show:StartCoroutine->");
         yield return StartCoroutine(Async(callback));
