@@ -330,10 +330,10 @@ public partial class ChangeDataBase : OHBehaviour
 			return;
 		}
 		Notification_Panel.SetActive(value: false);
-		GameObject gameObject = GameObject.Find("WebViewObject");
-		if (gameObject != null)
+		GameObject webViewObject = GameObject.Find("WebViewObject");
+		if (webViewObject != null)
 		{
-			UnityEngine.Object.Destroy(gameObject);
+			UnityEngine.Object.Destroy(webViewObject);
 		}
 	}
 
@@ -358,38 +358,38 @@ public partial class ChangeDataBase : OHBehaviour
 
 	private void setPresentDataToPage()
 	{
-		GameObject gameObject = GameObject.Find("PageTxt");
-		if (gameObject != null)
+		GameObject pageTxt = GameObject.Find("PageTxt");
+		if (pageTxt != null)
 		{
-			gameObject.GetComponent<Text>().text = presentBoxCurrentPage.ToString();
+			pageTxt.GetComponent<Text>().text = presentBoxCurrentPage.ToString();
 		}
 		if (presentBoxCurrentPage < 1)
 		{
 			presentBoxCurrentPage = 1;
 		}
-		int num = (presentBoxCurrentPage - 1) * 20;
-		int num2 = num + 20;
-		if (num2 > presentBox.Count)
+		int first = (presentBoxCurrentPage - 1) * 20;
+		int last = first + 20;
+		if (last > presentBox.Count)
 		{
-			num2 = presentBox.Count;
+			last = presentBox.Count;
 		}
 		Present_Panel.FindDeep("OkBtn").GetComponent<Button>().interactable = presentBox.Count > 0;
-		RectTransform component = GameObject.Find("PresentListScrollView").GetComponent<RectTransform>();
-		if (component != null)
+		RectTransform scrollView = GameObject.Find("PresentListScrollView").GetComponent<RectTransform>();
+		if (scrollView != null)
 		{
-			float num3 = 240 * (num2 - num);
-			num3 = ((!(num3 > presentListScrollViewHeight)) ? num3 : presentListScrollViewHeight);
-			component.sizeDelta = new Vector2(component.sizeDelta.x, num3);
-			component.transform.localPosition = new Vector3(component.transform.localPosition.x, (presentListScrollViewHeight - num3) / 2f + presentListScrollViewPositionY, component.transform.localPosition.z);
-			Present_ScrollbarVertical.SetActive(num3 == presentListScrollViewHeight);
+			float height = 240 * (last - first);
+			height = ((!(height > presentListScrollViewHeight)) ? height : presentListScrollViewHeight);
+			scrollView.sizeDelta = new Vector2(scrollView.sizeDelta.x, height);
+			scrollView.transform.localPosition = new Vector3(scrollView.transform.localPosition.x, (presentListScrollViewHeight - height) / 2f + presentListScrollViewPositionY, scrollView.transform.localPosition.z);
+			Present_ScrollbarVertical.SetActive(height == presentListScrollViewHeight);
 		}
-		GameObject gameObject2 = GameObject.Find("Scrollbar Vertical");
-		if (gameObject2 != null)
+		GameObject scrollbar = GameObject.Find("Scrollbar Vertical");
+		if (scrollbar != null)
 		{
-			gameObject2.GetComponent<Scrollbar>().value = 1f;
+			scrollbar.GetComponent<Scrollbar>().value = 1f;
 		}
 		List<Hashtable> list = new List<Hashtable>();
-		for (int i = num; i < num2; i++)
+		for (int i = first; i < last; i++)
 		{
 			list.Add(presentBox[i]);
 		}
@@ -398,8 +398,8 @@ public partial class ChangeDataBase : OHBehaviour
 
 	private void initPresentDataToPage()
 	{
-		GameObject gameObject = GameObject.Find("MaxPageTxt");
-		if (gameObject != null)
+		GameObject maxPageTxt = GameObject.Find("MaxPageTxt");
+		if (maxPageTxt != null)
 		{
 			presentBoxMaxPage = presentBox.Count / 20;
 			if (presentBox.Count % 20 > 0)
@@ -410,7 +410,7 @@ public partial class ChangeDataBase : OHBehaviour
 			{
 				presentBoxCurrentPage = presentBoxMaxPage;
 			}
-			gameObject.GetComponent<Text>().text = presentBoxMaxPage.ToString();
+			maxPageTxt.GetComponent<Text>().text = presentBoxMaxPage.ToString();
 		}
 		setPresentDataToPage();
 	}
@@ -419,11 +419,11 @@ public partial class ChangeDataBase : OHBehaviour
 	{
 		GameObject.Find("PresentListScrollView").GetComponent<RectTransform>();
 		initPresentDataToPage();
-		GameObject gameObject = GameObject.Find("BeforeBtn");
-		if (gameObject != null)
+		GameObject beforeBtn = GameObject.Find("BeforeBtn");
+		if (beforeBtn != null)
 		{
-			gameObject.GetComponent<Button>().onClick.RemoveAllListeners();
-			gameObject.GetComponent<Button>().onClick.AddListener(delegate
+			beforeBtn.GetComponent<Button>().onClick.RemoveAllListeners();
+			beforeBtn.GetComponent<Button>().onClick.AddListener(delegate
 			{
 				GameManager.playSe("se00", "1");
 				if (presentBoxCurrentPage > 1)
@@ -433,11 +433,11 @@ public partial class ChangeDataBase : OHBehaviour
 				}
 			});
 		}
-		GameObject gameObject2 = GameObject.Find("NextBtn");
-		if (gameObject2 != null)
+		GameObject nextBtn = GameObject.Find("NextBtn");
+		if (nextBtn != null)
 		{
-			gameObject2.GetComponent<Button>().onClick.RemoveAllListeners();
-			gameObject2.GetComponent<Button>().onClick.AddListener(delegate
+			nextBtn.GetComponent<Button>().onClick.RemoveAllListeners();
+			nextBtn.GetComponent<Button>().onClick.AddListener(delegate
 			{
 				GameManager.playSe("se00", "1");
 				if (presentBoxCurrentPage < presentBoxMaxPage)
