@@ -6,7 +6,7 @@ using UnityEngine.UI;
 
 public partial class ChangeDataBase : OHBehaviour
 {
-	private static ScreenFadeManager.OnComplete zf;
+	private static ScreenFadeManager.OnComplete emptyFadeComplete;
 
 	public void PossessionPage()
 	{
@@ -185,13 +185,13 @@ public partial class ChangeDataBase : OHBehaviour
 		{
 			GameObject.Find("StageListContent").GetComponent<MemorialListDbScrollStage>().Init(areaData);
 		}
-		if (zf == null)
+		if (emptyFadeComplete == null)
 		{
-			zf = delegate
+			emptyFadeComplete = delegate
 			{
 			};
 		}
-		instance.FadeIn(1f, Color.black, zf);
+		instance.FadeIn(1f, Color.black, emptyFadeComplete);
 	}
 
 	public void MemorialEpicPage3()
