@@ -367,8 +367,8 @@ public partial class ChangeDataBase : OHBehaviour
 		{
 			presentBoxCurrentPage = 1;
 		}
-		int first = (presentBoxCurrentPage - 1) * 20;
-		int last = first + 20;
+		int first = (presentBoxCurrentPage - 1) * MAX_PRESENTBOX_EACH_PAGE;
+		int last = first + MAX_PRESENTBOX_EACH_PAGE;
 		if (last > presentBox.Count)
 		{
 			last = presentBox.Count;
@@ -377,7 +377,7 @@ public partial class ChangeDataBase : OHBehaviour
 		RectTransform scrollView = GameObject.Find("PresentListScrollView").GetComponent<RectTransform>();
 		if (scrollView != null)
 		{
-			float height = 240 * (last - first);
+			float height = MAX_PRESENTBOX_ITEM_HEIGHT * (last - first);
 			height = ((!(height > presentListScrollViewHeight)) ? height : presentListScrollViewHeight);
 			scrollView.sizeDelta = new Vector2(scrollView.sizeDelta.x, height);
 			scrollView.transform.localPosition = new Vector3(scrollView.transform.localPosition.x, (presentListScrollViewHeight - height) / 2f + presentListScrollViewPositionY, scrollView.transform.localPosition.z);
@@ -401,8 +401,8 @@ public partial class ChangeDataBase : OHBehaviour
 		GameObject maxPageTxt = GameObject.Find("MaxPageTxt");
 		if (maxPageTxt != null)
 		{
-			presentBoxMaxPage = presentBox.Count / 20;
-			if (presentBox.Count % 20 > 0)
+			presentBoxMaxPage = presentBox.Count / MAX_PRESENTBOX_EACH_PAGE;
+			if (presentBox.Count % MAX_PRESENTBOX_EACH_PAGE > 0)
 			{
 				presentBoxMaxPage++;
 			}

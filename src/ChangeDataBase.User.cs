@@ -595,9 +595,9 @@ public partial class ChangeDataBase : OHBehaviour
             ShowDialog("プレイヤー名を入力して下さい。", "OK", string.Empty, string.Empty, null);
             return;
         }
-        if (inputField.text.Length > 256)
+        if (inputField.text.Length > MAX_NICKNAME_LENGTH)
         {
-            ShowDialog("プレイヤー名の文字数が長すぎます。\n" + 256 + " 文字以内にして下さい。", "OK", string.Empty, string.Empty, null);
+            ShowDialog("プレイヤー名の文字数が長すぎます。\n" + MAX_NICKNAME_LENGTH + " 文字以内にして下さい。", "OK", string.Empty, string.Empty, null);
             return;
         }
         Button nameBtn = GameObject.Find("NameBtn").GetComponent<Button>();
