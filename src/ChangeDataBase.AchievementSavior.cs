@@ -37,7 +37,7 @@ public partial class ChangeDataBase : OHBehaviour
         {
             case 0:
                 okBtnTxt.text = currentNum + "/" + achievementValue;
-                okBtnTxt.GetComponent<Outline>().effectColor = setColor(101, ACHIEVEMENT_LIST_DATA_MAX, ACHIEVEMENT_LIST_DATA_MAX);
+                okBtnTxt.GetComponent<Outline>().effectColor = setColor(101, 100, 100);
                 button.enabled = false;
                 break;
             case 1:
@@ -116,7 +116,7 @@ public partial class ChangeDataBase : OHBehaviour
                 break;
             case 2:
                 okBtnTxt.text = "受取済";
-                okBtnTxt.GetComponent<Outline>().effectColor = setColor(101, ACHIEVEMENT_LIST_DATA_MAX, ACHIEVEMENT_LIST_DATA_MAX);
+                okBtnTxt.GetComponent<Outline>().effectColor = setColor(101, 100, 100);
                 button.enabled = false;
                 break;
         }
