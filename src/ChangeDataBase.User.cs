@@ -15,81 +15,81 @@ public partial class ChangeDataBase : OHBehaviour
             Debug.Log("getUserAll:#00:status=" + res["status"] + ", success=" + res["success"]);
             if ((int)res["status"] == 200 && (bool)res["success"])
             {
-                GameObject gameObject = GameObject.Find("UserLv");
-                if (gameObject == null) {
+                GameObject obj = GameObject.Find("UserLv");
+                if (obj == null) {
                     Debug.Log("getUserAll:#01");
                     return;
                 }
-                Text component = gameObject.GetComponent<Text>();
-                if (component == null)
+                Text label = obj.GetComponent<Text>();
+                if (label == null)
                 {
                     Debug.Log("getUserAll:#0" + ((int)res["rank"]).ToString());
                     return;
                 }
-                component.text = ((int)res["rank"]).ToString();
-                gameObject = GameObject.Find("NameTxt");
-                if (gameObject == null) {
+                label.text = ((int)res["rank"]).ToString();
+                obj = GameObject.Find("NameTxt");
+                if (obj == null) {
                     Debug.Log("getUserAll:#02");
                     return;
                 }
-                component = gameObject.GetComponent<Text>();
-                if (component == null) {
+                label = obj.GetComponent<Text>();
+                if (label == null) {
                     Debug.Log("getUserAll:#03");
                     return;
                 }
-                component.text = (string)res["nickname"];
-                gameObject = GameObject.Find("UserID");
-                if (gameObject == null) {
+                label.text = (string)res["nickname"];
+                obj = GameObject.Find("UserID");
+                if (obj == null) {
                     Debug.Log("getUserAll:#04");
                     return;
                 }
-                component = gameObject.GetComponent<Text>();
-                if (component == null)
+                label = obj.GetComponent<Text>();
+                if (label == null)
                 {
                     Debug.Log("getUserAll:#05");
                     return;
                 }
-                component.text = GameManager.userid;
-                gameObject = GameObject.Find("UserHP");
-                if (gameObject == null)
+                label.text = GameManager.userid;
+                obj = GameObject.Find("UserHP");
+                if (obj == null)
                 {
                     Debug.Log("getUserAll:#06");
                     return;
                 }
-                component = gameObject.GetComponent<Text>();
-                if (component == null) {
+                label = obj.GetComponent<Text>();
+                if (label == null) {
                     return;
                 }
-                component.text = ((int)res["now_act"]).ToString();
-                gameObject = GameObject.Find("UserAttack");
-                if (gameObject == null) {
+                label.text = ((int)res["now_act"]).ToString();
+                obj = GameObject.Find("UserAttack");
+                if (obj == null) {
                     Debug.Log("getUserAll:#07");
                     return;
                 }
-                component = gameObject.GetComponent<Text>();
-                if (component == null) {
+                label = obj.GetComponent<Text>();
+                if (label == null) {
                     return;
                 }
-                component.text = ((int)res["exp"]).ToString();
-                gameObject = GameObject.Find("UserDefense");
-                if (gameObject == null) {
+                label.text = ((int)res["exp"]).ToString();
+                obj = GameObject.Find("UserDefense");
+                if (obj == null) {
                     Debug.Log("getUserAll:#08");
                     return;
                 }
-                component = gameObject.GetComponent<Text>();
-                if (component == null) {
+                label = obj.GetComponent<Text>();
+                if (label == null) {
                     return;
                 }
-                component.text = ((int)res["now_act"]).ToString();
-                gameObject = GameObject.Find("UserComment");
-                if (gameObject == null) {
+                label.text = ((int)res["now_act"]).ToString();
+                obj = GameObject.Find("UserComment");
+                if (obj == null) {
                     return;
                 }
-                component = gameObject.GetComponent<Text>();
-                if (component == null) {
+                label = obj.GetComponent<Text>();
+                if (label == null) {
                     return;
                 }
-                component.text = (string)res["comment"];
+                label.text = (string)res["comment"];
             } else
             {
                 ErorrDialogPage(res);
@@ -422,8 +422,8 @@ public partial class ChangeDataBase : OHBehaviour
     }
 
     private void DrawBgm() {
-        GameObject gameObject = GameObject.Find("HomeBGMTxt");
-        if (gameObject != null) {
+        GameObject bgmTxt = GameObject.Find("HomeBGMTxt");
+        if (bgmTxt != null) {
             Hashtable getBgmScene = GameManager.GetSqlOne("get_bgm_scene", "scene = 1");
             if (getBgmScene == null || getBgmScene["bgm_id"] == null || (int)getBgmScene["bgm_id"] == 0) {
                 getBgmScene = null;
@@ -433,15 +433,15 @@ public partial class ChangeDataBase : OHBehaviour
                     getBgmScene = null;
                 }
                 else {
-                    gameObject.GetComponent<Text>().text = (string)getBgmScene["bgm_name"];
+                    bgmTxt.GetComponent<Text>().text = (string)getBgmScene["bgm_name"];
                 }
             }
             if (getBgmScene == null) {
-                gameObject.GetComponent<Text>().text = "〈デフォルト〉";
+                bgmTxt.GetComponent<Text>().text = "〈デフォルト〉";
             }
         }
-        gameObject = GameObject.Find("BattleBGMTxt");
-        if (gameObject != null) {
+        bgmTxt = GameObject.Find("BattleBGMTxt");
+        if (bgmTxt != null) {
             Hashtable getBgmScene2 = GameManager.GetSqlOne("get_bgm_scene", "scene = 3");
             if (getBgmScene2 == null || getBgmScene2["bgm_id"] == null || (int)getBgmScene2["bgm_id"] == 0) {
                 getBgmScene2 = null;
@@ -451,11 +451,11 @@ public partial class ChangeDataBase : OHBehaviour
                     getBgmScene2 = null;
                 }
                 else {
-                    gameObject.GetComponent<Text>().text = (string)getBgmScene2["bgm_name"];
+                    bgmTxt.GetComponent<Text>().text = (string)getBgmScene2["bgm_name"];
                 }
             }
             if (getBgmScene2 == null) {
-                gameObject.GetComponent<Text>().text = "〈デフォルト〉";
+                bgmTxt.GetComponent<Text>().text = "〈デフォルト〉";
             }
         }
     }
@@ -546,26 +546,26 @@ public partial class ChangeDataBase : OHBehaviour
             }
             inputField.text = GameManager.nickname;
         }
-        GameObject obj2 = GameObject.Find("ComBtn");
-        if (obj2 == null)
+        GameObject comBtnObj = GameObject.Find("ComBtn");
+        if (comBtnObj == null)
         {
             Debug.Log("UserNamePage:#05");
             return;
         }
-        Button combBtn = obj2.GetComponent<Button>();
+        Button combBtn = comBtnObj.GetComponent<Button>();
         if (combBtn == null)
         {
             Debug.Log("UserNamePage:#06");
             return;
         }
         combBtn.enabled = false;
-        GameObject obj3 = GameObject.Find("NameBtn");
-        if (obj3 == null)
+        GameObject nameBtnObj = GameObject.Find("NameBtn");
+        if (nameBtnObj == null)
         {
             Debug.Log("UserNamePage:#07");
             return;
         }
-        Button nameBtn = obj3.GetComponent<Button>();
+        Button nameBtn = nameBtnObj.GetComponent<Button>();
         if (nameBtn == null)
         {
             Debug.Log("UserNamePage:#08");
