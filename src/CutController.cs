@@ -228,8 +228,8 @@ public class CutController : MonoBehaviour
                     // Looks up the object named "Canvas" when the event fires; it needs a
                     // ChangeGatya component whose isGatyaAnimation flag is set once the reveal is
                     // over.
-                    GameObject gameObject = GameObject.Find("Canvas");
-                    ChangeGatya changeGatya = gameObject.GetComponent<ChangeGatya>();
+                    GameObject canvas = GameObject.Find("Canvas");
+                    ChangeGatya changeGatya = canvas.GetComponent<ChangeGatya>();
                     changeGatya.isGatyaAnimation = true;
                 }
             };
@@ -698,8 +698,8 @@ public class CutController : MonoBehaviour
                 "visible",
                 paramVisible);
             etcList[0].SetActive(true);
-            GameObject gameObject = GameObject.Find("Canvas");
-            ChangeGatya changeGatya = gameObject.GetComponent<ChangeGatya>();
+            GameObject canvas = GameObject.Find("Canvas");
+            ChangeGatya changeGatya = canvas.GetComponent<ChangeGatya>();
             changeGatya.isGatyaAnimation = true;
         }
     }
