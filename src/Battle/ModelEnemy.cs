@@ -26,11 +26,11 @@ public class ModelEnemy : ModelBase
 			base.number = tUnit.number;
 		}
 		mSize = (float)Convert.ToDouble(tUnit.master["size"]);
-		BoxCollider2D component = GetComponent<BoxCollider2D>();
-		if (component != null)
+		BoxCollider2D tCollider = GetComponent<BoxCollider2D>();
+		if (tCollider != null)
 		{
-			component.offset = new Vector2(component.offset.x, component.offset.y + mSize * 0.5f);
-			component.size = new Vector2(component.size.x, component.size.y + mSize);
+			tCollider.offset = new Vector2(tCollider.offset.x, tCollider.offset.y + mSize * 0.5f);
+			tCollider.size = new Vector2(tCollider.size.x, tCollider.size.y + mSize);
 		}
 		ResourceRequest tR = Resources.LoadAsync<GameObject>(tUnit.modelPath.Split(';')[0]);
 		yield return tR;
@@ -62,14 +62,14 @@ public class ModelEnemy : ModelBase
 						i++;
 					}
 				}
-				SkinnedMeshRenderer[] array = temp.GetComponentsInChildren<SkinnedMeshRenderer>();
+				SkinnedMeshRenderer[] tSkinnedMeshRenderer = temp.GetComponentsInChildren<SkinnedMeshRenderer>();
 				if (tMeshRenderer != null)
 				{
 					i = 0;
-					int num = array.Length;
-					while (i < num)
+					int count = tSkinnedMeshRenderer.Length;
+					while (i < count)
 					{
-						mRenderer.Add(array[i]);
+						mRenderer.Add(tSkinnedMeshRenderer[i]);
 						i++;
 					}
 				}
@@ -98,13 +98,13 @@ public class ModelEnemy : ModelBase
 					yield return tR;
 					if (tR.isDone)
 					{
-						GameObject gameObject = tR.asset as GameObject;
-						if (gameObject != null)
+						GameObject tEffectAttack_Prefab = tR.asset as GameObject;
+						if (tEffectAttack_Prefab != null)
 						{
-							Transform transform = AddPrefab<Transform>(gameObject, temp);
-							if (transform != null)
+							Transform tEffectAttack = AddPrefab<Transform>(tEffectAttack_Prefab, temp);
+							if (tEffectAttack != null)
 							{
-								effectAttack = transform.gameObject;
+								effectAttack = tEffectAttack.gameObject;
 								effectAttack.SetActive(value: false);
 							}
 						}
@@ -116,13 +116,13 @@ public class ModelEnemy : ModelBase
 					yield return tR;
 					if (tR.isDone)
 					{
-						GameObject gameObject2 = tR.asset as GameObject;
-						if (gameObject2 != null)
+						GameObject tEffectSkill_Prefab = tR.asset as GameObject;
+						if (tEffectSkill_Prefab != null)
 						{
-							Transform transform2 = AddPrefab<Transform>(gameObject2, temp);
-							if (transform2 != null)
+							Transform tEffectSkill = AddPrefab<Transform>(tEffectSkill_Prefab, temp);
+							if (tEffectSkill != null)
 							{
-								effectSkill = transform2.gameObject;
+								effectSkill = tEffectSkill.gameObject;
 								effectSkill.SetActive(value: false);
 							}
 						}
@@ -134,13 +134,13 @@ public class ModelEnemy : ModelBase
 					yield return tR;
 					if (tR.isDone)
 					{
-						GameObject gameObject3 = tR.asset as GameObject;
-						if (gameObject3 != null)
+						GameObject tEffectFinisher_Prefab = tR.asset as GameObject;
+						if (tEffectFinisher_Prefab != null)
 						{
-							Transform transform3 = AddPrefab<Transform>(gameObject3, temp);
-							if (transform3 != null)
+							Transform tEffectFinisher = AddPrefab<Transform>(tEffectFinisher_Prefab, temp);
+							if (tEffectFinisher != null)
 							{
-								effectFinisher = transform3.gameObject;
+								effectFinisher = tEffectFinisher.gameObject;
 								effectFinisher.SetActive(value: false);
 							}
 						}
@@ -152,17 +152,17 @@ public class ModelEnemy : ModelBase
 		{
 			tR = Resources.LoadAsync<GameObject>(tPath_UniqueEffect);
 			yield return tR;
-			GameObject gameObject4 = null;
+			GameObject tUniqueEffect_Prefab = null;
 			if (tR.isDone)
 			{
-				gameObject4 = tR.asset as GameObject;
+				tUniqueEffect_Prefab = tR.asset as GameObject;
 			}
-			if (gameObject4 != null)
+			if (tUniqueEffect_Prefab != null)
 			{
 				Transform transformByName = GetTransformByName(base.transform, "_Loc");
 				if (transformByName != null)
 				{
-					transformByName = AddPrefab<Transform>(gameObject4, transformByName);
+					transformByName = AddPrefab<Transform>(tUniqueEffect_Prefab, transformByName);
 					if (transformByName != null)
 					{
 						transformByName.transform.localPosition = Vector3.zero;
@@ -177,14 +177,14 @@ public class ModelEnemy : ModelBase
 				{
 					tR = Resources.LoadAsync<GameObject>(tPath_UniqueEffect + "_" + vnum.ToString("D2"));
 					yield return tR;
-					GameObject gameObject5 = null;
+					GameObject tNumberedEffect_Prefab = null;
 					if (tR.isDone)
 					{
-						gameObject5 = tR.asset as GameObject;
+						tNumberedEffect_Prefab = tR.asset as GameObject;
 					}
-					if (gameObject5 != null)
+					if (tNumberedEffect_Prefab != null)
 					{
-						go = gameObject5;
+						go = tNumberedEffect_Prefab;
 					}
 					else if (go == null)
 					{
