@@ -36,7 +36,7 @@ public class ListPanelEquipment : ListPanelIcon
 		List<Hashtable> equipmentDataResult = null;
 		equipmentDataResult = new List<Hashtable>();
 
-		int num = 0;
+		int possessionNum = 0;
 
 		// アイテムマスタ一覧を取得
 		List<Hashtable> li2 = GameManager.GetSql("accessory_mst", "ref = 0", "order by accessory_id");
@@ -57,7 +57,7 @@ public class ListPanelEquipment : ListPanelIcon
 				item["is_equipment"] = false;
 				item["num"] = 0;
 
-				int aaa = 0;
+				int unequippedNum = 0;
 				// 未装備アイテムの数
 				foreach( Hashtable item2 in li )
 				{
@@ -68,26 +68,26 @@ public class ListPanelEquipment : ListPanelIcon
 						item3["num"] = 1;
 						equipmentDataResult.Add( item3 );
 
-						num += (int)item3["num"];
+						possessionNum += (int)item3["num"];
 					}
 					else
 					{
-						aaa ++;
+						unequippedNum ++;
 					}
 				}
 
-				if( aaa != 0 )
+				if( unequippedNum != 0 )
 				{
-					item["num"] = aaa;
+					item["num"] = unequippedNum;
 					Hashtable item4 = (Hashtable)item.Clone();
 					equipmentDataResult.Add( item4 );
 				}
 
-				num += (int)item["num"];
+				possessionNum += (int)item["num"];
 			}
 		}
 
-		possessionText.text = num.ToString();
+		possessionText.text = possessionNum.ToString();
 		maxPossessionText.text   = GameManager.item_max_num.ToString();
 
 		return equipmentDataResult;
@@ -101,19 +101,19 @@ public class ListPanelEquipment : ListPanelIcon
 		
 		selectBtn.LayerFrame.SetActive(true);
 
-		int num = (int)(list[i] ["accessory_id"]);
-		int num2 = 0;
+		int accessoryId = (int)(list[i] ["accessory_id"]);
+		int iconNo = 0;
 
-		if(num > 10010)
+		if(accessoryId > 10010)
 		{
-			num2 = (num - 10011) % 30;
+			iconNo = (accessoryId - 10011) % 30;
 		}
 		else
 		{
-			num2 = num - 1;
+			iconNo = accessoryId - 1;
 		}
 
-		LayerFrame.sprite = OHBehaviour.GetSprite(string.Format("/image/icon/acce/ic05000099{0:D3}.png", num2));
+		LayerFrame.sprite = OHBehaviour.GetSprite(string.Format("/image/icon/acce/ic05000099{0:D3}.png", iconNo));
 
 		if((bool)(list[i] ["is_equipment"]))
 		{

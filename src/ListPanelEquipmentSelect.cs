@@ -163,19 +163,19 @@ public class ListPanelEquipmentSelect : ListPanelIcon
 		
 		selectBtn.LayerFrame.SetActive(true);
 	
-		int num = (int)(list[i] ["accessory_id"]);
-		int num2 = 0;
+		int accessoryId = (int)(list[i] ["accessory_id"]);
+		int iconNo = 0;
 
-		if(num > 10010)
+		if(accessoryId > 10010)
 		{
-			num2 = (num - 10011) % 30;
+			iconNo = (accessoryId - 10011) % 30;
 		}
 		else
 		{
-			num2 = num - 1;
+			iconNo = accessoryId - 1;
 		}
 
-		LayerFrame.sprite = OHBehaviour.GetSprite(string.Format("/image/icon/acce/ic05000099{0:D3}.png", num2));
+		LayerFrame.sprite = OHBehaviour.GetSprite(string.Format("/image/icon/acce/ic05000099{0:D3}.png", iconNo));
 
 		btn.transform.SetParent( layout, false );
 		btn.transform.localScale = Vector3.one;
