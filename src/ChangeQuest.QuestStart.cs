@@ -53,10 +53,10 @@ public partial class ChangeQuest : MonoBehaviour
             }
             if (!isnum4)
             {
-                Hashtable aaa = new Hashtable();
-                aaa["disp_order"] = 4;
-                aaa["user_savior_id"] = 0;
-                deck.Add(aaa);
+                Hashtable emptyMember = new Hashtable();
+                emptyMember["disp_order"] = 4;
+                emptyMember["user_savior_id"] = 0;
+                deck.Add(emptyMember);
             }
         }
 
