@@ -402,7 +402,7 @@ public partial class ChangeQuest: MonoBehaviour
         }
 
 
-        test = false;
+        isStagePageShown = false;
         GameManager.playBgm("bgm02");//bgm02はクエスト用
         yield return null;
         yield return StartCoroutine(DataBaseFunction.CheckPresentBox(this, false));

@@ -80,7 +80,7 @@ public partial class ChangeQuest : MonoBehaviour {
     private GameObject LimitDetail_Panel;
     private GameObject RemunerationDetail_Panel;
     private GameObject Stage_Scrollbar;
-    private bool test = false;
+    private bool isStagePageShown = false;
 
     private int AREA_IMAGE_VOL = 6;
     private int iReleace = 0;
@@ -189,7 +189,7 @@ public partial class ChangeQuest : MonoBehaviour {
     }
 
     void Update() {
-        if (Stage_Scrollbar != null && test) {
+        if (Stage_Scrollbar != null && isStagePageShown) {
             GameManager.StageValue = Stage_Scrollbar.GetComponent<Scrollbar>().value;
         }
     }
@@ -535,7 +535,7 @@ public partial class ChangeQuest : MonoBehaviour {
         Event_Panel.SetActive(false);
         Event_Quest_Panel.SetActive(false);
         Dialog_Panel.SetActive(false);
-        test = false;
+        isStagePageShown = false;
         GovernanceDetail_Panel.SetActive(false);
         GovernanceSaviorList_Panel.SetActive(false);
         Prisoner_panel.SetActive(false);
@@ -608,7 +608,7 @@ public partial class ChangeQuest : MonoBehaviour {
                 GovernanceDetail_Panel.SetActive(false);
                 GovernanceSaviorList_Panel.SetActive(false);
                 Prisoner_panel.SetActive(false);
-                test = CurPanel.gameObject.activeSelf;
+                isStagePageShown = CurPanel.gameObject.activeSelf;
 
                 GameManager.ShowConnecting(false, true);
 
