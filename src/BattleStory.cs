@@ -1101,10 +1101,10 @@ public class BattleStory : MonoBehaviour
 	/// Built on first use and shared by all instances: the characters that must not begin a wrapped
 	/// line.
 	/// </summary>
-	static Dictionary<string,int> zc;
+	static Dictionary<string,int> lineStartForbidden;
 
 	/// <summary>
-	/// Returns false when the character at pos is in zc; callers only pass a pos below the string
+	/// Returns false when the character at pos is in lineStartForbidden; callers only pass a pos below the string
 	/// length.
 	/// </summary>
 	private bool CanTalkTop(string str,int pos)
@@ -1112,7 +1112,7 @@ public class BattleStory : MonoBehaviour
 		string c = str.Substring(pos,1);
         if (c != null)
         {
-            if (zc == null)
+            if (lineStartForbidden == null)
             {
 				Dictionary<string,int> dictionary = new Dictionary<string,int>(14);
 				dictionary.Add("、",0);
@@ -1129,10 +1129,10 @@ public class BattleStory : MonoBehaviour
 				dictionary.Add("｣",11);
 				dictionary.Add("】",12);
 				dictionary.Add("》",13);
-				zc = dictionary;
+				lineStartForbidden = dictionary;
             }
             int key;
-            if (zc.TryGetValue(c, out key))
+            if (lineStartForbidden.TryGetValue(c, out key))
             {
                 switch (key)
                 {
