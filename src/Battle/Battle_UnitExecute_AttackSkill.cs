@@ -37,7 +37,7 @@ namespace Battle
 			b.state = Battle.State.Unknown;
 			// Player units play this voice before the skill row is loaded, so it plays even when
 			// the lookup below ends the action.
-			if (b.unit[b.turn].side == 0)
+			if (b.unit[b.turn].side == Const.SidePlayer)
 				GameManager.playVoice(((UnitPlayer)b.unit[b.turn]).saviorId - 1, 31, ((UnitPlayer)b.unit[b.turn]).voiceWeaponId);	//スキル攻撃音声
 			int tSide = b.unit[b.turn].side;
 			int tNumber = b.unit[b.turn].number;

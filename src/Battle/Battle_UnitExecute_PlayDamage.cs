@@ -33,7 +33,7 @@ namespace Battle {
 		 */
         public IEnumerator Run(int tTargetSide, int tTargetType, int tTargetNumber, int tType, Hashtable tData, int attackCount = 1) {
             Battle b = mBattle;
-            if (b.unit[b.turn].side == 0) {
+            if (b.unit[b.turn].side == Const.SidePlayer) {
                 b.lastAttack = b.turn;
             }
             UnitEnemy enemy = null;
@@ -51,7 +51,7 @@ namespace Battle {
 
             int seHit;
             int seCriticalHit;
-            if (b.unit[b.turn].side == 0) {
+            if (b.unit[b.turn].side == Const.SidePlayer) {
                 Debug.Log("tType=" + tType);
                 player = (UnitPlayer)b.unit[b.turn];
                 if (tType == 1 || tType == 3) {
@@ -1131,7 +1131,7 @@ namespace Battle {
                             float rate = int.Parse(tProcessParam[1]) / 100.0f;
                             if (ransd < rate) {
                                 int value = int.Parse(tProcessParam[0]);
-                                if (b.unit[b.turn].side == 1) {	// 攻撃側が敵
+                                if (b.unit[b.turn].side == Const.SideEnemy) {	// 攻撃側が敵
                                     List<Hashtable> le = GameManager.GetSql("monster_resource_mst", "resource_id=" + b.unitEnemy[b.unit[b.turn].number].monster_id);
                                     if (le != null && le.Count > 0 && le[0]["entry_camera"] != null) {
                                         tUnit.abnormalStatus[3] = 1; // 行動不可
@@ -1581,7 +1581,7 @@ namespace Battle {
                             }
                             yield return new WaitForSeconds(2.0f);
                         }
-                        if (b.unit[b.turn].side == 0) {
+                        if (b.unit[b.turn].side == Const.SidePlayer) {
                             GameManager.playVoice(((UnitPlayer)b.unit[b.turn]).saviorId - 1, 8, 0, false, false);
                         }
                         string s = b.GetBattleMessage(117, "{target}", b.unitEnemy[tTargetNumber].name);

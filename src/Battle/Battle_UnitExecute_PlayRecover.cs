@@ -18,7 +18,7 @@ namespace Battle
         {
             var battle = mBattle;
 
-            if (battle.unit[battle.turn].side == 0)
+            if (battle.unit[battle.turn].side == Const.SidePlayer)
             {
                 var number = -1;
 

@@ -396,7 +396,7 @@ namespace Battle
                             {
                                 int value = int.Parse(tProcessParam[0]);
 
-                                if (b.unit[b.turn].side == 1)
+                                if (b.unit[b.turn].side == Const.SideEnemy)
                                 {
                                     List<Hashtable> lh = GameManager.GetSql("monster_resource_mst", "resource_id=" + b.unitEnemy[b.unit[b.turn].number].monster_id, null, 0, 0);
                                     if (lh != null && lh.Count > 0 && lh[0]["entry_camera"] != null)

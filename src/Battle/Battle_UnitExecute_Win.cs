@@ -22,7 +22,7 @@ namespace Battle
 
 			int tNumber = b.unit [b.turn].number;
 
-			if (b.unit [b.turn].side == 1) {
+			if (b.unit [b.turn].side == Const.SideEnemy) {
 
 				if (b.lastAttack >= 0 && b.lastAttack < b.unitPlayer.Count) {
 					tNumber = b.turn = b.lastAttack;
