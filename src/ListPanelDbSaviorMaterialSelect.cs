@@ -119,7 +119,7 @@ public class ListPanelDbSaviorMaterialSelect : ListPanelDbSaviorSelect
         foreach (Hashtable oldList in tempCheckList)
         {
             // サーヴァントからチェックをつけていた素材と同じIDのものをピックアップする
-            tempTempList = listData.Where(data => IsSameItem(data, oldList)).ToList();
+            tempTempList = listData.Where(data => SaviorFunction.IsSameItem(data, oldList)).ToList();
 
             // 追加
             tempList.Add(tempTempList[0]);
@@ -164,7 +164,7 @@ public class ListPanelDbSaviorMaterialSelect : ListPanelDbSaviorSelect
 		}
 
         // すでにチェック済みのサーヴァントならチェックマーク付きの状態にする
-        if (tempCheckList.Where(data => IsSameItem(data, list[i])).Any())
+        if (tempCheckList.Where(data => SaviorFunction.IsSameItem(data, list[i])).Any())
         {
             SetCheckMark(i, true);
         }
@@ -189,14 +189,14 @@ public class ListPanelDbSaviorMaterialSelect : ListPanelDbSaviorSelect
 	public override void OnBtnTap(int id)
 	{
 		// まだチェックしていなければチェックし、チェック済みなら外す
-		if (this.tempCheckList.Where(data => IsSameItem(data, this.list[id])).Any() == false)
+		if (this.tempCheckList.Where(data => SaviorFunction.IsSameItem(data, this.list[id])).Any() == false)
 		{
             tempCheckList.Add(list[id]);
             SetCheckMark(id, true);
         }
         else
         {
-            tempCheckList.RemoveAll(data => IsSameItem(data, this.list[id]));
+            tempCheckList.RemoveAll(data => SaviorFunction.IsSameItem(data, this.list[id]));
             SetCheckMark(id, false);
         }
 
@@ -228,12 +228,6 @@ public class ListPanelDbSaviorMaterialSelect : ListPanelDbSaviorSelect
 	{
 		//レリーズ後
 		onclick(list[id]);
-	}
-
-	private static bool IsSameItem(Hashtable a, Hashtable b)
-	{
-		return (int)a["user_savior_id"] == (int)b["user_savior_id"]
-			&& object.Equals(a["is_material"] ?? false, b["is_material"] ?? false);
 	}
 
 	private void SetCheckMark(int id, bool isCheck)

@@ -12,6 +12,12 @@ public class SaviorFunction : OHBehaviour {
 	static float LayerLv2_diff_pos_x = 80f;
 	static float LayerLv2_char_width = 20f;
 
+	// 一覧の同じ項目か（素材の user_savior_id は user_mix_material_id なので、サーヴァントとは is_material で分ける）
+	public static bool IsSameItem(Hashtable a, Hashtable b){
+		return Convert.ToInt64(a["user_savior_id"]) == Convert.ToInt64(b["user_savior_id"])
+			&& object.Equals(a["is_material"] ?? false, b["is_material"] ?? false);
+	}
+
 
 	public static Hashtable convertSaviorData(Hashtable saviorData){
 		

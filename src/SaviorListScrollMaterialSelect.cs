@@ -79,7 +79,7 @@ public class SaviorListScrollMaterialSelect : SaviorListScroll
 		List<Hashtable> checkTempSavior = new List<Hashtable>();
 
 		foreach (Hashtable oldList in tempCheckList) {
-			tempSaviorList = retSavior.Where (data => IsSameItem(data, oldList)).ToList();
+			tempSaviorList = retSavior.Where (data => SaviorFunction.IsSameItem(data, oldList)).ToList();
 			checkTempSavior.Add (tempSaviorList[0]);
 		}
 
@@ -155,20 +155,20 @@ public class SaviorListScrollMaterialSelect : SaviorListScroll
 			obj.GetComponent<InfiniteBtnIconSaviorSelect>().SetSaviorData(setData);
 			obj.name = "SaviorListBtn" + (itemCount + 1);	 
 
-			if (tempCheckList.Where (data => IsSameItem(data, setData)).Any ()) {
+			if (tempCheckList.Where (data => SaviorFunction.IsSameItem(data, setData)).Any ()) {
                 infiniteBtnClick.LayerListBtnMask.SetActive(false);
                 infiniteBtnClick.GetComponent<Button>().interactable = true;
 				SetCheckMark(itemCount,true);
 				
 				foreach (Hashtable checkBtn in tempCheckList) {
-					if(IsSameItem(checkBtn, setData)){
+					if(SaviorFunction.IsSameItem(checkBtn, setData)){
 						checkBtn["GameObject"] = setData["GameObject"];	
 						break;
 					}
 				}
 				
 				foreach (Hashtable checkBtn in tempCheckList_obj_name) {
-					if(IsSameItem(checkBtn, setData)){
+					if(SaviorFunction.IsSameItem(checkBtn, setData)){
 						checkBtn["name"] = ((GameObject)setData["GameObject"]).name;	
 						break;
 					}
@@ -182,7 +182,7 @@ public class SaviorListScrollMaterialSelect : SaviorListScroll
 	public override void OnBtnTap(int id) {
 		GameManager.playSe ("se00", "1");
 
-        if (!tempCheckList.Where(data=>IsSameItem(data, list[id])).Any()){
+        if (!tempCheckList.Where(data=>SaviorFunction.IsSameItem(data, list[id])).Any()){
 
 			if(!(bool)list[id]["is_material"] && !list[id].ContainsKey("savior_mst")){
                 GameObject obj = (GameObject)list[id]["GameObject"];
@@ -211,8 +211,8 @@ public class SaviorListScrollMaterialSelect : SaviorListScroll
             SetCheckMark(id, true);
 
 		}else{
-            tempCheckList.RemoveAll(data => IsSameItem(data, list[id]));
-            tempCheckList_obj_name.RemoveAll (data => IsSameItem(data, list [id]));
+            tempCheckList.RemoveAll(data => SaviorFunction.IsSameItem(data, list[id]));
+            tempCheckList_obj_name.RemoveAll (data => SaviorFunction.IsSameItem(data, list [id]));
             SetCheckMark(id, false);
 		}
 		
@@ -223,12 +223,6 @@ public class SaviorListScrollMaterialSelect : SaviorListScroll
 			isSelectLimit = false;
 			SelectLimit(false);
 		}
-	}
-
-	private static bool IsSameItem(Hashtable a, Hashtable b)
-	{
-		return Convert.ToInt64(a["user_savior_id"]) == Convert.ToInt64(b["user_savior_id"])
-			&& object.Equals(a["is_material"] ?? false, b["is_material"] ?? false);
 	}
 
 	public override void OnBtnLong(int id) {
