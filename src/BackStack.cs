@@ -96,6 +96,7 @@ public class BackStack : MonoBehaviour {
 								}
 								else
 								{
+									scene = (string)GameManager.backstack[i]["scene"];
 									if (i != count - 2)
 									{
 										GameManager.backstack[count - 2]["notop"] = 1;
@@ -103,7 +104,6 @@ public class BackStack : MonoBehaviour {
 									else {
 										GameManager.backstack.RemoveAt(count - 2);
 									}
-									scene = (string)GameManager.backstack[i]["scene"];
 									LoadingLevel.Execution(scene, scene.Equals("DataBase") ? "get_savior_dictionary" : null);
 									return;
 								}

@@ -108,6 +108,14 @@ namespace Game.Tests
 			Run.Tap("MainFooterPanel/BackBtn");
 			Assert.True(Run.Until(() => Scene == "Quest", 300));
 
+			// a mode entry on top goes back to the scene entry below it
+			Run.Frames(60);
+			GameManager.backstack.Clear();
+			GameManager.SetBack(null, "Communication");
+			GameManager.SetBack(null, "DataBase", 1);
+			Run.Tap("MainFooterPanel/BackBtn");
+			Assert.True(Run.Until(() => Scene == "Communication", 300));
+
 			Run.Frames(60);
 			GameManager.backstack.Clear();
 			Run.Tap("MainFooterPanel/BackBtn");
