@@ -80,7 +80,7 @@ namespace Battle
 				}
 				
 				Hashtable ht2 = lh[0];
-				// finisher_data stays null when the weapon row has no finisher data.
+				// finisher_data stays null when the weapon row has no finisher data; then no name is shown and no entry runs.
 				if (ht2["finisher_data"] != null)
 				{
 					finisher_data = (Hashtable)ht2["finisher_data"];
@@ -93,7 +93,7 @@ namespace Battle
 				// Entries are read by key i + 1, so the keys are expected to run from 1 to Count.
 				// The message uses the first entry that has a finisher id, and then the loop
 				// stops.
-				for ( int i = 0; i < finisher_data.Count; i++ )
+				for ( int i = 0; finisher_data != null && i < finisher_data.Count; i++ )
 				{
 					Hashtable ht = ( Hashtable )finisher_data[ ( i + 1 ).ToString() ];
 					if ( ht["finisher"] != null )
@@ -211,7 +211,7 @@ namespace Battle
 				// Each entry with a finisher id is looked up in finisher_mst and run in key order.
 				// A missing row ends the whole action, which skips later entries and the camera
 				// return.
-				for ( int i = 0; i < finisher_data.Count; i++ )
+				for ( int i = 0; finisher_data != null && i < finisher_data.Count; i++ )
 				{
 					Hashtable ht = ( Hashtable )finisher_data[ ( i + 1 ).ToString() ];
 					if ( ht["finisher"] != null )
