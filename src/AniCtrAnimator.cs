@@ -65,7 +65,9 @@ public class AniCtrAnimator:AniController{
 	public override void action(string name, string ctr, AniParameter pm = null){
 		base.action(name, ctr, pm);
 		if(name == "all"){
+			float speed = aniParam.speed;		// every object starts from the caller's speed
 			foreach(AniStAnimator ss in aniListStAnt){
+				aniParam.speed = speed;
 				setAction<AniStAnimator>(ss, ctr);
 			}
 

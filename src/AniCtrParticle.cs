@@ -62,7 +62,9 @@ public class AniCtrParticle:AniController {
 			}
 
 		}else{
+			float speed = aniParam.speed;		// every object starts from the caller's speed
 			foreach(AniStParticle ss in aniListStPat){
+				aniParam.speed = speed;
 				setAction<AniStParticle>(ss, ctr);
 			}
 		}
