@@ -62,7 +62,6 @@ public class ListBtnIconSaviorSelect : ListBtnIcon {
 					string setTime = string.Format("{0:D2}:{1:D2}", (int)hour, (int)min);									// 時間の文字列にする処理（算出した時間と分を変換）
 					LayerPOWTxt2.GetComponent<Text>().text = setTime;														// 残り時間を表記する部分に文字として残り時間を伝える処理
 				} else {																									// (誰でも釈放して経験値を貰えるようになるまでの時間 < 0） または （捕虜ではない）
-					this.saviorData["prisoner"] = 0;																		// カウントが０未満になったら釈放処理
 					StartCoroutine(PrisonerDbUpdate());																		// サーバーに釈放処理
 					LayerPOWTxt1.SetActive(false);																			// 釈放案内のテキストを非表示
 					LayerPOWTxt2.SetActive(false);																			// 残り時間を隠す
@@ -84,6 +83,7 @@ public class ListBtnIconSaviorSelect : ListBtnIcon {
 
 	IEnumerator PrisonerDbUpdate() {		// 他キャラの残り時間が０以下
 		yield return StartCoroutine(SaviorFunction.ExecCheckPrisoner(this, this.saviorData, false, isSort));	// ボタンが表示されたときに、残り時間が０秒以下の救助者が一人でもいないかどうか
+		this.saviorData["prisoner"] = 0;		// 釈放処理が終わってから（PrisonerSelect のボタンはこれを見て消える）
 	}
 
 }
