@@ -74,6 +74,8 @@ public class ChangeRizarudo: OHBehaviour
         RankUp_Dialog = GameObject.Find("RankUpDialog");
         FriendApplication_Dialog = GameObject.Find("FriendApplicationDialog");
         MyErorrDialog_Panel = GameObject.Find("ErorrDialogPanel");
+        FirstClear_Dialog = GameObject.Find("FirstClearDialog");
+        MissionClear_Dialog = GameObject.Find("MissionClearDialog");
         Retry_Dialog = GameObject.Find("RetryDialog");
         EnRecover_Dialog = GameObject.Find("EnRecoverDialog");
         EnRecoverEnd_Dialog = GameObject.Find("EnRecoverEndDialog");
@@ -97,6 +99,8 @@ public class ChangeRizarudo: OHBehaviour
         POW_Btn.SetActive(false);
 
         Dialog_Panel.SetActive(false);
+        FirstClear_Dialog.SetActive(false);
+        MissionClear_Dialog.SetActive(false);
         changeResultDialog();
 
         Debug.Log("<color=red>" + Json.Encode(GameManager.finish_quest) + "</color>");
@@ -354,6 +358,7 @@ public class ChangeRizarudo: OHBehaviour
     public void FirstClearDialogPage()
     {
         Dialog_Panel.SetActive(true);
+        FirstClear_Dialog.SetActive(true);
         RankUp_Dialog.SetActive(false);
         FriendApplication_Dialog.SetActive(false);
         MyErorrDialog_Panel.SetActive(false);
@@ -366,6 +371,7 @@ public class ChangeRizarudo: OHBehaviour
     public void FirstClearDialogEndPage()
     {
         Dialog_Panel.SetActive(false);
+        FirstClear_Dialog.SetActive(false);
         RankUp_Dialog.SetActive(false);
         FriendApplication_Dialog.SetActive(false);
         MyErorrDialog_Panel.SetActive(false);
@@ -378,6 +384,7 @@ public class ChangeRizarudo: OHBehaviour
     public void MissionClearDialogPage()
     {
         Dialog_Panel.SetActive(true);
+        MissionClear_Dialog.SetActive(true);
         RankUp_Dialog.SetActive(false);
         FriendApplication_Dialog.SetActive(false);
         MyErorrDialog_Panel.SetActive(false);
@@ -390,6 +397,7 @@ public class ChangeRizarudo: OHBehaviour
     public void MissionClearDialogEndPage()
     {
         Dialog_Panel.SetActive(false);
+        MissionClear_Dialog.SetActive(false);
         RankUp_Dialog.SetActive(false);
         FriendApplication_Dialog.SetActive(false);
         MyErorrDialog_Panel.SetActive(false);

@@ -34,6 +34,14 @@ namespace Game.Tests
 			Assert.Contains("API = finish_quest", log);
 			Assert.Equal("Rizarudo", Scene);
 			Assert.DoesNotContain("Exception:", log);
+			// the result's first-clear and mission-clear dialogs open and close with their pages
+			foreach (string dialog in new[] { "FirstClear", "MissionClear" })
+			{
+				Run.Lines("send Canvas " + dialog + "DialogPage");
+				Assert.NotNull(Program.Lookup(dialog + "Dialog"));
+				Run.Lines("send Canvas " + dialog + "DialogEndPage");
+				Assert.Throws<ArgumentException>(() => Program.Lookup(dialog + "Dialog"));
+			}
 		}
 
 		/// <summary>Attacks the boss of quest 10201 until the party falls and the lose dialog asks to continue; then taps continue.</summary>
