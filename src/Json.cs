@@ -18,7 +18,7 @@ public class Json : MonoBehaviour {
       } else if(data[key] is string) {
         json += "\"" + ((string)data[key]).Replace("\"", "\\\"").Replace("\r", "\\r").Replace("\n", "\\n") + "\",";
       } else if(data[key] is int || data[key] is long || data[key] is float || data[key] is double) {
-        json += data[key] + ",";
+        json += System.Convert.ToString(data[key], System.Globalization.CultureInfo.InvariantCulture) + ",";
       } else if(data[key] is bool) {
         json += ((bool)data[key] ? "true" : "false") + ",";
       } else if(data[key] is GameObject) {
@@ -47,7 +47,7 @@ public class Json : MonoBehaviour {
       } else if(data[i] is string) {
         json += "\"" + ((string)data[i]).Replace("\"", "\\\"").Replace("\r", "\\r").Replace("\n", "\\n") + "\",";
       } else if(data[i] is int || data[i] is long || data[i] is float || data[i] is double) {
-        json += data[i] + ",";
+        json += System.Convert.ToString(data[i], System.Globalization.CultureInfo.InvariantCulture) + ",";
       } else {
         throw new System.FormatException();
       }

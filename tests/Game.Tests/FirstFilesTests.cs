@@ -42,6 +42,17 @@ namespace Game.Tests
 			Assert.Equal("v", ((Hashtable)list[2])["k"]);
 
 			Assert.Throws<FormatException>(() => Json.Encode(new Hashtable { { "when", DateTime.Now } }));
+
+			// numbers are written with a point whatever the device's culture
+			System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+			System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+			try
+			{
+				string json = Json.Encode(new Hashtable { { "rate", 1.5f }, { "list", new List<object> { 2.5 } } });
+				Assert.Contains("\"rate\":1.5", json);
+				Assert.Contains("\"list\":[2.5]", json);
+			}
+			finally { System.Threading.Thread.CurrentThread.CurrentCulture = culture; }
 		}
 
 		[Fact]
