@@ -3456,7 +3456,7 @@ public class Battle : OHBehaviour
 				unit.atk = (int)tStatus;
 				unit.master["atk"] = tStatus;
 				
-				tStatus = (unit.con * tLevel * 4.5f + unit.intelligence * 30f) / 2f + unit.strength * 10f;
+				tStatus = (unit.con * tLevel * 4.5f + unit.intelligence * 30f) / 2f + unit.con * 10f;
 				unit.def = (int)tStatus;
 				unit.master["def"] = tStatus;
 				break;
