@@ -1467,7 +1467,7 @@ namespace Battle {
                                     string[] param = strParam.Split('@');
                                     int typeId = int.Parse(param[0]);
                                     if (typeId == 0 || typeId == playersBattleType) {
-                                        float tfloat = int.Parse(param[1]);
+                                        float tfloat = int.Parse(param[1]) / 100.0f;
                                         if (damageCorrect == 0f) {
                                             damageCorrect = tfloat;
                                         } else {
