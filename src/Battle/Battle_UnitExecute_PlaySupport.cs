@@ -354,7 +354,10 @@ namespace Battle
                             {
                                 if (tTargetSide == 1)
                                 {
-                                    if (b.wave == b.waveCount)
+                                    // The fight ends here only for the last enemy standing in the last wave;
+                                    // otherwise the turn's end decides (next wave or go on).
+                                    bool lastEnemy = b.wave == b.waveCount && !b.unitEnemy.Exists(e => e.exist && e.hp > 0);
+                                    if (lastEnemy)
                                     {
                                         yield return b.StartCoroutine(showMessage("戦いが終わった……"));
                                         b.result = 1;
@@ -369,6 +372,10 @@ namespace Battle
                                     b.uiWindowEnemy[tUnit.number].view.SetActive(false);
                                     yield return new WaitForSeconds(0.5f);
                                     yield return b.StartCoroutine(b.GetDrop((UnitEnemy)tUnit));
+                                    if (!lastEnemy)
+                                    {
+                                        yield break;
+                                    }
 
                                     b.state = Battle.State.BattleFinished;
                                     b.uiButtonPause.FadeOut(0f, 0.1f);

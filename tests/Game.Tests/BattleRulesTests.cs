@@ -2,8 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text.RegularExpressions;
 using Battle;
+using ServerStandIn;
 using UnityEngine;
 using Xunit;
 
@@ -15,9 +17,13 @@ namespace Game.Tests
 		static Battle.Battle B { get { return UnityEngine.Object.FindObjectOfType<Battle.Battle>(); } }
 
 		/// <summary>Logs in as the seeded user 100001 and starts the first quest of the stage (no stage line: the newest stage, the boss).</summary>
-		static string Fight(params string[] stage)
+		static string Fight(params string[] stage) { return Fight((Action)null, stage); }
+
+		/// <summary>The same, with the server's masters changed first (before the client downloads them).</summary>
+		static string Fight(Action changeMasters, params string[] stage)
 		{
 			Run.Login();
+			changeMasters?.Invoke();
 			return Run.Lines(Run.ToQuestList.Concat(stage)
 				.Concat(new[] { "click QuestListContent/SaviorListBtn1", "run", "send Canvas OnTapQuestStart", "frames 600" }).ToArray());
 		}
@@ -34,6 +40,18 @@ namespace Game.Tests
 		{
 			return Regex.Matches(log, "GetBattleMessage:(クリティカル！)?(\\S+?)に([０-９]+)のダメージ！").Cast<Match>()
 				.Select(m => Tuple.Create(m.Groups[1].Success, m.Groups[2].Value, int.Parse(new string(m.Groups[3].Value.Select(c => (char)(c - 0xFF10 + '0')).ToArray())))).ToList();
+		}
+
+		/// <summary>Sets a field of one row of a master of the started server stand-in.</summary>
+		static void SetMaster(string master, string key, int id, string field, object value)
+		{
+			var masters = (Dictionary<string, Dictionary<string, object>>)typeof(GameServer).GetField("masters", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Run.Server);
+			((object[])masters[master]["rows"]).Cast<Dictionary<string, object>>().First(r => Convert.ToInt32(r[key]) == id)[field] = value;
+		}
+
+		static object[] Procs(int type, string param)
+		{
+			return new object[] { new Dictionary<string, object> { { "proc_type", type }, { "proc_turn", 1 }, { "work_terms", 0 }, { "proc_param", param } } };
 		}
 
 		static int Master(string table, string key, object id, string field) { return (int)GameManager.GetSql(table, key + "=" + id)[0][field]; }
@@ -122,6 +140,36 @@ namespace Game.Tests
 				Assert.Equal(step, (int)bell.buff[Battle.Battle.BUFF_TYPE_ATTACK]);
 				InRange(Hits(log)[0], PlayerAttack(bell) * (1f + step * 0.2f), slime.def, Type(bell.battle_type, slime.battle_type), false);
 			}
+		}
+
+		[Fact]
+		public void PassivesAndSkillsOfTheMastersShapeStatsHitsAndTheFightsEnd()
+		{
+			// passive 1 (アリア, ベル) recomputes the stats from the base points (proc 104); the slimes take x0.5 from every
+			// type (proc 105 "0@50"); ベル's skill 3 fells one enemy (proc 212)
+			Fight(() =>
+			{
+				SetMaster("passive_skill", "passive_skill_id", 1, "proc_data", Procs(104, "0@0@0@0@0@0@0"));
+				SetMaster("monster", "monster_id", 1, "monster_passive_skill_data", new object[] { new Dictionary<string, object> { { "skill_id", 1 } } });
+				SetMaster("monster_passive_skill", "monster_passive_skill_id", 1, "proc_data", Procs(105, "0@50"));
+				SetMaster("active_skill", "active_skill_id", 3, "effect_target", 1);
+				SetMaster("active_skill", "active_skill_id", 3, "proc_data", Procs(212, "1000"));
+			}, "send Canvas OnSelStage 1", "run");
+			UnitBase aria = B.unitPlayer.First(u => u.name == "アリア"), bell, actor;
+			float level = (int)aria.master["level"] / 2f;
+			Assert.Equal((int)((aria.con * level * 4.5f + aria.intelligence * 30f) / 2f + aria.con * 10f), aria.def);
+			// a slime felled in the first of two waves, with the other standing, ends neither the wave nor the fight
+			Run.Lines("click UIWindowCommand/Panel3", "frames 60");
+			string log = Act(out bell, "click UIWindowCommand/Panel1", "frames 30", "click UIButtonActionOK");
+			Assert.Equal("ベル", bell.name);
+			Assert.Equal(1, B.unitEnemy.Count(e => e.hp == 0));
+			Assert.DoesNotContain("戦いが終わった", log);
+			Assert.NotEqual(Battle.Battle.State.BattleFinished, B.state);
+			// the next hit on the standing slime is halved by its passive
+			UnitBase slime = B.unitEnemy.First(e => e.hp > 0);
+			Tuple<bool, string, int> hit = Hits(Act(out actor, "click UIWindowCommand/Panel1"))[0];
+			Assert.Equal("スライム", hit.Item2);
+			InRange(hit, PlayerAttack(actor), slime.def, Type(actor.battle_type, slime.battle_type) * 0.5f, false);
 		}
 	}
 }
